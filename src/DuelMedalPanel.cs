@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DuelMedalPanel : MonoBehaviour {
+  public Text BattleCount;
+  public Text[] WonCount;
+
+  void Start () {
+    StaticData.CheckDuelGames();
+    int batteCount=0;
+    for(int i=1;i<=3;i++)
+    {
+      batteCount+=SPlayerPrefs.GetInt("Duel_"+i+"_played",0);
+      WonCount[i-1].text= SPlayerPrefs.GetInt("Duel_"+i+"_won",0).ToString();
+    }
+    BattleCount.text=batteCount.ToString();
+  }
+}

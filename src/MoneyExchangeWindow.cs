@@ -1,0 +1,134 @@
+using UnityEngine;
+using DG.Tweening;
+using System;
+using UnityEngine.UI;
+
+public class MoneyExchangeWindow : MonoBehaviour
+{
+    static MoneyExchangeWindow instance;
+    public Text HeadText;
+    public Text Message;
+    public Button ConfirmButton;
+    public Text ConfirmButtonText;
+    public Text PriceText, PriceQuest;
+    public Image PriceIcon;
+    private Tween _showTween;
+    public bool isActive { get; private set; }
+    public Action OnShow;
+    public Action OnHide;
+    private CanvasGroup _canvasGroup;
+    private Price _price;
+    Action _onBuy, _onEnoughtMoney;
+    private static void GenerateWindow()
+    {
+        instance = FindObjectOfType<MoneyExchangeWindow>();
+        if (instance == null)
+        {
+            GameObject go = Instantiate(Resources.Load("Prefab/MoneyExchangeWindow")) as GameObject;
+
+            instance = go.GetComponent<MoneyExchangeWindow>();
+        }
+
+        instance.Init();
+    }
+
+    public static void HideStatic()
+    {
+        if (instance != null)
+        {
+            instance.Hide();
+        }
+    }
+
+    public void Init()
+    {
+        _canvasGroup = GetComponent<CanvasGroup>();
+        if (_canvasGroup == null)
+        {
+            _canvasGroup = gameObject.AddComponent<CanvasGroup>();
+        }
+        isActive = false;
+        _canvasGroup.alpha = 0;
+        gameObject.SetActive(false);
+    }
+
+    public void Show()
+    {
+        gameObject.SetActive(true);
+        if (_showTween != null)
+        {
+            _showTween.Kill(false);
+        }
+        _showTween = _canvasGroup.DOFade(1f, 0.3f).SetUpdate(true).OnComplete(() => { if (OnShow != null) OnShow(); });
+        isActive = true;
+    }
+
+    public void Hide()
+    {
+        if (_showTween != null)
+        {
+            _showTween.Kill(false);
+        }
+        _showTween = _canvasGroup.DOFade(0f, 0.3f).SetUpdate(true).OnComplete(() =>
+        {
+            if (OnHide != null) OnHide();
+            gameObject.SetActive(false);
+        });
+
+        isActive = false;
+    }
+
+    public static void Show(string title, string message, Price price, Action onBuy, Action onEnoughtMoney = null)
+    {
+        if (instance == null)
+        {
+            GenerateWindow();
+        }
+        instance.ShowWindow(title, message, price, onBuy, onEnoughtMoney);
+    }
+
+    public static void Show(Price price, Action onBuy, Action onEnoughtMoney = null)
+    {
+        if (instance == null)
+        {
+            GenerateWindow();
+        }
+        instance.ShowWindow(Localizator.s("no_money_message"), Localizator.s("BuyFor"), price, onBuy, onEnoughtMoney);
+    }
+
+    private void ShowWindow(string title, string message, Price price, Action onBuy, Action onEnoughtMoney) 
+    {
+        _price = price;
+        _onBuy = onBuy;
+        _onEnoughtMoney = onEnoughtMoney;
+        HeadText.text = title;
+        Message.text = message;
+        int price2 = (int)(_price.Value * 0.002f);
+        if (price2 < 1) price2++;
+        PriceText.text = price2.ToString();
+        Show();
+    }
+
+    public void Buy()
+    {
+        int price = (int)(_price.Value * 0.002f);
+        if (price < 1) price++;
+        if (PlayerInfo.Check(PlayerInfo.Param.PremiumMoney, price))
+        {
+            PlayerInfo.Add(PlayerInfo.Param.PremiumMoney, -price);
+            if (_onBuy != null) _onBuy();
+            Hide();
+        }
+        else
+        {
+            if(_onEnoughtMoney != null) _onEnoughtMoney();
+            else PopupWindow.Show(Localizator.s("no_gold"), Localizator.s("no_gold_message"), 1, null, null);
+            Hide();
+        }
+    }
+
+    void OnDestroy()
+    {
+        instance = null;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class WeaponObject : MonoBehaviour {
+	
+	public Card.CardType Type;
+    public Weapon.WeaponType WeaponType;
+    public Transform FirePoint;
+
+}
