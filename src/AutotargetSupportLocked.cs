@@ -2,7 +2,7 @@ using UnityEngine;
 
 using DG.Tweening;
 
-public class AutotargetSupportLocked : MonoBehaviour
+public class AutotargetSupport : MonoBehaviour
 {
 
     private const float MAXSIZE = 1; //минимальный и максимальный размер курсора

@@ -159,7 +159,7 @@ public class CardEquipWindow : ShowHideMove
 		{
 			_cardSlots[num2++].Show(CardChooseField.FieldState.Empty);
 		}
-		_cardSlots[num2++].Show((!_adSlotUnblock) ? CardChooseField.FieldState.Ad : CardChooseField.FieldState.Empty);
+		_cardSlots[num2++].Show((!_adSlotUnblock) ? CardChooseField.FieldState.Adunlock : CardChooseField.FieldState.Empty);
 		if (!_adSlotUnblock)
 		{
 			Amplitude.Instance.logEvent("Video Ad Button Showed", new Dictionary<string, object>
@@ -414,7 +414,7 @@ public class CardEquipWindow : ShowHideMove
 				_cardFailCounter++;
 				if (_cardFailCounter == 5)
 				{
-					PopupWindow.Show(Localizator.s("CardEquipFail_title"), Localizator.s("CardEquipFail_message"), PopupWindow.YesNo.Yes);
+					PopupWindow.Show(Localizator.s("CardEquipFail_title"), Localizator.s("CardEquipFail_message"), 1);
 					_cardFailCounter = 0;
 				}
 			}
@@ -515,7 +515,7 @@ public class CardEquipWindow : ShowHideMove
 
 	private bool IsMustHaveWeapon(Weapon.WeaponType weaponType)
 	{
-		if (WeaponList.Items[weaponType].Place != Weapon.WeaponPlace.PrimaryGun)
+		if (WeaponList.Items[weaponType].Place != Weapon.WeaponPlace.Machinegun)
 		{
 			return WeaponList.Items[weaponType].Place == Weapon.WeaponPlace.SpecialGun;
 		}

@@ -7,7 +7,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Mkey;
 
 public class CasePanel : MonoBehaviour
 {
@@ -59,7 +58,7 @@ public class CasePanel : MonoBehaviour
                 case CaseSlot.CaseSlotType.Battle:
                     Slots[i].Show(ChestList.Chests[1], StaticData.BattleChestReadyTime, 0);
                     break;
-                case CaseSlot.CaseSlotType.Chest:
+                case CaseSlot.CaseSlotType.Simple:
                     // A saved -1 marks an empty slot, shown with no chest and a default ready
                     // time.
                     if (StaticData.CurrentChests[k] != -1)

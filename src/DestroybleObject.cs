@@ -72,7 +72,7 @@ public abstract class DestroybleObject : MonoBehaviour {
     protected virtual void OnTriggerEnter(Collider collider) {
         if (collider.gameObject.layer == 18) {
             WorldBorder b = collider.GetComponent<WorldBorder>();
-            if (b != null && b.Type == WorldBorder.TriggerType.KillEnemy) {
+            if (b != null && b.Type == WorldBorder.BorderType.Death) {
                 Hit(1000000, transform.position, Vector3.zero);
             }
             return;

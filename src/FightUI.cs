@@ -76,7 +76,7 @@ public class FightUI : MonoBehaviour {
 		TankRecover.Init(_mechController.rigidbody, MoveControl, _worldController.StartPosition);
 		AutoTargetController.SetTargettingTransform(CameraControll.CameraTransform, 300f * GameController.BonusManager.GetBonus(Bonus.BonusType.Tank_AutotargetDistance, Weapon.WeaponPlace.Machinegun));
 		AutoTargetController.ResetTarget();
-		AutotargetSupport.Init(AutoTargetController, CameraControll);
+		AutotargetSupport.Init(AutoTargetController, this);
 		MissionInfoPanel.Init(_worldController.GameController.WorldMissionController);
 		RadarPanel.Init(_worldController.GameController.WorldMissionController, CameraControll.CameraRotate);
 

@@ -49,7 +49,7 @@ public class GameController : MonoBehaviour {
 		StaticController.LoadLevel.SceneLoaded();
 		yield return null;
 		if (!PolygonTutorial.isActive) {
-			if (MissionData.Missions[StaticData.CurrentMission].Type == Mission.MissionType.Solbetia
+			if (MissionData.Missions[StaticData.CurrentMission].Type == Mission.MissionType.Company
 			    || MissionData.Missions[StaticData.CurrentMission].Type == Mission.MissionType.Polygon) {
 				WorldController.FightUi.MissionMessage.Init(null);
 				WorldController.FightUi.MissionMessage.OnShowed = () => {
@@ -170,7 +170,7 @@ public class GameController : MonoBehaviour {
 				}
 			}
 
-			if (MissionData.Missions[StaticData.CurrentMission].Type == Mission.MissionType.Solbetia) {
+			if (MissionData.Missions[StaticData.CurrentMission].Type == Mission.MissionType.Company) {
 				if (destroyedObject.isTarget || destroyedObject.faction == DestroybleObject.Faction.Enemy) {
 					WorldController.FightUi.TargetMessageController.ShowDestroyed(destroyedObject);
 				}

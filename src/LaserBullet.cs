@@ -99,7 +99,7 @@ public class LaserBullet : BulletBase {
         }
     }
 
-    protected virtual void Hit(DestroybleObject target, Vector3 point) {
+    protected override void Hit(DestroybleObject target, Vector3 point) {
         if (!isActive) {
             return;
         }

@@ -264,7 +264,7 @@ public class PolygonTutorial : TutorialController
                 
                 WorldController.FightUi.MoveControl.gameObject.SetActive(true);
                 
-                FirstWaypoint.ShowImpulse(FirstWaypoint.transform.position);
+                FirstWaypoint.ShowImpulse(FirstWaypoint.transform.position, -1);
 
                 WorldMissionController.Targets = new[] { FirstWaypointTarget };
                 for (int i = 0; i < FirstWaypointTarget.Target.Length; i++)
@@ -296,7 +296,7 @@ public class PolygonTutorial : TutorialController
                     };
                 });
                 
-                SecondWaypoint.ShowImpulse(FirstWaypoint.transform.position);
+                SecondWaypoint.ShowImpulse(SecondWaypoint.transform.position, -1);
                 FirstWaypoint.gameObject.SetActive(false);
 
                 WorldMissionController.Targets = new[] { SecondWaypointTarget };

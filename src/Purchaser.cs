@@ -69,6 +69,28 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		return true;
 	}
 	
+	public void BuyProductID(string productId)
+	{
+		if (IsInitialized())
+		{
+			Product product = m_StoreController.products.WithID(productId);
+			if (product != null && product.availableToPurchase)
+			{
+				Debug.Log("BuyProductID: " + productId);
+				m_StoreController.InitiatePurchase(product);
+				return;
+			}
+		}
+		Debug.Log("BuyProductID FAIL. Product: " + productId);
+		foreach (Purchases.Purchase purchase in Purchases.list)
+		{
+			if (String.Equals(productId, purchase.title, StringComparison.Ordinal))
+			{
+				purchase.Fail();
+			}
+		}
+	}
+	
 	public void RestorePurchases()
 	{
 		if (!IsInitialized())

@@ -114,7 +114,7 @@ public static class QuestList
         bool haveChanges = false;
         if (target.faction == DestroybleObject.Faction.Enemy)
         {
-            if (MissionData.Missions[StaticData.CurrentMission].Type == Mission.MissionType.Mission)
+            if (MissionData.Missions[StaticData.CurrentMission].Type == Mission.MissionType.Company)
             {
                 for (int i = 0; i < Quests.Count; i++)
                 {
@@ -166,7 +166,7 @@ public static class QuestList
     public static void MissionStart(int missionID)
     {
         bool haveChanges = false;
-        if (MissionData.Missions[missionID].Type == Mission.MissionType.Mission)
+        if (MissionData.Missions[missionID].Type == Mission.MissionType.Company)
         {
             for (int i = 0; i < Quests.Count; i++)
             {
@@ -199,7 +199,7 @@ public static class QuestList
     public static void MissionWon(int missionID)
     {
         bool haveChanges = false;
-        if (MissionData.Missions[missionID].Type == Mission.MissionType.Mission)
+        if (MissionData.Missions[missionID].Type == Mission.MissionType.Company)
         {
             for (int i = 0; i < Quests.Count; i++)
             {

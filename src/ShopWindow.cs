@@ -223,7 +223,7 @@ public class ShopWindow : ShowHideMove
             if (!tmpPurchaseInfo.forVideo && string.IsNullOrEmpty(priceStr))
                 priceStr = "ERROR";
 
-            _items[i].Show(tmpPurchases.ID, Localizator.s(tmpPurchases.Name), tmpPurchases.Icon, tmpPurchases.PurchaseReward.Value.ToString("F0"), tmpPurchases.DescriptionIcon, priceStr);
+            _items[i].Show(tmpPurchases.ID, Localizator.s(tmpPurchases.Name), tmpPurchases.Icon, tmpPurchases.PurchaseReward.Value.ToString("F0"), tmpPurchases.DescriptionIcon, priceStr, null);
             _items[i].gameObject.SetActive(true);
         }
     }
@@ -283,11 +283,11 @@ public class ShopWindow : ShowHideMove
                             });
                     }
                     else
-                        MoneyExchangeWindow.Show(tmpChest.Price, onComplete: () =>
+                        MoneyExchangeWindow.Show(tmpChest.Price, onBuy: () =>
                         {
                             ChestBuyed(tmpChest);
                             RefreshChests();
-                        }, onFail: () =>
+                        }, onEnoughtMoney: () =>
                         {
                             PopupWindow.Show(Localizator.s("no_gold_message"), Localizator.s("no_gold_message_buy"), Localizator.s("yes").ToUpper(), Localizator.s("no").ToUpper(), 2,
                                 () =>
@@ -351,11 +351,11 @@ public class ShopWindow : ShowHideMove
                             });
                     }
                     else
-                        MoneyExchangeWindow.Show(tmpCard.Price, onComplete: () =>
+                        MoneyExchangeWindow.Show(tmpCard.Price, onBuy: () =>
                         {
                             CardBuyed(tmpCard);
                             RefreshCards();
-                        }, onFail: () =>
+                        }, onEnoughtMoney: () =>
                         {
                             PopupWindow.Show(Localizator.s("no_gold_message"), Localizator.s("no_gold_message_buy"), Localizator.s("yes").ToUpper(), Localizator.s("no").ToUpper(), 2,
                                 () =>
@@ -441,9 +441,9 @@ public class ShopWindow : ShowHideMove
         Amplitude.Instance.logEvent("Shop", new Dictionary<string, object>() { { "Money Buyed", packName } });
 
         if (_instantiate != null)
-            MoneyGainWindow.ShowStatic(tmpPurchase.PurchaseReward.Type, (int)tmpPurchase.PurchaseReward.Value, value: string.Empty, moneyCounter: _instantiate.PremiumMoneyText, oldMoney: oldMoney);
+            MoneyGainWindow.ShowStatic(tmpPurchase.PurchaseReward.Type, (int)tmpPurchase.PurchaseReward.Value, title: string.Empty, additionCounter: _instantiate.PremiumMoneyText, additionCounterStartValue: oldMoney);
         else
-            MoneyGainWindow.ShowStatic(tmpPurchase.PurchaseReward.Type, (int)tmpPurchase.PurchaseReward.Value, value: string.Empty);
+            MoneyGainWindow.ShowStatic(tmpPurchase.PurchaseReward.Type, (int)tmpPurchase.PurchaseReward.Value, title: string.Empty);
     }
 
     public static void PackFail()

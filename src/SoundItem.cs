@@ -1,5 +1,3 @@
-using Assets.Simple_FPS.Scripts;
-using Assets.Simple_FPS.Scripts.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

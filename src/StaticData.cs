@@ -3,9 +3,8 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections.Generic;
 using System.Linq;
-using Utils;
+using static Utils;
 using UnityEngine;////для Screen.sleepTimeout = -1;
-using WeaponSpace;
 
 /// <summary>
 /// Static class for save and load static data

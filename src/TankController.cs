@@ -271,7 +271,7 @@ public class TankController : MapActiveObject
                             PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.CollectHealth, 1f);
                         }
                         break;
-                    case CollectableItem.CollectableType.Coins:
+                    case CollectableItem.CollectableType.Money:
                         GameController.GameStatsCounter.Add(GameStatsCounter.StatType.MoneyGain, col.Value);
                         if (Type == ObjectType.CurrentPlayer)
                         {

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 public static class Utils
 {
-    public static List<T> GetListOf<T>(Transform parent, bool childofchild = true)
+    public static List<T> GetListOf<T>(this Transform parent, bool childofchild = true)
     {
         List<T> result = new List<T>();
         for (int i = 0; i < parent.childCount; i++)

@@ -372,7 +372,7 @@ using DG.Tweening;
         public static void SingleCheckPowerOff(MapActiveObject target, Vector3 point, float range, float duration,
             DestroybleObject.Faction faction)
         {
-            if ((target.faction == DestroybleObject.Faction.Neutral && faction == DestroybleObject.Faction.Neutral)
+            if ((target.faction == DestroybleObject.Faction.Enemy && faction == DestroybleObject.Faction.Enemy)
                 || (target.faction == DestroybleObject.Faction.Friend && faction == DestroybleObject.Faction.Friend))
                 return;
 

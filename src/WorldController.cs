@@ -76,7 +76,7 @@ public class WorldController : MonoBehaviour
             PlayerMachine = (Instantiate(Resources.Load("Prefab/Game/T_90")) as GameObject).GetComponent<TankController>();
         }
 
-        if (CameraTransform != null && CameraTransform.Type != MachineCameraPoint.CameraType.Player)
+        if (CameraTransform != null && CameraTransform.Type != MachineCameraPoint.CameraType.Tank)
         {
             Destroy(CameraTransform.gameObject);
             CameraTransform = null;
@@ -196,7 +196,7 @@ public class WorldController : MonoBehaviour
         {
             for (int i = 0; i < BuildingsPartsList.Count; i++)
             {
-                if (BuildingsPartsList[i].faction == DestroybleObject.Faction.Player)
+                if (BuildingsPartsList[i].faction == DestroybleObject.Faction.Enemy)
                 {
                     PlayerTargets.Add(BuildingsPartsList[i]);
                 }
@@ -211,7 +211,7 @@ public class WorldController : MonoBehaviour
         {
             for (int i = 0; i < VehiclesList.Count; i++)
             {
-                if (VehiclesList[i].faction == DestroybleObject.Faction.Player)
+                if (VehiclesList[i].faction == DestroybleObject.Faction.Enemy)
                 {
                     PlayerTargets.Add(VehiclesList[i]);
                 }
@@ -226,7 +226,7 @@ public class WorldController : MonoBehaviour
         {
             for (int i = 0; i < TankDuelistList.Count; i++)
             {
-                if (TankDuelistList[i].MapActiveObject.faction == DestroybleObject.Faction.Player)
+                if (TankDuelistList[i].MapActiveObject.faction == DestroybleObject.Faction.Enemy)
                 {
                     PlayerTargets.Add(TankDuelistList[i].MapActiveObject);
                 }
