@@ -92,7 +92,7 @@ public class CaseBoostWindow : MonoBehaviour
         {
             return 0;
         }
-        return (int)Math.Ceiling(timeLeft.TotalSeconds * Constants.CASE_OPEN_PRICE_KOEF);
+        return (int)Math.Ceiling(timeLeft.TotalMinutes / 10);
     }
 
     /// <summary>

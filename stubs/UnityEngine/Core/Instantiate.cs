@@ -24,8 +24,9 @@ namespace UnityEngine
             }
             GameObject src = original as GameObject ?? ((Component)original).go;
             var pairs = new List<(Component, Component)>();
-            GameObject root = Copy(src, parent, map, pairs);
+            GameObject root = Copy(src, null, map, pairs);
             if (parent is null) { root.tr.position = src.tr.position; root.tr.rotation = src.tr.rotation; }
+            else root.tr.SetParent(parent, false);
             root.name = src.name + "(Clone)";
             foreach ((Component s, Component d) in pairs)
             {

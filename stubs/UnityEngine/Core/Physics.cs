@@ -50,7 +50,7 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
     }
 
-    // No wheel physics: a wheel stands on the ground while it is enabled.
+    // No wheel physics: a wheel stands on the ground while it is enabled; casts and triggers pass through it.
     public class WheelCollider : Collider
     {
         public float steerAngle, motorTorque, brakeTorque, radius = 0.5f;
@@ -146,7 +146,7 @@ namespace UnityEngine
             var l = new List<Collider>();
             foreach (GameObject go in Life.objects)
                 if (!go.destroyed && go.activeInHierarchy)
-                    foreach (Component c in go.components) if (c is Collider k && k.enabled) l.Add(k);
+                    foreach (Component c in go.components) if (c is Collider k && k.enabled && !(k is WheelCollider)) l.Add(k);
             return l;
         }
 

@@ -204,22 +204,36 @@ namespace UnityEngine
             return go;
         }
 
-        // Serialized fields of the game's scripts that hold an engine object and are still null get a blank child of that name.
+        // Serialized fields of the game's scripts that hold an engine object and are still null get a blank child of that name;
+        // a null field of a [Serializable] class of the game gets an instance, as the engine's serializer makes one, filled the same way.
         internal static void Placeholders(MonoBehaviour m)
         {
             if (m.destroyed || m.GetType().Assembly == Stubs) return;
-            for (Type t = m.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(Life.All))
+            for (Type t = m.GetType(); t != typeof(MonoBehaviour); t = t.BaseType) Placeholders(m, t, m.transform, "", 0);
+        }
+
+        static void Placeholders(object o, Type t, Transform parent, string prefix, int depth)
+        {
+            foreach (FieldInfo f in t.GetFields(Life.All | BindingFlags.DeclaredOnly))
+            {
+                Type ft = f.FieldType;
+                if (!Serialized(f)) continue;
+                if (depth < 3 && ft.IsClass && ft.Assembly != Stubs && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft)
+                    && ft != typeof(string) && !ft.IsArray && !ft.IsGenericType && ft.GetConstructor(Type.EmptyTypes) != null)
                 {
-                    Type ft = f.FieldType;
-                    bool engine = typeof(Component).IsAssignableFrom(ft) && ft.Assembly == Stubs && (ft.Namespace ?? "").StartsWith("UnityEngine")
-                        && !ft.IsAbstract && ft != typeof(MonoBehaviour) && ft != typeof(Behaviour) && ft != typeof(Component);
-                    if (!Serialized(f) || !(engine || ft == typeof(GameObject)) || f.GetValue(m) as Object != null) continue;
-                    var child = new GameObject(f.Name);
-                    if (ft == typeof(RectTransform) || m.transform is RectTransform || ft.Namespace == "UnityEngine.UI") child.AddComponent<RectTransform>();
-                    child.tr.SetParent(m.transform, false);
-                    f.SetValue(m, ft == typeof(GameObject) ? child : (object)child.AddComponent(ft));
+                    object inner = f.GetValue(o);
+                    if (inner == null) f.SetValue(o, inner = Activator.CreateInstance(ft));
+                    Placeholders(inner, ft, parent, prefix + f.Name + ".", depth + 1);
+                    continue;
                 }
+                bool engine = typeof(Component).IsAssignableFrom(ft) && ft.Assembly == Stubs && (ft.Namespace ?? "").StartsWith("UnityEngine")
+                    && !ft.IsAbstract && ft != typeof(MonoBehaviour) && ft != typeof(Behaviour) && ft != typeof(Component);
+                if (!(engine || ft == typeof(GameObject)) || f.GetValue(o) as Object != null) continue;
+                var child = new GameObject(prefix + f.Name);
+                if (ft == typeof(RectTransform) || parent is RectTransform || ft.Namespace == "UnityEngine.UI") child.AddComponent<RectTransform>();
+                child.tr.SetParent(parent, false);
+                f.SetValue(o, ft == typeof(GameObject) ? child : (object)child.AddComponent(ft));
+            }
         }
     }
 }

@@ -35,7 +35,6 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; internal set; }
         public string storeSpecificId { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
@@ -89,7 +88,6 @@ namespace UnityEngine.Purchasing
         {
             var p = new Product();
             p.definition.id = id;
-            p.definition.type = type;
             p.definition.storeSpecificId = storeIDs == null ? id : storeIDs.For(GooglePlay.Name, id);
             products.all.Add(p);
             return this;
