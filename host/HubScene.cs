@@ -139,7 +139,16 @@ public static partial class Scenes
         foreach (Button tab in shop.Tabs)
             Ui<Text>("Text", tab);
         shop.ItemsParent = Ui<RectTransform>("Items", shop);
-        Many<ShopItemField>("Item", 7, shop.ItemsParent);
+        foreach (var item in Many<ShopItemField>("Item", 7, shop.ItemsParent))
+        {
+            // the pack or chest face and the card face, each with its own name and picture
+            item.Field = Ui<RectTransform>("Field", item).gameObject;
+            item.Name = Ui<Text>("Name", item.Field.transform);
+            item.Image = Ui<Image>("Image", item.Field.transform);
+            item.CardField = Ui<Image>("CardField", item);
+            item.CardName = Ui<Text>("CardName", item.CardField);
+            item.CardImage = Ui<Image>("CardImage", item.CardField);
+        }
         shop.CaseOpenWindow = open;
         shop.PremiumMoneyText = gold;
         shop.LeftButtonPanel = left;

@@ -14,6 +14,7 @@ public static partial class Scenes
     {
         EngineHost.RegisterScene(Boot, () => Add<FirstLevelLoad>("FirstLevelLoad"));
         EngineHost.RegisterScene("LoadScene", () => Add<SceneLoading>("SceneLoading"));
+        RegisterLevels();
         RegisterHub();
     }
 

@@ -204,6 +204,6 @@ public class CardChooseField : MonoBehaviour, IPointerClickHandler, IPointerEnte
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        _cardEquipWindow.MouseOnSlot(this, true);
+        _cardEquipWindow.MouseOnSlot(this, false);
     }
 }

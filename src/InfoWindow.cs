@@ -29,6 +29,8 @@ public class InfoWindow : MonoBehaviour
     void Awake()
     {
         _instantiate = this;
+        if (_canvasGroup == null)
+            _canvasGroup = gameObject.AddComponent<CanvasGroup>();
         Hide();
     }
 

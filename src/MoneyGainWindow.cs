@@ -24,6 +24,8 @@ public class MoneyGainWindow : MonoBehaviour
     void Awake()
     {
         _instantiate = this;
+        if (_canvasGroup == null)
+            _canvasGroup = gameObject.AddComponent<CanvasGroup>();
         Hide();
     }
 

@@ -21,6 +21,7 @@ public class MoneyMoveToAnimation : MonoBehaviour
     void Awake()
     {
         _instantiate = this;
+        _imageIterator = new ListIterator<Image>(Images);
     }
 
     public static void MoveToStatic(PlayerInfo.Param itemType, Vector3 @from, Vector3 to, Action onComplete = null)
@@ -84,7 +85,6 @@ public class MoneyMoveToAnimation : MonoBehaviour
             GameObject go = Instantiate(Resources.Load("Prefab/MoneyMoveToAnimation")) as GameObject;
 
             _instantiate = go.GetComponentInChildren<MoneyMoveToAnimation>(true);
-            _instantiate._imageIterator = new ListIterator<Image>(_instantiate.Images);
             for (int i = 0; i < _instantiate.Images.Count; i++)
                 _instantiate.Images[i].gameObject.SetActive(false);
             _instantiate.gameObject.SetActive(true);

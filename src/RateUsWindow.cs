@@ -25,6 +25,8 @@ public class RateUsWindow : MonoBehaviour
     private void Awake()
     {
         _instantiate = this;
+        if (_canvasGroup == null)
+            _canvasGroup = gameObject.AddComponent<CanvasGroup>();
         Hide();
     }
 

@@ -21,23 +21,21 @@ public static class TestGame
     }
 
     /// <summary>
-    /// As a new process would find it: the engine cleared, the game's static objects and its
-    /// "loaded" flags dropped, so the next StaticData.Init reads the data and the saves again.
+    /// As a new process would find it: the engine cleared, the game's static fields back to their
+    /// first values, so the next StaticData.Init reads the data and the saves again.
     /// </summary>
     public static void Restart()
     {
         EngineHost.Reset();
         foreach (Type type in typeof(StaticData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
         {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (field.IsLiteral || field.IsInitOnly)
-                    continue;
-                if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
-                    field.SetValue(null, null);
-                else if (field.FieldType == typeof(bool) && (field.Name == "_loaded" || field.Name == "_initialized"))
-                    field.SetValue(null, false);
+                if (!field.IsLiteral && !field.IsInitOnly)
+                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
             }
+            // The static fields' first values, as a new process starts with them.
+            type.TypeInitializer?.Invoke(null, null);
         }
     }
 

@@ -88,6 +88,9 @@ namespace Dordevel.Purchasing
 			
 			new Purchase("gold_14000", "gold_14000", "gold_14000",
                 "gold_14000", false, true, delegate() { ShopWindow.PackBuyed("gold_14000"); }, delegate() { ShopWindow.PackFail(); }),
+
+            new Purchase("gold_video", "gold_video", "gold_video",
+                "gold_video", true, true, null),
         };
     }
 }
