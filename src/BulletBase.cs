@@ -131,7 +131,7 @@ public class BulletBase : MonoBehaviour
         if (target != null)
         {
             if (target.faction != DestroybleObject.Faction.Friend || _senderFaction != DestroybleObject.Faction.Friend)
-                if (target.faction != DestroybleObject.Faction.Friend || _senderFaction != DestroybleObject.Faction.Friend)
+                if (target.faction != DestroybleObject.Faction.Enemy || _senderFaction != DestroybleObject.Faction.Enemy)
                 {
                     target.Hit(ExplosionType == ExplosionController.ExplosionType.AirstrikeSmoke ? 0.5f : _damage, point, _velocity, _sender, _weaponType);
                 }

@@ -59,11 +59,9 @@ public class GameStatsCounter {
         switch (reward.Type) {
             case PlayerInfo.Param.Money:
                 Add(StatType.MoneyGain, reward.Value);
-                PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.MoneyGain, reward.Value);
                 break;
             case PlayerInfo.Param.PremiumMoney:
                 Add(StatType.PremiunMoneyGain, reward.Value);
-                PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.PremiumMoneyGain, reward.Value);
                 break;
             case PlayerInfo.Param.Experience:
                 Add(StatType.ExperienceGain, reward.Value);

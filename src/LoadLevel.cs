@@ -19,7 +19,11 @@ public class LoadLevel : MonoBehaviour {
         }
         if (_fadeTween != null)
             _fadeTween.Kill();
-        _fadeTween = CanvasGroup.DOFade(1f, 0.3f).SetUpdate(true).OnComplete(() => SceneManager.LoadSceneAsync("LoadScene"));
+        _fadeTween = CanvasGroup.DOFade(1f, 0.3f).SetUpdate(true).OnComplete(() => {
+            // The camera sits under the old scene's camera point: back under StaticController before that scene goes.
+            StaticController.ReturnCamera();
+            SceneManager.LoadSceneAsync("LoadScene");
+        });
     }
 
     public void SceneLoaded() {

@@ -122,6 +122,7 @@ public class MachineGunTower : MonoBehaviour
         var targetPosition = target + GetScatterVector();
 
         yield return new WaitForSeconds(delay);
+        BulletController.Launch(BulletController.BulletsType.Bullet, gunPosition.position, targetPosition, damage, _mapActiveObject.faction, 300, _mapActiveObject);
     }
 
     protected Vector3 GetScatterVector()

@@ -339,7 +339,7 @@ public class TankController : MapActiveObject
                     case WorldBorder.BorderType.Leave:
                         if (border == _leaveBorder)
                         {
-                            _returnFromBorder = null;
+                            _leaveBorder = null;
                             if (_fightUI != null)
                             {
                                 _fightUI.WarningMessage.Hide();

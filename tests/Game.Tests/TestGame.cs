@@ -21,22 +21,29 @@ public static class TestGame
     }
 
     /// <summary>
-    /// As a new process would find it: the engine cleared, the game's static fields back to their
-    /// first values, so the next StaticData.Init reads the data and the saves again.
+    /// As a new process would find it: the engine cleared, the game's static objects dropped and its
+    /// static flags ("loaded", crash, tutorial) cleared, so the next StaticData.Init reads the data
+    /// and the saves again.
     /// </summary>
     public static void Restart()
     {
+        // QuestList's first values ask the game clock: set them up while it runs, once a process.
+        SynchronizedTime.Init();
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(QuestList).TypeHandle);
         EngineHost.Reset();
         foreach (Type type in typeof(StaticData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
         {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                if (!field.IsLiteral && !field.IsInitOnly)
-                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                if (field.IsLiteral || field.IsInitOnly)
+                    continue;
+                if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
+                    field.SetValue(null, null);
+                else if (field.FieldType == typeof(bool))
+                    field.SetValue(null, false);
             }
-            // The static fields' first values, as a new process starts with them.
-            type.TypeInitializer?.Invoke(null, null);
         }
+        StaticData.CurrentScene = "Solbetia";
     }
 
     /// <summary>A new player (or one with these saved ints) started at the boot scene, as host/ starts it.</summary>
