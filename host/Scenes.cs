@@ -16,6 +16,7 @@ public static partial class Scenes
         EngineHost.RegisterScene("LoadScene", () => Add<SceneLoading>("SceneLoading"));
         RegisterLevels();
         RegisterHub();
+        RegisterTutorials();
     }
 
     /// <summary>A new root object holding one component.</summary>

@@ -261,8 +261,8 @@ public class WorldController : MonoBehaviour
 
         List<string> names = TankDuelistNames.Instant.Names.ToList();
         
-        List<int> canons = new List<int>();
-        List<int> armors = new List<int>();
+        List<int> canons = CardList.Cards.Where(x => x.Type == Card.CardType.Weapon && WeaponList.WeaponPlace(x.WeaponType) == Weapon.WeaponPlace.SpecialGun).Select(x => x.ID).ToList();
+        List<int> armors = CardList.ArmorCards.ToList();
         for (int i = 0; i < TankDuelistList.Count; i++)
         {
             var randomName = UnityEngine.Random.Range(0, names.Count);

@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Target = WorldMissionController.MissionTarget;
+
+/// <summary>
+/// The training ground "TutorPolygon" and the duel level "DuelArena", both on BuildLevel's frame. Until the
+/// training ground is done its level holds PolygonTutorial: the first target tank at (0,0,40), two more at z 50, the
+/// waypoints at z 80 and 120, the last target at (0,0,160). Done, the same level is mission 0 (the full level
+/// of LevelScenes) with Level0Tutorial. The arena holds one TankDuelist (DuelistsInit copies it) and the four
+/// respawn points DuelRespController reads.
+/// </summary>
+public static partial class Scenes
+{
+    static void RegisterTutorials()
+    {
+        EngineHost.RegisterScene("TutorPolygon", BuildPolygon);
+        EngineHost.RegisterScene("DuelArena", BuildDuelArena);
+    }
+
+    static void BuildPolygon()
+    {
+        if (PlayerPrefs.GetInt("PolygonTutorial", 0) != 0)
+        {
+            BuildLevel("TutorPolygon");
+            Add<Level0Tutorial>("Level0Tutorial").TutorialName = "Level0Tutorial";
+            return;
+        }
+        WorldController world = BuildLevel("TutorPolygon", false);
+        PolygonTutorial tutorial = Add<PolygonTutorial>("PolygonTutorial");
+        Transform ui = tutorial.transform;
+        tutorial.TutorialName = "PolygonTutorial";
+        tutorial.WorldController = world;
+        tutorial.WorldMissionController = world.GetComponent<WorldMissionController>();
+        tutorial.TargetMessage = Add<TutorialMessage>("TargetMessage", ui);
+        tutorial.SlideMessage = Add<TutorialMessage>("SlideMessage", ui);
+        tutorial.TutorialMessage = Add<TutorialMessage>("TutorialMessage", ui);
+        tutorial.CompleteMessage = Add<TutorialMessage>("CompleteMessage", ui);
+        tutorial.RadarMessage = Add<TutorialMessage>("RadarMessage", ui);
+        tutorial.GraphicsOptimize = Add<TutorialGraphicsOptimize>("GraphicsOptimize", ui);
+        tutorial.TargetArrow = Enumerable.Range(1, 4).Select(i => Add<PolygonTutorialTargetArrow>("TargetArrow" + i, ui)).ToArray();
+        tutorial.FirstTarget = Targets(world, "Polygon_target", new Vector3(0, 0, 40));
+        tutorial.SecondaryTarget = Targets(world, "Polygon_targets", new Vector3(-15, 0, 50), new Vector3(15, 0, 50));
+        tutorial.ThirdTarget = Targets(world, "Polygon_target", new Vector3(0, 0, 160));
+        tutorial.WayColliders = new GameObject("WayColliders");
+        tutorial.FirstWaypoint = Waypoint("FirstWaypoint", new Vector3(0, 0, 80), out tutorial.FirstWaypointTarget);
+        tutorial.SecondWaypoint = Waypoint("SecondWaypoint", new Vector3(0, 0, 120), out tutorial.SecondWaypointTarget);
+    }
+
+    static Target Targets(WorldController world, string description, params Vector3[] positions)
+    {
+        return new Target
+        {
+            Description = description,
+            TargetAction = Target.ActionType.Destroy,
+            Target = positions.Select(p => (MapActiveObject)MakeVehicle(world, "Target", p, DestroybleObject.Faction.Enemy)).ToArray(),
+            Rewards = new Price[0]
+        };
+    }
+
+    /// <summary>The radar impulse that marks a waypoint, and the target the radar shows there.</summary>
+    static RadarImpulse Waypoint(string name, Vector3 position, out Target target)
+    {
+        RadarImpulse impulse = Node(name, null, position, 0).AddComponent<RadarImpulse>();
+        impulse.MeshRenderer = Node("Impulse", impulse.transform, position, 0).AddComponent<MeshRenderer>();
+        impulse.MeshRenderer.sharedMaterial = new Material { name = "radar_impulse" };
+        MapActiveObject mark = Node(name + "Mark", null, position, 0).AddComponent<MapActiveObject>();
+        mark.Name = name;
+        mark.gameObject.SetActive(false);
+        target = new Target { Description = "Polygon_waypoint", TargetAction = Target.ActionType.Destroy, Target = new[] { mark }, Rewards = new Price[0] };
+        return impulse;
+    }
+
+    static void BuildDuelArena()
+    {
+        WorldController world = BuildLevel("DuelArena", false);
+        var points = new[] { new Vector3(0, 0, 150), new Vector3(100, 0, 100), new Vector3(-100, 0, 100), new Vector3(0, 0, 250) };
+        DuelRespController resp = world.gameObject.AddComponent<DuelRespController>();
+        resp.RespPoints = new GameObject("RespPoints").AddComponent<RCC_AIWaypointsContainer>();
+        foreach (Vector3 point in points)
+            resp.RespPoints.waypoints.Add(Node("RespPoint", resp.RespPoints.transform, point, 0).transform);
+        EnemyRespPoint navigation = Add<EnemyRespPoint>("NavigationPoints");
+        navigation.Points = points.Concat(new[] { new Vector3(0, 0, 60), new Vector3(50, 0, 40), new Vector3(-50, 0, 40) }).ToList();
+        Transform center = Node("ArenaCenter", null, new Vector3(0, 0, 100), 0).transform;
+
+        var tank = (GameObject)Object.Instantiate(Resources.Load("Prefab/Game/T_90"), world.VehiclesParent);
+        tank.name = "Duelist";
+        tank.layer = Constants.ENEMY_LAYER;
+        tank.transform.position = points[0];
+        TankController controller = tank.GetComponent<TankController>();
+        controller.Type = DestroybleObject.ObjectType.Player;
+        controller.MyFaction = DestroybleObject.Faction.Enemy;
+        TankDuelist duelist = tank.AddComponent<TankDuelist>();
+        duelist.SkinsList = new List<CardName> { new CardName { ID = 8 }, new CardName { ID = 12 }, new CardName { ID = 16 }, new CardName { ID = 23 } };
+        StaticNavigation staticNavigation = tank.AddComponent<StaticNavigation>();
+        staticNavigation.RoundBig = staticNavigation.RoundSmall = staticNavigation.OtherPoints = navigation;
+        staticNavigation.Center = center;
+    }
+}
