@@ -7,8 +7,8 @@ using Target = WorldMissionController.MissionTarget;
 /// The training ground "TutorPolygon" and the duel level "DuelArena", both on BuildLevel's frame. Until the
 /// training ground is done its level holds PolygonTutorial: the first target tank at (0,0,40), two more at z 50, the
 /// waypoints at z 80 and 120, the last target at (0,0,160). Done, the same level is mission 0 (the full level
-/// of LevelScenes) with Level0Tutorial. The arena holds one TankDuelist (DuelistsInit copies it) and the four
-/// respawn points DuelRespController reads.
+/// of LevelScenes) with Level0Tutorial. The arena (start at z 200, away from the borders behind
+/// the origin) holds one TankDuelist (DuelistsInit copies it) and the four respawn points DuelRespController reads.
 /// </summary>
 public static partial class Scenes
 {
@@ -74,14 +74,15 @@ public static partial class Scenes
     static void BuildDuelArena()
     {
         WorldController world = BuildLevel("DuelArena", false);
-        var points = new[] { new Vector3(0, 0, 150), new Vector3(100, 0, 100), new Vector3(-100, 0, 100), new Vector3(0, 0, 250) };
+        world.StartPosition.position = new Vector3(0, 0, 200);
+        var points = new[] { new Vector3(0, 0, 350), new Vector3(120, 0, 300), new Vector3(-120, 0, 300), new Vector3(0, 0, 450) };
         DuelRespController resp = world.gameObject.AddComponent<DuelRespController>();
         resp.RespPoints = new GameObject("RespPoints").AddComponent<RCC_AIWaypointsContainer>();
         foreach (Vector3 point in points)
             resp.RespPoints.waypoints.Add(Node("RespPoint", resp.RespPoints.transform, point, 0).transform);
         EnemyRespPoint navigation = Add<EnemyRespPoint>("NavigationPoints");
-        navigation.Points = points.Concat(new[] { new Vector3(0, 0, 60), new Vector3(50, 0, 40), new Vector3(-50, 0, 40) }).ToList();
-        Transform center = Node("ArenaCenter", null, new Vector3(0, 0, 100), 0).transform;
+        navigation.Points = points.Concat(new[] { new Vector3(0, 0, 260), new Vector3(50, 0, 240), new Vector3(-50, 0, 240) }).ToList();
+        Transform center = Node("ArenaCenter", null, new Vector3(0, 0, 300), 0).transform;
 
         var tank = (GameObject)Object.Instantiate(Resources.Load("Prefab/Game/T_90"), world.VehiclesParent);
         tank.name = "Duelist";

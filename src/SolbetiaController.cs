@@ -29,7 +29,6 @@ public class SolbetiaController : MonoBehaviour
     StaticData.Init();
     TankSkin.Init(StaticData.EquipedCards);
     SoundManager.PlayMusic("menu_music");
-    ShowAd();
     MoneyIndicator.SetActive(true);
     DuelMedalsPanel.SetActive(false);
     DuelButtonsLocker.SetActive(false);
@@ -45,6 +44,7 @@ public class SolbetiaController : MonoBehaviour
     MissionChooseWindow.Init();
     Time.timeScale = 1;
     SolbetiaTutorial.Init();
+    ShowAd();
     if (RootChecker.IsRootedDevice())
       PopupWindow.Show(Localizator.s("root_warning"), Localizator.s("root_warning_message"), 1);
     if (LastAdShow == default(DateTime))

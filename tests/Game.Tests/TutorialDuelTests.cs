@@ -45,14 +45,13 @@ public class TutorialDuelTests
         var camera = TestGame.Find<TankCameraControll>();
         var drag = new PointerEventData(null);
         camera.OnBeginDrag(drag);
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < 30; i++)
         {
-            drag.delta = new Vector2(i < 8 ? 40 : -40, 0);
+            drag.delta = new Vector2(i < 8 ? 40 : i < 16 ? -40 : 0, 0);
             camera.OnDrag(drag);
             EngineHost.Step();
         }
         camera.OnEndDrag(drag);
-        System.Console.WriteLine("CAM " + camera.CameraRotate.localEulerAngles + " " + Message());
         EngineHost.RunSeconds(3);
         Assert.Contains("PilygonTutorial_message3", Message());
         Shoot();
@@ -73,5 +72,113 @@ public class TutorialDuelTests
         Assert.Equal(1, PlayerPrefs.GetInt("PolygonTutorial"));
         Assert.Equal(2, PlayerPrefs.GetInt("SolbetiaTutorial"));
         Assert.Equal(0, StaticData.CurrentMission);
+    }
+
+    static void Duel(int number)
+    {
+        TestGame.Boot(("SolbetiaTutorial", 7), ("PolygonTutorial", 1));
+        Program.Press("FirstLevelLoad.Play", None);
+        TestGame.WaitForScene("Solbetia");
+        Program.Press("SolbetiaController.StartDuel", new[] { number.ToString() });
+        TestGame.WaitForScene("DuelArena");
+    }
+
+    [Fact]
+    public void ADuelWonAfterTheTimerCountsTheWinAndTheHubShowsIt()
+    {
+        Duel(1);
+        TankDuelist duelist = TestGame.Find<TankDuelist>();
+        Assert.Contains(duelist.MapActiveObject.Name, TankDuelistNames.Instant.Names);
+        Assert.InRange(duelist.Difficulty, 0.63f, 0.73f);
+        Assert.Equal(Weapon.WeaponPlace.SpecialGun, WeaponList.WeaponPlace(CardList.Cards[duelist.EqupedCards[0]].WeaponType));
+        Assert.Contains(duelist.EqupedCards[1], CardList.ArmorCards);
+
+        duelist.MapActiveObject.Hit(1000, Vector3.zero, Vector3.forward, WorldController.PlayerMachine);
+        Assert.Contains("text RightTeam: 1", Program.Show());
+        Assert.False(duelist.MapActiveObject.isActive);
+        EngineHost.RunSeconds(6);
+        Assert.True(duelist.MapActiveObject.isActive);
+        EngineHost.RunSeconds(175);
+        Assert.Contains("DUELWON", Program.Show());
+        Assert.False(GameController.isGame);
+        Assert.Equal(1, SPlayerPrefs.GetInt("Duel_1_won", 0));
+
+        Program.Press("GameRewardWindow.Home", None);
+        TestGame.WaitForScene("Solbetia");
+        Assert.Equal(1, SPlayerPrefs.GetInt("Duel_1_played", 0));
+        // No code shows the medal panel (SolbetiaController hides it): opened here as the hub's duel button would.
+        DuelMedalPanel medals = EngineHost.Objects.Select(o => o.GetComponent<DuelMedalPanel>()).First(c => c != null);
+        medals.gameObject.SetActive(true);
+        EngineHost.Step();
+        Assert.Equal("1", medals.WonCount[0].text);
+        Assert.Equal("1", medals.BattleCount.text);
+    }
+
+    [Fact]
+    public void ADuelLostAfterTheTimerCountsTheDeathAndNoWin()
+    {
+        Duel(2);
+        var duelists = EngineHost.Objects.Select(o => o.GetComponent<TankDuelist>()).Where(d => d != null).ToList();
+        Assert.Equal(2, duelists.Count);
+        Assert.NotEqual(duelists[0].MapActiveObject.Name, duelists[1].MapActiveObject.Name);
+        Assert.NotEqual(duelists[0].EqupedCards[1], duelists[1].EqupedCards[1]);
+        WorldController.PlayerMachine.Hit(100000, Vector3.zero, Vector3.forward);
+        Assert.Contains("text LeftTeam: 1", Program.Show());
+        EngineHost.RunSeconds(6);
+        Assert.True(WorldController.PlayerMachine.isActive);
+        EngineHost.RunSeconds(175);
+        Assert.Contains("DUELLOSE", Program.Show());
+        Assert.Equal(TestGame.Find<DuelCounter>().LeftTeamKills, SPlayerPrefs.GetInt("Duel_2_death", 0));
+        Assert.Equal(0, SPlayerPrefs.GetInt("Duel_2_won", 0));
+    }
+
+    [Fact]
+    public void TheFirstMissionWonMovesTheHubTutorialToItsChestStep()
+    {
+        TestGame.Boot(("SolbetiaTutorial", 2), ("PolygonTutorial", 1));
+        Program.Press("FirstLevelLoad.Play", None);
+        TestGame.WaitForScene("Solbetia");
+        Program.Press("SolbetiaController.StartMission", None);
+        TestGame.WaitForScene("TutorPolygon");
+        Assert.True(Level0Tutorial.isActive);
+        Program.Press("TutorialMessage.Hide", None);
+        EngineHost.RunSeconds(0.5f);
+        Shoot();
+        EngineHost.Objects.Select(o => o.GetComponent<Vehicle>()).First(v => v != null && v.name == "Truck").Hit(100, Vector3.zero, Vector3.forward, WorldController.PlayerMachine);
+        EngineHost.Step();
+        Assert.False(GameController.isGame);
+        Assert.Equal(1, PlayerPrefs.GetInt("Level0Tutorial"));
+        Assert.Equal(3, PlayerPrefs.GetInt("SolbetiaTutorial"));
+        Assert.False(Level0Tutorial.isActive);
+    }
+
+    [Fact]
+    public void OnALowFrameRateTheTrainingGroundOffersLowerGraphicsFirst()
+    {
+        TestGame.Boot();
+        Program.Press("FirstLevelLoad.Play", None);
+        TestGame.WaitForScene("TutorPolygon");
+        Tap("PilygonTutorial_message0");
+        var tutorial = TestGame.Find<PolygonTutorial>();
+        EngineHost.FrameTime = 0.05f;
+        int shadows;
+        try
+        {
+            EngineHost.RunSeconds(1);
+            Assert.True(tutorial.GraphicsOptimize.isFpsLow);
+            tutorial.RotateHead(45);
+            Assert.Equal(1, tutorial.Step);
+            Assert.True(tutorial.GraphicsOptimize.Active);
+            shadows = PlayerPrefs.GetInt("Quality_" + QualityWindow.QualityField.QualityType.ShadowResolution, 3);
+            tutorial.GraphicsOptimize.Optimize();
+            EngineHost.RunSeconds(1);
+        }
+        finally
+        {
+            EngineHost.FrameTime = 0.02f;
+        }
+        Assert.True(tutorial.Step >= 2);
+        Assert.False(tutorial.GraphicsOptimize.Active);
+        Assert.Equal(shadows - 1, PlayerPrefs.GetInt("Quality_" + QualityWindow.QualityField.QualityType.ShadowResolution));
     }
 }
