@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: registers the scene builders, loads the boot scene and runs the frames, taking one
 /// command a line from the arguments or standard input: "wait N" (seconds), "press Class.Method
-/// [args]" (what a tap on that button does), "show" (texts on screen and the player's figures),
+/// [args]" (what a tap on that button does), "key Escape" (the back key), "show" (texts on screen and the player's figures),
 /// "quit" (the game saves).
 /// </summary>
 public static class Program
@@ -57,6 +57,9 @@ public static class Program
                 case "press":
                     output.WriteLine(Press(words[1], words.Skip(2).ToArray()));
                     EngineHost.Step();
+                    break;
+                case "key":
+                    EngineHost.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
                     break;
                 case "show":
                     output.WriteLine(Show());

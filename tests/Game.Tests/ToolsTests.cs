@@ -147,8 +147,7 @@ public class ToolsTests
         var hud = Child("Hud", null);
         diller.OffOnScreenshot = new[] { hud };
         EngineHost.Step();
-        // BackTracker sends this on the back key (the stand-in's Input never reports one).
-        diller.SendMessage("OnBackClick");
+        EngineHost.ReleaseKey(KeyCode.Escape);
         Assert.False(hud.activeSelf);
         EngineHost.Step();
         Assert.Equal(1, diller.ScreenShotNum);

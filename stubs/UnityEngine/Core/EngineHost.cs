@@ -31,6 +31,13 @@ namespace UnityEngine
 
         public static void Build(Action build) { Life.Build(build); }
 
+        /// <summary>A key (the phone's back key is Escape) released during one frame.</summary>
+        public static void ReleaseKey(KeyCode key)
+        {
+            Input.released = key;
+            try { Step(); } finally { Input.released = null; }
+        }
+
         public static void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++) Frame();

@@ -40,10 +40,11 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Escape = 27 }
 
-    // No keyboard here: no key is ever released.
+    // No keyboard here: only the key the host releases (EngineHost.ReleaseKey) is reported.
     public static class Input
     {
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        internal static KeyCode? released; // the key the host released this frame (EngineHost.ReleaseKey)
+        public static bool GetKeyUp(KeyCode key) { return released == key; }
     }
 
     public enum SystemLanguage { English = 10, Russian = 30 }
