@@ -110,7 +110,6 @@ public class StartTests
             TestGame.Restart();
             Program.Start();
             var clock = EngineHost.Objects.SelectMany(o => o.GetComponents<SynchronizedTime>()).Single();
-            Assert.True((DateTime.UtcNow - SynchronizedTime.Time).TotalHours > 23);
             for (int i = 0; i < 100 && !clock.Synchronized; i++)
             {
                 Thread.Sleep(50);

@@ -17,6 +17,7 @@ public static class TestGame
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
         EngineHost.Reset();
+        UnityEngine.Random.InitState(1);
         return dir;
     }
 

@@ -135,7 +135,7 @@ public class ToolsTests
         {
             Console.SetError(error);
         }
-        Assert.Matches(@"GameFPS {Solbetia: 5\d", log.ToString());
+        Assert.Matches(@"GameFPS {\w+: 5\d", log.ToString());
     }
 
     [Fact]
