@@ -8,10 +8,10 @@ using Xunit;
 /// <summary>Jobs 22-30: a campaign level (host/LevelScenes.cs) played through the game's own code.</summary>
 public class BattleTests
 {
-    static readonly string[] None = new string[0];
+    internal static readonly string[] None = new string[0];
 
     /// <summary>Mission 1 loaded, its intro message closed.</summary>
-    static void Level(params int[] cards)
+    internal static void Level(params int[] cards)
     {
         TestGame.Boot(("SolbetiaTutorial", 7));
         foreach (int card in cards)
@@ -26,7 +26,7 @@ public class BattleTests
         EngineHost.RunSeconds(0.5f);
     }
 
-    static T Named<T>(string name) where T : Component
+    internal static T Named<T>(string name) where T : Component
     {
         return EngineHost.Objects.Where(o => o.name == name).Select(o => o.GetComponent<T>()).First(c => c != null);
     }

@@ -4,30 +4,11 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static BattleTests;
 
 /// <summary>Job 25's special weapons (the action button), job 30's ram rule and the reward window's duel grants.</summary>
 public class WeaponsTests
 {
-    static readonly string[] None = new string[0];
-
-    /// <summary>Mission 1 with this card equipped beside the cannon, its intro closed.</summary>
-    static void Level(int card)
-    {
-        TestGame.Boot(("SolbetiaTutorial", 7));
-        StaticData.CardsCollection[card].Bought = true;
-        StaticData.EquipedCards.Add(card);
-        StaticData.CurrentMission = 1;
-        EngineHost.LoadScene("Mission1");
-        EngineHost.RunSeconds(2);
-        Program.Press("TutorialMessage.Hide", None);
-        EngineHost.RunSeconds(0.5f);
-    }
-
-    static T Named<T>(string name) where T : Component
-    {
-        return EngineHost.Objects.Where(o => o.name == name).Select(o => o.GetComponent<T>()).First(c => c != null);
-    }
-
     /// <summary>A tap on the action button.</summary>
     static void Action(float seconds)
     {
