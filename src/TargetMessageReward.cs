@@ -49,6 +49,7 @@ public class TargetMessageReward : MonoBehaviour
         _showColor = HeadText.color;
         _hideColor = HeadText.color;
         _hideColor.a = 0;
+        _initialized = true;
     }
 
     public void Show(string message, Price[] reward, Vector3 position)

@@ -56,6 +56,13 @@ public class BattleTests
         Assert.Equal(300, PlayerInfo.Get(PlayerInfo.Param.Money));
         Assert.Equal(20, PlayerInfo.Get(PlayerInfo.Param.Experience));
         Assert.Contains("DestroyTargets 1/2", Program.Show());
+
+        // the reward message stays over the tower while the view turns
+        var reward = (RectTransform)TestGame.Find<TargetMessageController>().TargetMessageRewards.First(r => r.gameObject.activeInHierarchy).transform;
+        Vector2 shown = reward.anchoredPosition;
+        StaticController.Camera.transform.eulerAngles += new Vector3(0, 10, 0);
+        EngineHost.Step();
+        Assert.True((reward.anchoredPosition - shown).magnitude > 1);
     }
 
     [Fact]
