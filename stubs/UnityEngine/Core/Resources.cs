@@ -218,7 +218,7 @@ namespace UnityEngine
             {
                 Type ft = f.FieldType;
                 if (!Serialized(f)) continue;
-                if (depth < 3 && ft.IsClass && ft.Assembly != Stubs && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft)
+                if (depth < 3 && ft.IsClass && ft.Assembly != Stubs && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft)
                     && ft != typeof(string) && !ft.IsArray && !ft.IsGenericType && ft.GetConstructor(Type.EmptyTypes) != null)
                 {
                     object inner = f.GetValue(o);
