@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -79,24 +80,29 @@ public static class Program
         return true;
     }
 
-    /// <summary>Calls a public method of the first live scene object with that component.</summary>
+    /// <summary>Calls a public method of the first live scene object with that component (or that name).</summary>
     public static string Press(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+        // By the component's class, or by the object's name ("SpecialShot.OnPointerDown").
         Component component = EngineHost.Objects
             .OrderByDescending(o => o.activeInHierarchy)
             .SelectMany(o => o.GetComponents<Component>())
-            .FirstOrDefault(c => c.GetType().Name == typeName);
+            .OrderByDescending(c => c.GetType().Name == typeName)
+            .FirstOrDefault(c => c.GetType().Name == typeName || c.gameObject.name == typeName && c.GetType().GetMethod(methodName) != null);
         if (component == null)
             return "no " + typeName + " in the scene";
         MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length);
         if (method == null)
             return "no " + methodName + " with " + args.Length + " arguments on " + typeName;
+        // A pointer handler (a tap on a button that reads the touch) gets a blank touch.
+        var words = new Queue<string>(args);
         object[] values = method.GetParameters()
-            .Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
-                : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            .Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData(null)
+                : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, words.Dequeue())
+                : Convert.ChangeType(words.Dequeue(), p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         method.Invoke(method.IsStatic ? null : component, values);
         return "pressed " + target;
     }
