@@ -10,8 +10,9 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: registers the scene builders, loads the boot scene and runs the frames, taking one
 /// command a line from the arguments or standard input: "wait N" (seconds), "press Class.Method
-/// [args]" (what a tap on that button does), "key Escape" (the back key), "show" (texts on screen and the player's figures),
-/// "quit" (the game saves).
+/// [args] [x y]" (what a tap on that button does, a touch at x y), "click NAME" (a tap on that Button), "key Escape"
+/// (the back key), "pause" and "resume" (the game to the background and back), "show" (texts on screen and the
+/// player's figures), "quit" (the game saves).
 /// </summary>
 public static class Program
 {
@@ -59,6 +60,14 @@ public static class Program
                     output.WriteLine(Press(words[1], words.Skip(2).ToArray()));
                     EngineHost.Step();
                     break;
+                case "click":
+                    output.WriteLine(Click(words[1]));
+                    EngineHost.Step();
+                    break;
+                case "pause":
+                case "resume":
+                    EngineHost.Pause(words[0] == "pause");
+                    break;
                 case "key":
                     EngineHost.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
                     break;
@@ -80,7 +89,13 @@ public static class Program
         return true;
     }
 
-    /// <summary>Calls a public method of the first live scene object with that component (or that name).</summary>
+    static Vector2 lastTouch;
+
+    /// <summary>
+    /// Calls a public method of the first live scene object with that component (or that name). A pointer handler
+    /// gets a touch: at the screen position x y when two numbers follow its other arguments (its delta the move
+    /// from the previous touch), else a blank one.
+    /// </summary>
     public static string Press(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
@@ -93,18 +108,45 @@ public static class Program
             .FirstOrDefault(c => c.GetType().Name == typeName || c.gameObject.name == typeName && c.GetType().GetMethod(methodName) != null);
         if (component == null)
             return "no " + typeName + " in the scene";
-        MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length);
+        MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .Where(m => m.Name == methodName)
+            .FirstOrDefault(m => Touched(m, args.Length) || m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length);
         if (method == null)
             return "no " + methodName + " with " + args.Length + " arguments on " + typeName;
-        // A pointer handler (a tap on a button that reads the touch) gets a blank touch.
+        var touch = new PointerEventData(null);
+        if (Touched(method, args.Length))
+        {
+            touch.position = new Vector2(float.Parse(args[args.Length - 2], CultureInfo.InvariantCulture), float.Parse(args[args.Length - 1], CultureInfo.InvariantCulture));
+            touch.delta = touch.position - lastTouch;
+            lastTouch = touch.position;
+        }
         var words = new Queue<string>(args);
         object[] values = method.GetParameters()
-            .Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData(null)
+            .Select(p => p.ParameterType == typeof(PointerEventData) ? touch
                 : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, words.Dequeue())
                 : Convert.ChangeType(words.Dequeue(), p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-        method.Invoke(method.IsStatic ? null : component, values);
+        method.Invoke(component, values);
         return "pressed " + target;
+    }
+
+    /// <summary>A pointer handler given its other arguments and a screen position.</summary>
+    static bool Touched(MethodInfo method, int args)
+    {
+        ParameterInfo[] parameters = method.GetParameters();
+        return parameters.Any(p => p.ParameterType == typeof(PointerEventData)) && parameters.Length + 1 == args;
+    }
+
+    /// <summary>A tap on the active Button of that object's name: its onClick, when it is interactable.</summary>
+    public static string Click(string name)
+    {
+        Button button = EngineHost.Objects.Where(o => o.activeInHierarchy && o.name == name)
+            .Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && b.enabled);
+        if (button == null)
+            return "no active button " + name;
+        if (!button.interactable)
+            return name + " is not interactable";
+        button.onClick.Invoke();
+        return "clicked " + name;
     }
 
     /// <summary>The active texts on screen, then the player's figures.</summary>
@@ -114,7 +156,15 @@ public static class Program
         foreach (Text text in EngineHost.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Text>()))
         {
             if (text.enabled && !string.IsNullOrEmpty(text.text))
-                lines.Add("text " + text.gameObject.name + ": " + text.text);
+                lines.Add("text " + (text.transform.parent != null ? text.transform.parent.name + "/" : "") + text.gameObject.name + ": " + text.text);
+        }
+        if (WorldController.PlayerMachine != null)
+        {
+            Vector3 at = WorldController.PlayerMachine.transform.position;
+            AutoTargetController aim = EngineHost.Objects.Select(o => o.GetComponent<AutoTargetController>()).FirstOrDefault(a => a != null);
+            lines.Add(string.Format(CultureInfo.InvariantCulture, "tank: at ({0:0.0}, {1:0.0}, {2:0.0}), health {3:0}/{4:0}, target {5}",
+                at.x, at.y, at.z, WorldController.PlayerMachine.GetHealth(), WorldController.PlayerMachine.MaxHealth,
+                aim != null && aim.PlayerCurrentTarget != null ? aim.PlayerCurrentTarget.Name : "none"));
         }
         if (PlayerInfo.OnParamChanged != null)
         {

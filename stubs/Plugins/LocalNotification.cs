@@ -23,5 +23,9 @@ public static class LocalNotification
         Debug.Log("Notification " + id + " in " + delay + " s: " + title + " - " + message);
     }
 
-    public static void CancelAllNotifications() { Scheduled.Clear(); }
+    public static void CancelAllNotifications()
+    {
+        Scheduled.Clear();
+        Debug.Log("Notifications cancelled");
+    }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>Jobs 16, 18-20: the hub tutorial, notifications, rate us and the ads' rules.</summary>
@@ -20,21 +19,6 @@ public class HubMoreTests
     {
         message.Hide();
         EngineHost.RunSeconds(1);
-    }
-
-    static void Drag(int cardId, CardChooseField slot)
-    {
-        var window = TestGame.Find<CardEquipWindow>();
-        var card = EngineHost.Objects.SelectMany(o => o.GetComponents<CardChooseObject>()).First(c => c.Active && c.Card.ID == cardId);
-        var e = new PointerEventData(null);
-        card.OnPointerDown(e);
-        card.OnBeginDrag(e);
-        window.SlotsPull.OnPointerEnter(e);
-        slot.OnPointerEnter(e);
-        e.position = new Vector2(100, 100);
-        card.OnEndDrag(e);
-        slot.OnPointerExit(e);
-        window.SlotsPull.OnPointerExit(e);
     }
 
     [Fact]
@@ -80,9 +64,10 @@ public class HubMoreTests
         Assert.True(tutorial.TutorialHand.Active);
 
         CardChooseField[] slots = TestGame.Find<CardEquipWindow>().CardSlotsParent.GetListOf<CardChooseField>(false).ToArray();
-        Drag(2, slots[1]);
+        HubTests.Drag(2, slots[1]);
+        EngineHost.RunSeconds(1);
         Assert.Equal(4, tutorial.Step);
-        Drag(3, slots[2]);
+        HubTests.Drag(3, slots[2]);
         EngineHost.RunSeconds(1);
         Assert.Equal(new[] { 1, 2, 3 }, StaticData.EquipedCards);
         Assert.Equal("TargetMessage:SolbetiaTutorial_message4", Messages());

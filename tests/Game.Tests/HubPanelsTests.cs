@@ -52,7 +52,7 @@ public class HubPanelsTests
         Assert.Equal(ready, StaticData.CurrentChestsReadyTime[1]);
         var popup = TestGame.Find<PopupWindow>();
         Assert.Equal("no_gold_message", popup.HeadText.text);
-        popup.ConfirmButton.onClick.Invoke();
+        Assert.Equal("clicked ConfirmButton", Program.Click("ConfirmButton"));
         Assert.True(TestGame.Find<ShopWindow>().isActive);
         Assert.Equal((int)ShopWindow.ShopType.Money, PlayerPrefs.GetInt("ShowWindowType"));
     }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Dordevel.Purchasing;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -23,24 +22,31 @@ public class HubTests
         return EngineHost.Objects.SelectMany(o => o.GetComponents<T>()).First(match);
     }
 
-    /// <summary>A card dragged from where it lies into the slots area, over a slot (or none), and let go.</summary>
-    static void Drag(int cardId, CardChooseField slot, bool overSlots = true)
+    /// <summary>Taps and touches through the host's command, a frame each: "Object.Handler [x y]".</summary>
+    internal static void Press(params string[] presses)
     {
-        var window = TestGame.Find<CardEquipWindow>();
-        var card = Live<CardChooseObject>(c => c.Active && c.Card.ID == cardId);
-        var e = new PointerEventData(null);
-        card.OnPointerDown(e);
-        card.OnBeginDrag(e);
+        foreach (string press in presses)
+        {
+            var output = new System.IO.StringWriter();
+            Program.Run("press " + press, output);
+            Assert.StartsWith("pressed", output.ToString());
+        }
+    }
+
+    /// <summary>A card dragged by touch from where it lies into the slots area, over a slot (or none), and let go.</summary>
+    internal static void Drag(int cardId, CardChooseField slot, bool overSlots = true)
+    {
+        string card = Live<CardChooseObject>(c => c.Active && c.Card.ID == cardId).name;
+        Press(card + ".OnPointerDown 0 0", card + ".OnBeginDrag 0 0");
         if (overSlots)
-            window.SlotsPull.OnPointerEnter(e);
+            Press("SlotsPull.OnPointerEnter");
         if (slot != null)
-            slot.OnPointerEnter(e);
-        e.position = new Vector2(100, 100);
-        card.OnEndDrag(e);
+            Press(slot.name + ".OnPointerEnter");
+        Press(card + ".OnEndDrag 100 100");
         if (slot != null)
-            slot.OnPointerExit(e);
+            Press(slot.name + ".OnPointerExit");
         if (overSlots)
-            window.SlotsPull.OnPointerExit(e);
+            Press("SlotsPull.OnPointerExit");
     }
 
     static CardChooseField[] Slots()
@@ -113,7 +119,7 @@ public class HubTests
         Assert.Null(Live<CardChooseObject>(c => c.Card != null && c.Card.ID == 8).CardSlot);
 
         // the ad-locked slot opens after the video, and takes the skin
-        slots[2].OnPointerClick(new PointerEventData(null));
+        Press(slots[2].name + ".OnPointerClick");
         Assert.Equal(CardChooseField.FieldState.Empty, slots[2].State);
         Drag(8, null);
         Assert.Contains(8, StaticData.EquipedCards);
@@ -134,14 +140,8 @@ public class HubTests
         TestGame.Find<LeftButtonPanel>().ShowCardsWindow();
         EngineHost.RunSeconds(1);
         CardChooseField[] slots = Slots();
-        var card = Live<CardChooseObject>(c => c.Active && c.Card.ID == 1);
-        var e = new PointerEventData(null);
-        card.OnPointerDown(e);
-        card.OnBeginDrag(e);
-        slots[1].OnPointerEnter(e);
-        slots[1].OnPointerExit(e);
-        e.position = new Vector2(100, 100);
-        card.OnEndDrag(e);
+        string card = Live<CardChooseObject>(c => c.Active && c.Card.ID == 1).name;
+        Press(card + ".OnPointerDown 0 0", card + ".OnBeginDrag 0 0", slots[1].name + ".OnPointerEnter", slots[1].name + ".OnPointerExit", card + ".OnEndDrag 100 100");
         Assert.Same(slots[0], Live<CardChooseObject>(c => c.Active && c.Card.ID == 1).CardSlot);
     }
 
@@ -151,13 +151,11 @@ public class HubTests
         EnterHub();
         TestGame.Find<LeftButtonPanel>().ShowCardsWindow();
         EngineHost.RunSeconds(1);
-        var window = TestGame.Find<CardEquipWindow>();
-        var e = new PointerEventData(null);
         for (int i = 0; i < 5; i++)
         {
-            window.CardPull.OnPointerEnter(e);
+            Press("CardPull.OnPointerEnter");
             Drag(1, null, overSlots: false);
-            window.CardPull.OnPointerExit(e);
+            Press("CardPull.OnPointerExit");
             Assert.Contains(1, StaticData.EquipedCards);
         }
         EngineHost.RunSeconds(0.5f);
@@ -260,7 +258,7 @@ public class HubTests
         var popup = TestGame.Find<PopupWindow>();
         Assert.Equal("no_gold_message", popup.HeadText.text);
         Assert.Equal(5, ShopWindowPurchasesList.Cards.Count);
-        popup.ConfirmButton.onClick.Invoke();
+        Assert.Equal("clicked ConfirmButton", Program.Click("ConfirmButton"));
         Assert.Equal((int)ShopWindow.ShopType.Money, PlayerPrefs.GetInt("ShowWindowType"));
     }
 

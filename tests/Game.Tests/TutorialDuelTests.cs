@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>Jobs 31-33: the training ground, the first mission's tutorial and the duels (host/TutorialScenes.cs).</summary>
@@ -27,9 +26,14 @@ public class TutorialDuelTests
         EngineHost.RunSeconds(3);
     }
 
-    static void DriveTo(Vector3 position)
+    /// <summary>The view dragged through these screen positions, a frame each, held a moment, let go.</summary>
+    static void Turn(params int[] positions)
     {
-        WorldController.PlayerMachine.transform.position = position;
+        HubTests.Press("TankCameraControll.OnBeginDrag 0 0");
+        foreach (int x in positions)
+            HubTests.Press("TankCameraControll.OnDrag " + x + " 0");
+        EngineHost.RunSeconds(0.5f);
+        HubTests.Press("TankCameraControll.OnEndDrag " + positions.Last() + " 0");
         EngineHost.RunSeconds(1);
     }
 
@@ -42,28 +46,26 @@ public class TutorialDuelTests
         Tap("PilygonTutorial_message0");
         Assert.Contains("PilygonTutorial_message1", Message());
 
-        var camera = TestGame.Find<TankCameraControll>();
-        var drag = new PointerEventData(null);
-        camera.OnBeginDrag(drag);
-        for (int i = 0; i < 30; i++)
-        {
-            drag.delta = new Vector2(i < 8 ? 40 : i < 16 ? -40 : 0, 0);
-            camera.OnDrag(drag);
-            EngineHost.Step();
-        }
-        camera.OnEndDrag(drag);
-        EngineHost.RunSeconds(3);
+        // the view turned right past the target and back onto it
+        Turn(60, 120, 180, 240, 180, 120, 60, 0);
+        EngineHost.RunSeconds(2);
         Assert.Contains("PilygonTutorial_message3", Message());
         Shoot();
         Assert.Contains("PilygonTutorial_message4", Message());
         Shoot();
+        Turn(60, 120);
         Shoot();
         Tap("PilygonTutorial_message5");
         Assert.Contains("PilygonTutorial_message6", Message());
-        DriveTo(new Vector3(0, 0, 78));
+        // the joystick pushed forward: the tank drives to both waypoints, then brakes short of the last target
+        HubTests.Press("PersMoveField.OnPointerDown 200 200", "PersMoveField.OnDrag 200 300");
+        EngineHost.RunSeconds(17);
         Assert.Contains("PilygonTutorial_message7", Message());
-        DriveTo(new Vector3(0, 0, 118));
+        EngineHost.RunSeconds(5);
+        HubTests.Press("PersMoveField.OnPointerUp 200 300");
+        EngineHost.RunSeconds(3);
         Assert.Contains("PilygonTutorial_message8", Message());
+        Assert.InRange(WorldController.PlayerMachine.transform.position.z, 125, 150);
         Shoot();
         EngineHost.RunSeconds(1);
         Tap("PilygonTutorial_message9");
@@ -94,7 +96,7 @@ public class TutorialDuelTests
         Assert.Contains(duelist.EqupedCards[1], CardList.ArmorCards);
 
         duelist.MapActiveObject.Hit(1000, Vector3.zero, Vector3.forward, WorldController.PlayerMachine);
-        Assert.Contains("text RightTeam: 1", Program.Show());
+        Assert.Contains("text DuelCounter/RightTeam: 1", Program.Show());
         Assert.False(duelist.MapActiveObject.isActive);
         EngineHost.RunSeconds(6);
         Assert.True(duelist.MapActiveObject.isActive);
@@ -123,7 +125,7 @@ public class TutorialDuelTests
         Assert.NotEqual(duelists[0].MapActiveObject.Name, duelists[1].MapActiveObject.Name);
         Assert.NotEqual(duelists[0].EqupedCards[1], duelists[1].EqupedCards[1]);
         WorldController.PlayerMachine.Hit(100000, Vector3.zero, Vector3.forward);
-        Assert.Contains("text LeftTeam: 1", Program.Show());
+        Assert.Contains("text DuelCounter/LeftTeam: 1", Program.Show());
         EngineHost.RunSeconds(6);
         Assert.True(WorldController.PlayerMachine.isActive);
         EngineHost.RunSeconds(175);

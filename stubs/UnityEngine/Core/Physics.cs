@@ -64,7 +64,7 @@ namespace UnityEngine
 
     public class FixedJoint : Component { public Rigidbody connectedBody; }
 
-    // Moves by its velocity and the forces given; gravity is not applied, as there is no ground to stand on.
+    // Moves by its velocity and the forces given, slowed by its braked wheels; gravity is not applied, as there is no ground to stand on.
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity, centerOfMass;
@@ -103,6 +103,10 @@ namespace UnityEngine
             if (!isKinematic)
             {
                 velocity += force / mass * dt;
+                // Braked wheels on the ground hold the body back by the tyres' grip (up to g, all wheels braked).
+                WheelCollider[] wheels = GetComponentsInChildren<WheelCollider>();
+                int braked = Array.FindAll(wheels, w => w.isGrounded && w.brakeTorque > 0f).Length;
+                if (braked > 0) velocity = Vector3.MoveTowards(velocity, Vector3.zero, 9.81f * dt * braked / wheels.Length);
                 if (!freezeRotation) angularVelocity += torque / mass * dt;
                 transform.position += velocity * dt;
                 float w = angularVelocity.magnitude;
