@@ -102,12 +102,16 @@ public static partial class Scenes
         missions.MissionCards = Ui<RectTransform>("MissionCards", missions);
         missions.Scroll = Ui<RotateScroll>("Scroll", missions);
         missions.Scroll.ScrollElementsParent = missions.MissionCards;
+        missions.Scroll.RefreshOnEnable = false;
+        missions.FightButton = Ui<Button>("FightButton", missions);
+        missions.FightButton.onClick.AddListener(hub.StartMission);
         foreach (var field in Many<MissionChooseField>("Mission", 8, missions.MissionCards))
         {
             field.gameObject.AddComponent<RotateScrollElement>();
             field.CardsPull = Ui<RectTransform>("Cards", field);
             Many<MissionChooseCardObject>("Card", 3, field.CardsPull);
         }
+        missions.gameObject.SetActive(false);
 
         // Chests and quests on the right.
         right.QuestButton = Item();
@@ -152,6 +156,12 @@ public static partial class Scenes
         shop.CaseOpenWindow = open;
         shop.PremiumMoneyText = gold;
         shop.LeftButtonPanel = left;
+        // Init reads the tabs' texts, so the window starts active (LeftButtonPanel.Init hides it); the refresh
+        // timers start hidden, as the cards tab shows them, so FixedUpdate waits for Init and the shown tab.
+        shop.CardsTimer = Ui<Text>("CardsTimer", shop);
+        shop.CardsTimerSmall = Ui<Text>("CardsTimerSmall", shop);
+        shop.CardsTimer.gameObject.SetActive(false);
+        shop.CardsTimerSmall.gameObject.SetActive(false);
         info.BonusFields = Many<CardInfoBonusField>("Bonus", 4, info);
 
         exp.LevelUpWindow = levelUp;
@@ -163,9 +173,18 @@ public static partial class Scenes
         locker.Lock = locker.Buttons.Select(b => Ui<Image>("Lock", b)).ToArray();
         locker.LockText = locker.Buttons.Select(b => Ui<Text>("LockText", b)).ToArray();
         medals.WonCount = Many<Text>("Won", 3, medals);
+        // The duel button opens the duel list with its locks and the medal panel; each duel button starts its duel.
+        var duel = Ui<Button>("DuelButton", canvas);
+        duel.onClick.AddListener(() => { left.DuelButtons.Show(); medals.gameObject.SetActive(true); locker.gameObject.SetActive(true); });
+        for (int i = 0; i < locker.Buttons.Length; i++)
+        {
+            int number = i + 1;
+            locker.Buttons[i].onClick.AddListener(() => hub.StartDuel(number));
+        }
 
         tutorial.TutorialName = "SolbetiaTutorial";
         tutorial.MissionButton = left.MissionButton;
+        tutorial.DuelButton = duel;
         tutorial.TankDuelButton = left.DuelButtons;
         tutorial.TutorialMessage = Ui<TutorialMessage>("TutorialMessage", canvas);
         tutorial.MessageTutor = Ui<TutorialMessage>("MessageTutor", canvas);

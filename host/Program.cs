@@ -12,12 +12,19 @@ using UnityEngine.UI;
 /// command a line from the arguments or standard input: "wait N" (seconds), "press Class.Method
 /// [args] [x y]" (what a tap on that button does, a touch at x y), "click NAME" (a tap on that Button), "key Escape"
 /// (the back key), "pause" and "resume" (the game to the background and back), "show" (texts on screen and the
-/// player's figures), "quit" (the game saves).
+/// player's figures), "quit" (the game saves). "time-service PORT" as the only arguments serves the time service stand-in.
 /// </summary>
 public static class Program
 {
     public static int Main(string[] args)
     {
+        if (args.Length == 2 && args[0] == "time-service")
+        {
+            // The time service stand-in alone, until the process is stopped.
+            TimeServiceStub.Start(int.Parse(args[1]));
+            Console.WriteLine("time service on http://127.0.0.1:" + args[1] + "/");
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        }
         Start();
         IEnumerable<string> lines = args.Length > 0 ? args : ReadLines();
         foreach (string line in lines)

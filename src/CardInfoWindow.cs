@@ -77,7 +77,8 @@ public class CardInfoWindow : ShowHideMove
             BonusParamIcon icon = BonusIconsList.GetIcon(bonus.Type);
             BonusFields[i].Icon.sprite = icon.Value;
             BonusFields[i].Name.text = Localizator.s(icon.Name);
-            BonusFields[i].ValueText.text = "+" + BonusValue(bonus, info.Level) + "%";
+            float value = BonusValue(bonus, info.Level);
+            BonusFields[i].ValueText.text = (value >= 0 ? "+" : "") + value + "%";
             if (canUpgrade && bonus.Increment != 0)
                 BonusFields[i].ValueText.text += "<color=green> +" + bonus.Increment + "</color>";
         }

@@ -527,6 +527,19 @@ public class QualityWindow : MonoBehaviour
     }
 
     /// <summary>
+    /// The index in use for a type, read as Init reads it: the stored one, else the recommendation.
+    /// </summary>
+    public static int GetSettingStatic(QualityField.QualityType type)
+    {
+        if (instance == null)
+        {
+            CheckInstance();
+            Hide();
+        }
+        return PlayerPrefs.GetInt("Quality_" + type, instance.QualitySettings.First(f => f.Type == type).Recomended);
+    }
+
+    /// <summary>
     /// Hides first, then runs the callback given to the most recent Show call.
     /// </summary>
     public void Back()

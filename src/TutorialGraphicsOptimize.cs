@@ -53,14 +53,13 @@ public class TutorialGraphicsOptimize : MonoBehaviour
     {
         foreach (QualityWindow.QualityField.QualityType type in Enum.GetValues(typeof(QualityWindow.QualityField.QualityType)))
         {
-            QualityWindow.SetSettingStatic(type, LowerIndex(PlayerPrefs.GetInt("Quality_" + type, 3)));
+            QualityWindow.SetSettingStatic(type, LowerIndex(QualityWindow.GetSettingStatic(type)));
         }
         Hide();
     }
 
     /// <summary>
-    /// One quality step below the given index, never below 0 (3 is the usual recommendation when
-    /// nothing is stored).
+    /// One quality step below the given index, never below 0.
     /// </summary>
     public static int LowerIndex(int index)
     {

@@ -1,5 +1,5 @@
 // Stand-in for the Dordevel ads plug-in and its device timer: a plain ad service whose rewarded video is
-// always loaded and reported watched at once; interstitials are only logged; no house-ad button.
+// always loaded and reported watched at once; interstitials are only logged; the house-ad button only logs its tap.
 using System;
 using UnityEngine;
 
@@ -40,7 +40,11 @@ namespace Dordevel
 
         public void ShowInterstitial() { Debug.Log("Ads: interstitial shown"); }
 
-        public void LoadButton(Action<DordevelButton> callback) { if (callback != null) callback(null); }
+        // A plain house-ad button: a text, a blank sprite, an action that logs.
+        public void LoadButton(Action<DordevelButton> callback)
+        {
+            if (callback != null) callback(new DordevelButton { Text = "More games", Sprite = new Sprite { name = "house_ad" } });
+        }
     }
 
     public class DordevelButton

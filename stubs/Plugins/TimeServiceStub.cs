@@ -23,10 +23,12 @@ namespace UnityEngine
                     while (true)
                     {
                         var c = l.GetContext();
-                        byte[] body = Encoding.ASCII.GetBytes(DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+                        string now = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+                        byte[] body = Encoding.ASCII.GetBytes(now);
                         c.Response.ContentType = "text/plain";
                         c.Response.OutputStream.Write(body, 0, body.Length);
                         c.Response.Close();
+                        Debug.Log("Time service: answered " + now);
                     }
                 }
                 catch (Exception) { } // the listener was stopped

@@ -165,22 +165,32 @@ public class HubPanelsTests
         Assert.True(TestGame.Find<DuelButtonsLocker>().Buttons[1].interactable);
     }
 
+    /// <summary>A tap on the carousel's card of that mission.</summary>
+    internal static void TapMission(string name)
+    {
+        string card = EngineHost.Objects.Select(o => o.GetComponent<MissionChooseField>())
+            .First(f => f != null && f.gameObject.activeInHierarchy && f.Mission.Name == name).name;
+        HubTests.Press(card + ".OnPointerDown 0 0", card + ".OnPointerClick 0 0", card + ".OnPointerUp 0 0");
+    }
+
     [Fact]
-    public void MissionCarouselLocksMissionsAboveThePlayersLevel()
+    public void MissionCarouselStartsTheTappedCardsMissionUnlessLockedAndTheDuelButtonTheDuels()
     {
         HubTests.EnterHub();
-        var missions = TestGame.Find<MissionChooseWindow>();
-        missions.ShowCampaign();
-        Assert.Equal(1, StaticData.CurrentMission);
-        Assert.True(missions.FightButton.interactable);
-        missions.Scroll.Next();
-        Assert.False(missions.FightButton.interactable);
-        Assert.Equal(1, StaticData.CurrentMission);
-        missions.Scroll.Prew();
-        Assert.True(missions.FightButton.interactable);
+        StaticData.PlayerLevel.Value = 3;
+        TestGame.Find<MissionChooseWindow>().ShowCampaign();
+        TapMission("Escort Duty");
+        Assert.Equal("FightButton is not interactable", Program.Click("FightButton"));
+        TapMission("River Crossing");
+        Assert.Equal("clicked FightButton", Program.Click("FightButton"));
+        Assert.Equal("River Crossing", MissionData.Missions[StaticData.CurrentMission].Name);
+        Assert.Equal(MissionData.Missions[StaticData.CurrentMission].LevelName, StaticData.CurrentScene);
 
-        TestGame.Find<SolbetiaController>().StartDuel(1);
-        Assert.Equal(8, StaticData.CurrentMission);
+        Program.Click("DuelButton");
+        EngineHost.Step();
+        Assert.True(TestGame.Find<DuelMedalPanel>().gameObject.activeInHierarchy);
+        Assert.Equal("clicked Duel2", Program.Click("Duel2"));
+        Assert.Equal(10, StaticData.CurrentMission);
         Assert.Equal("DuelArena", StaticData.CurrentScene);
     }
 }

@@ -64,6 +64,7 @@ public class HubTests
         Assert.False(TestGame.Find<CardEquipWindow>().isActive);
         Assert.All(TestGame.Find<QuestPanel>().QuestFields, f => Assert.True(f.gameObject.activeSelf));
         Assert.Equal(0, PlayerPrefs.GetInt("FirstLaunchGraphic_fail"));
+        Assert.Equal("More games", TestGame.Find<AdButton>().Message.text);
 
         // the interstitial: not within a minute of the last one, then once
         DateTime last = SolbetiaController.LastAdShow;
@@ -180,6 +181,8 @@ public class HubTests
         Assert.Equal(1, StaticData.CardsCollection[1].Count);
         Assert.Equal(200, PlayerInfo.Get(PlayerInfo.Param.Money));
         Assert.False(info.UpgradeButton.activeSelf);
+        CardInfoWindow.ShowStatic(CardList.Cards[9]);
+        Assert.Equal("-5%", info.BonusFields[0].ValueText.text);
     }
 
     [Fact]

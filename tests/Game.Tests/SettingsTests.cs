@@ -85,14 +85,14 @@ public class SettingsTests
 
         // the chosen mission is remembered for the next opening
         missions.ShowCampaign();
-        missions.Scroll.Prew();
+        HubPanelsTests.TapMission("Training Ground");
         Assert.Equal(0, StaticData.CurrentMission);
         Assert.Equal(0, PlayerPrefs.GetInt("LastMission"));
         missions.Next();
         missions.ShowDuel();
         missions.ShowCampaign();
         Assert.Equal(0, StaticData.CurrentMission);
-        Program.Press("SolbetiaController.StartMission", new string[0]);
+        Program.Click("FightButton");
         TestGame.WaitForScene("TutorPolygon");
     }
 

@@ -108,10 +108,9 @@ public class TutorialDuelTests
         Program.Press("GameRewardWindow.Home", None);
         TestGame.WaitForScene("Solbetia");
         Assert.Equal(1, SPlayerPrefs.GetInt("Duel_1_played", 0));
-        // No code shows the medal panel (SolbetiaController hides it): opened here as the hub's duel button would.
-        DuelMedalPanel medals = EngineHost.Objects.Select(o => o.GetComponent<DuelMedalPanel>()).First(c => c != null);
-        medals.gameObject.SetActive(true);
+        Assert.Equal("clicked DuelButton", Program.Click("DuelButton"));
         EngineHost.Step();
+        DuelMedalPanel medals = TestGame.Find<DuelMedalPanel>();
         Assert.Equal("1", medals.WonCount[0].text);
         Assert.Equal("1", medals.BattleCount.text);
     }
@@ -171,7 +170,7 @@ public class TutorialDuelTests
             tutorial.RotateHead(45);
             Assert.Equal(1, tutorial.Step);
             Assert.True(tutorial.GraphicsOptimize.Active);
-            shadows = PlayerPrefs.GetInt("Quality_" + QualityWindow.QualityField.QualityType.ShadowResolution, 3);
+            shadows = QualityWindow.GetSettingStatic(QualityWindow.QualityField.QualityType.ShadowResolution);
             tutorial.GraphicsOptimize.Optimize();
             EngineHost.RunSeconds(1);
         }
