@@ -5,10 +5,11 @@ using Target = WorldMissionController.MissionTarget;
 
 /// <summary>
 /// The battle levels: each campaign mission's LevelName gets the same small level. The player starts at the
-/// origin facing +z; ahead stand the target Tower (0,0,40) and the enemy Bunker (25,0,45, a turret, secondary
-/// target); the enemy Truck drives from x -100 to 150 along z 80 into its escape zone; the friendly Convoy
-/// (the VIP) waits at (-30,0,0); a money pickup lies at z 10, a health one at z -10; behind the start the
-/// Leave border (z -55..-25) and the Death border (z &lt; -55), at the left the Return border (x -75..-45).
+/// origin facing +z; ahead stand the target Tower (0,0,40) and the enemy Bunker (25,0,45, secondary target; on
+/// it a turret at the player and a machine gun at the Convoy); the enemy Truck drives from x -100 to 150 along
+/// z 80 into its escape zone; the friendly Convoy (the VIP) waits at (-30,0,0); a money pickup lies at z 10, a
+/// health one at z -10; behind the start the Leave border (z -55..-25) and the Death border (z &lt; -55), at the
+/// left the Return border (x -75..-45).
 /// </summary>
 public static partial class Scenes
 {
@@ -61,13 +62,12 @@ public static partial class Scenes
 
         Building tower = MakeBuilding(world, "Tower", new Vector3(0, 0, 40), 30, Price(PlayerInfo.Param.Money, 50), Price(PlayerInfo.Param.Experience, 20));
         Building bunker = MakeBuilding(world, "Bunker", new Vector3(25, 0, 45), 60, Price(PlayerInfo.Param.Money, 20));
-        Transform pivot = Node("GunPivot", bunker.transform, new Vector3(0, 3, 0), 0).transform;
+        Transform pivot = Node("GunPivot", bunker.transform, bunker.transform.position + new Vector3(0, 5, 0), 0).transform;
         ShootingEnemy turret = bunker.gameObject.AddComponent<ShootingEnemy>();
         turret.AttackRadius = 60;
         turret.GunRotate = new[] { pivot };
-        turret.GunPosition = Node("GunPosition", pivot, Vector3.zero, 0).transform;
+        turret.GunPosition = Node("GunPosition", pivot, pivot.position, 0).transform;
         MachineGunTower gun = bunker.gameObject.AddComponent<MachineGunTower>();
-        gun.targets = new MapActiveObject[0];
         gun.gunPosition = turret.GunPosition;
 
         var waypoints = new GameObject("TruckWaypoints").AddComponent<RCC_AIWaypointsContainer>();
@@ -78,6 +78,7 @@ public static partial class Scenes
         truck.Waypoints = waypoints;
         truck.Direction = Vehicle.RunDirection.OneWay;
         Vehicle convoy = MakeVehicle(world, "Convoy", new Vector3(-30, 0, 0), Faction.Friend);
+        gun.targets = new MapActiveObject[] { convoy };
         Collider escape = Box(Node("EscapeZone", null, new Vector3(150, 0, 80), Constants.MISSION_LAYER), new Vector3(0, 2, 0), new Vector3(10, 4, 10), true);
 
         mission.Targets = new[]
@@ -125,7 +126,7 @@ public static partial class Scenes
         target.CenterTransform = Node("Center", target.transform, target.transform.position + new Vector3(0, height, 0), 0).transform;
     }
 
-    /// <summary>An enemy building of one part (its collider) with the given health and reward.</summary>
+    /// <summary>An enemy building of one part (its NormalObject holds the collider) with the given health and reward.</summary>
     static Building MakeBuilding(WorldController world, string name, Vector3 position, float health, params Price[] reward)
     {
         Building building = Node(name, world.BuildingsParent, position, Constants.ENEMY_LAYER).AddComponent<Building>();
@@ -136,7 +137,10 @@ public static partial class Scenes
         building.Reward = reward;
         Center(building, 2);
         BuildingPart part = Node("Part", building.transform, position, Constants.ENEMY_LAYER).AddComponent<BuildingPart>();
-        Box(part.gameObject, new Vector3(0, 2, 0), new Vector3(6, 4, 6), false);
+        part.MyFaction = Faction.Enemy;
+        part.NormalObject = Node("NormalObject", part.transform, position, Constants.ENEMY_LAYER);
+        Box(part.NormalObject, new Vector3(0, 2, 0), new Vector3(6, 4, 6), false);
+        part.NormalObject.AddComponent<DestroyblePart>();
         Center(part, 2);
         return building;
     }

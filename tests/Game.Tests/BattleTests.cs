@@ -92,7 +92,12 @@ public class BattleTests
         if (why == "YouDead")
             WorldController.PlayerMachine.Hit(1000, Vector3.zero, Vector3.forward);
         else if (why == "VIPDead")
-            Named<Vehicle>("Convoy").Hit(1000, Vector3.zero, Vector3.forward);
+        {
+            // the truck destroyed, the bunker's machine gun finishes the convoy
+            Named<Vehicle>("Truck").Hit(100, Vector3.zero, Vector3.forward);
+            Named<Vehicle>("Convoy").Hit(19.5f, Vector3.zero, Vector3.forward);
+            EngineHost.RunSeconds(20);
+        }
         else
             EngineHost.RunSeconds(28);
         EngineHost.Step();
@@ -140,14 +145,17 @@ public class BattleTests
         Level();
         Vehicle convoy = Named<Vehicle>("Convoy"), truck = Named<Vehicle>("Truck");
         Building bunker = Named<Building>("Bunker");
+        bunker.GetComponent<MachineGunTower>().enabled = false;
+        EngineHost.RunSeconds(0.5f);
+        float health = convoy.GetHealth();
         BulletController.Launch(BulletController.BulletsType.Bullet, convoy.center + new Vector3(0, 0, -10), convoy.center, 5, DestroybleObject.Faction.Friend);
         BulletController.Launch(BulletController.BulletsType.Bullet, bunker.center + new Vector3(0, 0, -10), bunker.center, 5, DestroybleObject.Faction.Enemy);
         EngineHost.RunSeconds(0.5f);
-        Assert.Equal(20, convoy.GetHealth());
+        Assert.Equal(health, convoy.GetHealth());
         Assert.Equal(60, bunker.GetHealth());
         BulletController.Launch(BulletController.BulletsType.Bullet, convoy.center + new Vector3(0, 0, -10), convoy.center, 5, DestroybleObject.Faction.Enemy);
         EngineHost.RunSeconds(0.5f);
-        Assert.Equal(15, convoy.GetHealth());
+        Assert.Equal(health - 5, convoy.GetHealth(), 3);
 
         ExplosionController.MakeExplosion(truck.center + new Vector3(5, 0, 0), 1000000, 10, DestroybleObject.Faction.Enemy);
         Assert.Equal(20, truck.GetHealth());
@@ -210,12 +218,8 @@ public class BattleTests
         tower.Hit(1000, Vector3.zero, Vector3.zero);
         Assert.Null(AutoTargetController.ChooseTarget(targets.Take(2).ToList(), Vector3.zero, Vector3.forward, 300));
 
-        EngineHost.RunSeconds(5);
-        float health = ((MapActiveObject)WorldController.PlayerMachine).GetHealth();
-        Assert.True(health < 100);
-        Named<Building>("Bunker").GetComponent<MachineGunTower>().targets = new[] { WorldController.PlayerMachine };
-        Named<Building>("Bunker").GetComponent<ShootingEnemy>().enabled = false;
-        EngineHost.RunSeconds(3);
-        Assert.True(WorldController.PlayerMachine.GetHealth() < health);
+        WorldController.PlayerMachine.transform.position = new Vector3(10, 0, 10);
+        EngineHost.RunSeconds(6);
+        Assert.True(WorldController.PlayerMachine.GetHealth() < 100);
     }
 }
