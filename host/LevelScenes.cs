@@ -7,8 +7,9 @@ using Target = WorldMissionController.MissionTarget;
 /// The battle levels: each campaign mission's LevelName gets the same small level. The player starts at the
 /// origin facing +z; ahead stand the target Tower (0,0,40) and the enemy Bunker (25,0,45, secondary target; on
 /// it a turret at the player and a machine gun at the Convoy); the enemy Truck drives from x -100 to 150 along
-/// z 80 into its escape zone; the friendly Convoy (the VIP) waits at (-30,0,0); a money pickup lies at z 10, a
-/// health one at z -10; behind the start the Leave border (z -55..-25) and the Death border (z &lt; -55), at the
+/// z 80 into its escape zone; the friendly Convoy (the VIP) waits at (-30,0,0); the enemy Chaser (40,0,-10)
+/// drives at the player within 60 m; the enemy Jeep (-40,0,60) fires at the Convoy; a money pickup lies at z 10,
+/// a health one at z -10; behind the start the Leave border (z -55..-25) and the Death border (z &lt; -55), at the
 /// left the Return border (x -75..-45).
 /// </summary>
 public static partial class Scenes
@@ -79,6 +80,15 @@ public static partial class Scenes
         truck.Direction = Vehicle.RunDirection.OneWay;
         Vehicle convoy = MakeVehicle(world, "Convoy", new Vector3(-30, 0, 0), Faction.Friend);
         gun.targets = new MapActiveObject[] { convoy };
+        Vehicle chaser = MakeVehicle(world, "Chaser", new Vector3(40, 0, -10), Faction.Enemy);
+        chaser.gameObject.AddComponent<RCC_AICarController>();
+        chaser.Behavior = Vehicle.AgroBehavior.Agressive;
+        ShootingEnemy sight = chaser.gameObject.AddComponent<ShootingEnemy>();
+        sight.AttackRadius = 60;
+        sight.OnlyTargetCheck = true;
+        ShootingVechicle jeep = MakeVehicle(world, "Jeep", new Vector3(-40, 0, 60), Faction.Enemy).gameObject.AddComponent<ShootingVechicle>();
+        jeep.gunRotatePoint = jeep.gunPosition = Node("Gun", jeep.transform, jeep.transform.position + new Vector3(0, 3, 0), 0).transform;
+        jeep.targets = new MapActiveObject[] { convoy };
         Collider escape = Box(Node("EscapeZone", null, new Vector3(150, 0, 80), Constants.MISSION_LAYER), new Vector3(0, 2, 0), new Vector3(10, 4, 10), true);
 
         mission.Targets = new[]

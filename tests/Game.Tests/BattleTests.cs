@@ -93,8 +93,9 @@ public class BattleTests
             WorldController.PlayerMachine.Hit(1000, Vector3.zero, Vector3.forward);
         else if (why == "VIPDead")
         {
-            // the truck destroyed, the bunker's machine gun finishes the convoy
+            // the truck and the jeep destroyed, the bunker's machine gun finishes the convoy
             Named<Vehicle>("Truck").Hit(100, Vector3.zero, Vector3.forward);
+            Named<Vehicle>("Jeep").Hit(100, Vector3.zero, Vector3.forward);
             Named<Vehicle>("Convoy").Hit(19.5f, Vector3.zero, Vector3.forward);
             EngineHost.RunSeconds(20);
         }
@@ -146,6 +147,7 @@ public class BattleTests
         Vehicle convoy = Named<Vehicle>("Convoy"), truck = Named<Vehicle>("Truck");
         Building bunker = Named<Building>("Bunker");
         bunker.GetComponent<MachineGunTower>().enabled = false;
+        Named<Vehicle>("Jeep").GetComponent<ShootingVechicle>().enabled = false;
         EngineHost.RunSeconds(0.5f);
         float health = convoy.GetHealth();
         BulletController.Launch(BulletController.BulletsType.Bullet, convoy.center + new Vector3(0, 0, -10), convoy.center, 5, DestroybleObject.Faction.Friend);
