@@ -45,13 +45,18 @@ public class WeaponsTests
     }
 
     [Fact]
-    public void TheForceFieldGrowsAroundTheTankFollowsItAndGoesAfterItsTime()
+    public void TheForceFieldGrowsAroundTheTankStopsEnemyShotsFollowsItAndGoesAfterItsTime()
     {
         Level(20);
         Action(1.5f);
         ForceField field = EngineHost.Objects.Select(o => o.GetComponent<ForceField>()).First(f => f != null);
         Assert.True(field.isActive);
         Assert.Equal(new Vector3(12, 12, 12), field.transform.localScale);
+        MapActiveObject tank = WorldController.PlayerMachine;
+        float health = tank.GetHealth();
+        BulletController.Launch(BulletController.BulletsType.Bullet, tank.center + new Vector3(0, 0, 30), tank.center, 5, DestroybleObject.Faction.Enemy);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(health, tank.GetHealth());
         WorldController.PlayerMachine.transform.position = new Vector3(5, 0, 5);
         EngineHost.Step(2);
         Assert.Equal(new Vector3(5, 0, 5), field.transform.position);
