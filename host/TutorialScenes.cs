@@ -8,7 +8,8 @@ using Target = WorldMissionController.MissionTarget;
 /// training ground is done its level holds PolygonTutorial: the first target tank at (0,0,40), two more at z 50, the
 /// waypoints at z 80 and 120, the last target at (0,0,160). Done, the same level is mission 0 (the full level
 /// of LevelScenes) with Level0Tutorial. The arena (start at z 200, away from the borders behind
-/// the origin) holds one TankDuelist (DuelistsInit copies it) and the four respawn points DuelRespController reads.
+/// the origin) holds one TankDuelist (DuelistsInit copies it; it aims from above its turret), the four respawn points
+/// DuelRespController reads and navigation points every 50 m over x -150..150, z 200..450.
 /// </summary>
 public static partial class Scenes
 {
@@ -81,7 +82,7 @@ public static partial class Scenes
         foreach (Vector3 point in points)
             resp.RespPoints.waypoints.Add(Node("RespPoint", resp.RespPoints.transform, point, 0).transform);
         EnemyRespPoint navigation = Add<EnemyRespPoint>("NavigationPoints");
-        navigation.Points = points.Concat(new[] { new Vector3(0, 0, 260), new Vector3(50, 0, 240), new Vector3(-50, 0, 240) }).ToList();
+        navigation.Points = (from x in Enumerable.Range(-3, 7) from z in Enumerable.Range(4, 6) select new Vector3(x * 50, 0, z * 50)).ToList();
         Transform center = Node("ArenaCenter", null, new Vector3(0, 0, 300), 0).transform;
 
         var tank = (GameObject)Object.Instantiate(Resources.Load("Prefab/Game/T_90"), world.VehiclesParent);
@@ -92,6 +93,7 @@ public static partial class Scenes
         controller.Type = DestroybleObject.ObjectType.Player;
         controller.MyFaction = DestroybleObject.Faction.Enemy;
         TankDuelist duelist = tank.AddComponent<TankDuelist>();
+        duelist.TargettingTransform = duelist.FrontRaycast = Node("TargettingTransform", tank.transform, points[0] + new Vector3(0, 2.5f, 0), 0).transform;
         duelist.SkinsList = new List<CardName> { new CardName { ID = 8 }, new CardName { ID = 12 }, new CardName { ID = 16 }, new CardName { ID = 23 } };
         StaticNavigation staticNavigation = tank.AddComponent<StaticNavigation>();
         staticNavigation.RoundBig = staticNavigation.RoundSmall = staticNavigation.OtherPoints = navigation;

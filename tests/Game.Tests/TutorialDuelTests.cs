@@ -98,7 +98,13 @@ public class TutorialDuelTests
         Assert.False(duelist.MapActiveObject.isActive);
         EngineHost.RunSeconds(6);
         Assert.True(duelist.MapActiveObject.isActive);
-        EngineHost.RunSeconds(175);
+        // the player destroys the bot whenever it is up, before its fire destroys the player
+        for (int i = 0; i < 175; i++)
+        {
+            if (duelist.MapActiveObject.isActive)
+                duelist.MapActiveObject.Hit(1000, Vector3.zero, Vector3.forward, WorldController.PlayerMachine);
+            EngineHost.RunSeconds(1);
+        }
         Assert.Contains("DUELWON", Program.Show());
         Assert.False(GameController.isGame);
         Assert.Equal(1, SPlayerPrefs.GetInt("Duel_1_won", 0));
@@ -115,18 +121,19 @@ public class TutorialDuelTests
     }
 
     [Fact]
-    public void ADuelLostAfterTheTimerCountsTheDeathAndNoWin()
+    public void ADuelLostToTheBotsAfterTheTimerCountsTheDeathsAndNoWin()
     {
         Duel(2);
         var duelists = EngineHost.Objects.Select(o => o.GetComponent<TankDuelist>()).Where(d => d != null).ToList();
         Assert.Equal(2, duelists.Count);
         Assert.NotEqual(duelists[0].MapActiveObject.Name, duelists[1].MapActiveObject.Name);
         Assert.NotEqual(duelists[0].EqupedCards[1], duelists[1].EqupedCards[1]);
-        WorldController.PlayerMachine.Hit(100000, Vector3.zero, Vector3.forward);
+        // the bots' fire destroys the player, who comes back
+        EngineHost.RunSeconds(15);
         Assert.Contains("text LeftTeam: 1", Program.Show());
         EngineHost.RunSeconds(6);
         Assert.True(WorldController.PlayerMachine.isActive);
-        EngineHost.RunSeconds(175);
+        EngineHost.RunSeconds(160);
         Assert.Contains("DUELLOSE", Program.Show());
         Assert.Equal(TestGame.Find<DuelCounter>().LeftTeamKills, SPlayerPrefs.GetInt("Duel_2_death", 0));
         Assert.Equal(0, SPlayerPrefs.GetInt("Duel_2_won", 0));
