@@ -32,6 +32,7 @@ public class DuelRespController : MonoBehaviour
                         SetPlace(duelist.transform);
 
                         WorldController.FightUi.RadarPanel.Init(GameController.instance.WorldMissionController, WorldController.FightUi.CameraControll.CameraTransform);
+                        WorldController.FightUi.MissionInfoPanel.Refresh();
                     }
                 });
             }

@@ -88,6 +88,7 @@ public class TutorialDuelTests
     {
         Duel(1);
         TankDuelist duelist = TestGame.Find<TankDuelist>();
+        Assert.Contains("Duel_Target_descr 0/1", Program.Show());
         Assert.Contains(duelist.MapActiveObject.Name, TankDuelistNames.Instant.Names);
         Assert.InRange(duelist.Difficulty, 0.63f, 0.73f);
         Assert.Equal(Weapon.WeaponPlace.SpecialGun, WeaponList.WeaponPlace(CardList.Cards[duelist.EqupedCards[0]].WeaponType));
