@@ -244,6 +244,30 @@ public class TargetMessageController : MonoBehaviour
 
     private void FixedUpdate()
     {
+        if (!_targetActive)
+        {
+            return;
+        }
+        _raycastMapActiveObject = _autoTargetController.PlayerCurrentTarget;
+        if (_raycastMapActiveObject != _currentTarget)
+        {
+            Refreshtarget();
+            if (_currentTarget == null)
+            {
+                if (_showSequence != null)
+                {
+                    _showSequence.Kill();
+                }
+                _showSequence = DOTween.Sequence();
+                _showSequence.Append(Target.DOFade(0, 0.2f));
+                _showSequence.SetUpdate(true);
+                _showSequence.Play();
+            }
+        }
+        if (_currentTarget != null)
+        {
+            HealthFill.fillAmount = _currentTarget.health;
+        }
     }
 
     private void Refreshtarget()

@@ -66,6 +66,19 @@ public class BattleTests
     }
 
     [Fact]
+    public void TheTargetPanelShowsTheNameColourAndHealthOfTheAutoAimsTarget()
+    {
+        Level();
+        TargetMessageController panel = TestGame.Find<TargetMessageController>();
+        Assert.Contains("text TargetName: Tower", Program.Show());
+        Assert.Equal(panel.TargetColor, panel.TargetName.color);
+        Assert.Equal(1, panel.Target.alpha);
+        Named<BuildingPart>("Part").Hit(15, Vector3.zero, Vector3.forward);
+        EngineHost.Step();
+        Assert.Equal(0.5f, panel.HealthFill.fillAmount, 3);
+    }
+
+    [Fact]
     public void DestroyingEveryTargetWinsAMedalAndTheMissionChest()
     {
         Level();
