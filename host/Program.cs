@@ -169,9 +169,11 @@ public static class Program
         {
             Vector3 at = WorldController.PlayerMachine.transform.position;
             AutoTargetController aim = EngineHost.Objects.Select(o => o.GetComponent<AutoTargetController>()).FirstOrDefault(a => a != null);
+            MapActiveObject target = aim != null ? aim.PlayerCurrentTarget : null;
+            // a building's part goes by its building's name, as the target panel names it
+            string name = target == null ? "none" : target is BuildingPart part && part.BaseBuilding != null ? part.BaseBuilding.Name : target.Name;
             lines.Add(string.Format(CultureInfo.InvariantCulture, "tank: at ({0:0.0}, {1:0.0}, {2:0.0}), health {3:0}/{4:0}, target {5}",
-                at.x, at.y, at.z, WorldController.PlayerMachine.GetHealth(), WorldController.PlayerMachine.MaxHealth,
-                aim != null && aim.PlayerCurrentTarget != null ? aim.PlayerCurrentTarget.Name : "none"));
+                at.x, at.y, at.z, WorldController.PlayerMachine.GetHealth(), WorldController.PlayerMachine.MaxHealth, name));
         }
         if (PlayerInfo.OnParamChanged != null)
         {
