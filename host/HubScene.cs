@@ -171,7 +171,7 @@ public static partial class Scenes
         levelUp.gameObject.SetActive(false);
         locker.Buttons = Many<Button>("Duel", 3, left.DuelButtons);
         locker.Lock = locker.Buttons.Select(b => Ui<Image>("Lock", b)).ToArray();
-        locker.LockText = locker.Buttons.Select(b => Ui<Text>("LockText", b)).ToArray();
+        locker.LockText = locker.Lock.Select(l => Ui<Text>("LockText", l)).ToArray();
         medals.WonCount = Many<Text>("Won", 3, medals);
         // The duel button opens the duel list with its locks and the medal panel; each duel button starts its duel.
         var duel = Ui<Button>("DuelButton", canvas);
@@ -212,6 +212,7 @@ public static partial class Scenes
         Ui<SoundItem>("SoundItem", canvas).gameObject.AddComponent<Image>();
         Add<NotificationManager>("NotificationManager");
         Add<Purchaser>("Purchaser");
-        Ui<AdButton>("AdButton", canvas);
+        var ad = Ui<AdButton>("AdButton", canvas);
+        ad.gameObject.AddComponent<Button>().onClick.AddListener(ad.Click);
     }
 }

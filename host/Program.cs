@@ -25,6 +25,9 @@ public static class Program
             Console.WriteLine("time service on http://127.0.0.1:" + args[1] + "/");
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
+        string rate = Environment.GetEnvironmentVariable("GAME_FRAME_RATE");
+        if (rate != null)
+            EngineHost.FrameTime = 1f / float.Parse(rate, CultureInfo.InvariantCulture);
         Start();
         IEnumerable<string> lines = args.Length > 0 ? args : ReadLines();
         foreach (string line in lines)

@@ -9,7 +9,8 @@ using Target = WorldMissionController.MissionTarget;
 /// waypoints at z 80 and 120, the last target at (0,0,160). Done, the same level is mission 0 (the full level
 /// of LevelScenes) with Level0Tutorial. The arena (start at z 200, away from the borders behind
 /// the origin) holds one TankDuelist (DuelistsInit copies it; it aims from above its turret), the four respawn points
-/// DuelRespController reads and navigation points every 50 m over x -150..150, z 200..450.
+/// DuelRespController reads, navigation points every 50 m over x -150..150, z 200..450, and Return borders 50 m
+/// outside them that send a tank back to the start.
 /// </summary>
 public static partial class Scenes
 {
@@ -84,6 +85,10 @@ public static partial class Scenes
         EnemyRespPoint navigation = Add<EnemyRespPoint>("NavigationPoints");
         navigation.Points = (from x in Enumerable.Range(-3, 7) from z in Enumerable.Range(4, 6) select new Vector3(x * 50, 0, z * 50)).ToList();
         Transform center = Node("ArenaCenter", null, new Vector3(0, 0, 300), 0).transform;
+        Border(WorldBorder.BorderType.Return, new Vector3(0, 2, 160), new Vector3(420, 10, 20), world.StartPosition);
+        Border(WorldBorder.BorderType.Return, new Vector3(0, 2, 490), new Vector3(420, 10, 20), world.StartPosition);
+        Border(WorldBorder.BorderType.Return, new Vector3(-200, 2, 325), new Vector3(20, 10, 350), world.StartPosition);
+        Border(WorldBorder.BorderType.Return, new Vector3(200, 2, 325), new Vector3(20, 10, 350), world.StartPosition);
 
         var tank = (GameObject)Object.Instantiate(Resources.Load("Prefab/Game/T_90"), world.VehiclesParent);
         tank.name = "Duelist";

@@ -80,7 +80,7 @@ public class CardInfoWindow : ShowHideMove
             float value = BonusValue(bonus, info.Level);
             BonusFields[i].ValueText.text = (value >= 0 ? "+" : "") + value + "%";
             if (canUpgrade && bonus.Increment != 0)
-                BonusFields[i].ValueText.text += "<color=green> +" + bonus.Increment + "</color>";
+                BonusFields[i].ValueText.text += "<color=green> " + (bonus.Increment >= 0 ? "+" : "") + bonus.Increment + "</color>";
         }
 
         UpgradeButton.SetActive(canUpgrade);

@@ -181,8 +181,10 @@ public class HubTests
         Assert.Equal(1, StaticData.CardsCollection[1].Count);
         Assert.Equal(200, PlayerInfo.Get(PlayerInfo.Param.Money));
         Assert.False(info.UpgradeButton.activeSelf);
+        StaticData.CardsCollection[9].Bought = true;
+        StaticData.CardsCollection[9].Count = 4;
         CardInfoWindow.ShowStatic(CardList.Cards[9]);
-        Assert.Equal("-5%", info.BonusFields[0].ValueText.text);
+        Assert.Equal("-5%<color=green> -1</color>", info.BonusFields[0].ValueText.text);
     }
 
     [Fact]

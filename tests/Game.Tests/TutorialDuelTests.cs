@@ -96,7 +96,13 @@ public class TutorialDuelTests
         Assert.Equal(Weapon.WeaponPlace.SpecialGun, WeaponList.WeaponPlace(CardList.Cards[duelist.EqupedCards[0]].WeaponType));
         Assert.Contains(duelist.EqupedCards[1], CardList.ArmorCards);
 
-        duelist.MapActiveObject.Hit(1000, Vector3.zero, Vector3.forward, WorldController.PlayerMachine);
+        // a bot 200 m ahead of the view is the auto-aim's target, and the held main gun destroys it
+        duelist.transform.position = WorldController.PlayerMachine.transform.position + new Vector3(0, 0, 200);
+        EngineHost.Step();
+        Assert.Contains("target " + duelist.MapActiveObject.Name, Program.Show());
+        Program.Press("SpecialShot.OnPointerDown", None);
+        for (int i = 0; i < 30 && duelist.MapActiveObject.isActive; i++)
+            EngineHost.RunSeconds(0.5f);
         Assert.Contains("text DuelCounter/RightTeam: 1", Program.Show());
         Assert.False(duelist.MapActiveObject.isActive);
         EngineHost.RunSeconds(6);
