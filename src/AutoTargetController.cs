@@ -103,10 +103,11 @@ public class AutoTargetController : MonoBehaviour
     }
 
     /// <summary>
-    /// Of the active targets within distance, the one nearest the view's heading, measured in the
-    /// ground plane so that the view's downward pitch hides no target at range. The cone allowed
-    /// narrows with range, from AUTOTARGET_MAX_ANGLE at the origin to AUTOTARGET_MIN_ANGLE at the
-    /// full distance. Null when none qualifies.
+    /// Of the active targets within distance, the one nearest the view's heading. The heading is
+    /// taken in the ground plane so that the view's downward pitch hides no target at range; the
+    /// target's direction keeps its height, so a target below the view near it stays out. The
+    /// cone allowed narrows with range, from AUTOTARGET_MAX_ANGLE at the origin to
+    /// AUTOTARGET_MIN_ANGLE at the full distance. Null when none qualifies.
     /// </summary>
     public static MapActiveObject ChooseTarget(List<MapActiveObject> targets, Vector3 origin, Vector3 forward, float distance)
     {
@@ -124,7 +125,7 @@ public class AutoTargetController : MonoBehaviour
             {
                 continue;
             }
-            float angle = Vector3.Angle(new Vector3(forward.x, 0, forward.z), new Vector3(direction.x, 0, direction.z));
+            float angle = Vector3.Angle(new Vector3(forward.x, 0, forward.z), direction);
             if (angle <= Mathf.Lerp(Constants.AUTOTARGET_MAX_ANGLE, Constants.AUTOTARGET_MIN_ANGLE, range / distance) && angle < bestAngle)
             {
                 result = targets[i];

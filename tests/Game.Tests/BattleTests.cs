@@ -230,6 +230,7 @@ public class BattleTests
         Assert.Equal(tower, AutoTargetController.ChooseTarget(targets, Vector3.zero, Vector3.forward, 300));
         Assert.Null(AutoTargetController.ChooseTarget(targets, Vector3.zero, Vector3.forward, 30));
         Assert.Equal(targets[0], AutoTargetController.ChooseTarget(targets, Vector3.zero, new Vector3(25, 0, 45), 300));
+        Assert.Null(AutoTargetController.ChooseTarget(new List<MapActiveObject> { truck }, truck.center + new Vector3(0, 7, -5), new Vector3(0, -0.4f, 1), 300));
         tower.Hit(1000, Vector3.zero, Vector3.zero);
         Assert.Null(AutoTargetController.ChooseTarget(targets.Take(2).ToList(), Vector3.zero, Vector3.forward, 300));
 
