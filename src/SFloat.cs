@@ -10,18 +10,18 @@ public class SFloat
     {
         Value = value;
     }
-    float _Value;
+    double _Value;
     private int offset;
     public float Value
     {
         get
         {
-            return _Value + offset;
+            return (float)(_Value + offset);
         }
         set
         {
             offset = Random.Range(-123456, 123456);
-            _Value = value - offset;
+            _Value = (double)value - offset;
         }
     }
 

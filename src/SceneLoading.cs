@@ -71,7 +71,7 @@ public class SceneLoading : MonoBehaviour
             // m_Progress is internal in UnityEngine hence we have to use 0.9 as shown in the following.
             if (loading.progress >= 0.9f)
             {
-                    loadingBar.fillAmount = loading.progress * 0.9f;
+                    loadingBar.fillAmount = loading.progress / 0.9f;
             }
             else
                 loadingBar.fillAmount = loading.progress;

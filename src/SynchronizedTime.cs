@@ -80,7 +80,7 @@ public class SynchronizedTime : MonoBehaviour
     {
         long newTime = Dordevel.Timer.Instance.GetCurrentTime();
         if (newTime < _lastTimerTime)
-            return;
+            _lastTimerTime = newTime;
         _currentTime = _currentTime.AddMilliseconds(newTime - _instantinate._lastTimerTime);
         _lastTimerTime = newTime;
     }

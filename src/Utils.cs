@@ -95,7 +95,7 @@ public static class Utils
         {
             if (_list.Contains(item))
                 _list.Remove(item);
-            _list.Add(item);
+            Add(item);
         }
     }
 

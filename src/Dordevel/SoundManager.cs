@@ -15,8 +15,6 @@ namespace Dordevel
 
         void Awake()
         {
-            GenerateManager();
-
             MusicSource = new GameObject("MusicSource").AddComponent<AudioSource>();
             MusicSource.transform.parent = transform;
             MusicSource.playOnAwake = false;
@@ -32,6 +30,7 @@ namespace Dordevel
                 source.rolloffMode = AudioRolloffMode.Linear;
                 Sources.list.Add(source);
             }
+            GenerateManager();
             DontDestroyOnLoad(gameObject);
         }
 

@@ -24,6 +24,8 @@ public class RulesTests
         PlayerInfo.Set(PlayerInfo.Param.Money, 40);
         PlayerInfo.Init();
         Assert.Equal(40, PlayerInfo.Get(PlayerInfo.Param.Money));
+        PlayerInfo.Set(PlayerInfo.Param.Experience, 0.3f);
+        Assert.Equal(0.3f, PlayerInfo.Get(PlayerInfo.Param.Experience));
     }
 
     [Fact]
