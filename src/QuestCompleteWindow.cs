@@ -35,6 +35,7 @@ public class QuestCompleteWindow : MonoBehaviour
     private bool isCase;
     private int _rewardValue;
     private Price _rewardMoney;
+    private bool _hiding;
 
     public void ShowMoney(string title, Price reward)
     {
@@ -62,6 +63,7 @@ public class QuestCompleteWindow : MonoBehaviour
     private void Show(string title)
     {
         TitleText.text = title;
+        _hiding = false;
 
         if (_showSequence != null) _showSequence.Kill(false);
         _showSequence = DOTween.Sequence();
@@ -76,6 +78,9 @@ public class QuestCompleteWindow : MonoBehaviour
 
     public void Hide()
     {
+        // A second close while the window shrinks would deliver the reward again.
+        if (_hiding) return;
+        _hiding = true;
         if (_showSequence != null) _showSequence.Kill(false);
         _showSequence = DOTween.Sequence();
 

@@ -141,6 +141,8 @@ public class HubPanelsTests
         Assert.Equal("300", window.RewardCount.text);
         Assert.DoesNotContain(done, QuestList.Quests);
         window.Hide();
+        // a second tap on close while the window shrinks pays nothing more
+        window.Hide();
         Assert.Equal(550, PlayerInfo.Get(PlayerInfo.Param.Money));
         EngineHost.RunSeconds(3);
         Assert.False(window.gameObject.activeSelf);
