@@ -174,7 +174,7 @@ public class RotateScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
     void SetPositions()
     {
-        _rotateDirectionKoef = new Vector3(RotateDirection.x / RotateDirection.magnitude, RotateDirection.y / RotateDirection.magnitude, RotateDirection.y / RotateDirection.magnitude);
+        _rotateDirectionKoef = new Vector3(RotateDirection.x / RotateDirection.magnitude, RotateDirection.y / RotateDirection.magnitude, RotateDirection.z / RotateDirection.magnitude);
         for (int i = 0; i < _elements.Count; i++)
         {
             var position = _defaultElementPosition;
@@ -225,17 +225,17 @@ public class RotateScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
         float tempVelocity = 0;
         //Limit
 
-        if (distanceList[0].Value == 0 && distanceList[0].SecondValue > BasePosition.x)
+        if (distanceList[0].Value == 0 && distanceList[0].SecondValue > 0)
         {
-            // When the first card is nearest and its signed offset is above BasePosition.x, a
-            // spring term pulls it back in proportion to the overshoot. With the defaults, 35
-            // units past gives 0.1 * -35 / 17.5 = -0.2.
-            tempVelocity = Acceleration * (BasePosition.x - distanceList[0].SecondValue) / (BaseDistance / 20);
+            // When the first card is nearest and its signed offset from BasePosition is above
+            // zero, a spring term pulls it back in proportion to the overshoot. With the defaults,
+            // 35 units past gives 0.1 * -35 / 17.5 = -0.2.
+            tempVelocity = Acceleration * -distanceList[0].SecondValue / (BaseDistance / 20);
         }
 
-        else if (distanceList[0].Value == _elements.Count - 1 && distanceList[0].SecondValue < BasePosition.x)
+        else if (distanceList[0].Value == _elements.Count - 1 && distanceList[0].SecondValue < 0)
         {
-            tempVelocity = Acceleration * (BasePosition.x - distanceList[0].SecondValue) / (BaseDistance / 20);
+            tempVelocity = Acceleration * -distanceList[0].SecondValue / (BaseDistance / 20);
 
         }
 
@@ -255,7 +255,7 @@ public class RotateScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
             for (int i = 0; i < distanceList.Count; i++)
                 if (distanceList[i].Value == _currentElement)
                 {
-                    dir = BasePosition.x - distanceList[i].SecondValue;
+                    dir = -distanceList[i].SecondValue;
                     break;
                 }
 

@@ -167,6 +167,17 @@ public class HubPanelsTests
         Assert.True(TestGame.Find<DuelButtonsLocker>().Buttons[1].interactable);
     }
 
+    [Fact]
+    public void CarouselSettlesTheCurrentCardOnItsBasePosition()
+    {
+        HubTests.EnterHub();
+        var window = TestGame.Find<MissionChooseWindow>();
+        window.Scroll.BasePosition = new Vector3(100, 0, 0);
+        window.ShowCampaign();
+        EngineHost.RunSeconds(3);
+        Assert.Equal(100, window.Scroll.CurrentElementTransform.localPosition.x, 1);
+    }
+
     /// <summary>A tap on the carousel's card of that mission.</summary>
     internal static void TapMission(string name)
     {
