@@ -29,6 +29,12 @@ public class SolbetiaUpperIndicator : MonoBehaviour
 		CurrentValue = PlayerInfo.Get(Key);
 	}
 
+	void OnDestroy()
+	{
+		PlayerInfo.OnParamChanged.RemoveListener(Refresh);
+		Stop();
+	}
+
 	private void Refresh(PlayerInfo.Param key, float value)
 	{
 		if ( key == Key )

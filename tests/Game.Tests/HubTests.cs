@@ -94,6 +94,12 @@ public class HubTests
         info.Hide();
         EngineHost.RunSeconds(0.5f);
         Assert.False(info.gameObject.activeSelf);
+
+        // the bar of a hub that was left follows no more
+        EngineHost.LoadScene("Solbetia");
+        PlayerInfo.Add(PlayerInfo.Param.PremiumMoney, 5);
+        EngineHost.RunSeconds(1.5f);
+        Assert.Equal("100", gold.Text.text);
     }
 
     [Fact]
