@@ -154,7 +154,7 @@ public class CardChooseObject : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         }
         else
         {
-            _cardEquipWindow.transform.position = _clickDistancePoint;
+            transform.position = _clickDistancePoint;
         }
 
         _myForm.raycastTarget = true;

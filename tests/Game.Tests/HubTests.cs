@@ -150,6 +150,11 @@ public class HubTests
         string card = Live<CardChooseObject>(c => c.Active && c.Card.ID == 1).name;
         Press(card + ".OnPointerDown 0 0", card + ".OnBeginDrag 0 0", slots[1].name + ".OnPointerEnter", slots[1].name + ".OnPointerExit", card + ".OnEndDrag 100 100");
         Assert.Same(slots[0], Live<CardChooseObject>(c => c.Active && c.Card.ID == 1).CardSlot);
+
+        // a drag that ends where it began leaves the window where it is
+        Vector3 window = TestGame.Find<CardEquipWindow>().transform.position;
+        Press(card + ".OnPointerDown 100 100", card + ".OnBeginDrag 100 100", card + ".OnDrag 100 103", card + ".OnEndDrag 102 102");
+        Assert.Equal(window, TestGame.Find<CardEquipWindow>().transform.position);
     }
 
     [Fact]
