@@ -315,6 +315,7 @@ public class ShopWindow : ShowHideMove
                                 AdsRewardCrutch.CreateAdsRewardCrutch(() =>
                                 {
                                     CardBuyed(tmpCard);
+                                    RefreshCards();
                                 }).SetAdsRewardShowed(val);
                             }
                             catch (Exception exp)

@@ -250,6 +250,12 @@ public class HubTests
         Assert.Equal(offers - 1, ShopWindowPurchasesList.Cards.Count);
         EngineHost.RunSeconds(1);
         Assert.DoesNotContain(ShopWindowPurchasesList.Cards, c => c == offer);
+
+        // a card for a video: the shop shows only the offers left
+        ShopWindowPurchasesList.Cards[0].AdVideo = true;
+        shop.Buy(0);
+        Assert.Equal(offers - 2, ShopWindowPurchasesList.Cards.Count);
+        Assert.False(shop.ItemsParent.GetChild(offers - 2).gameObject.activeSelf);
     }
 
     [Fact]
