@@ -27,6 +27,7 @@ public abstract class StaticWindow : MonoBehaviour
 
     public static void Hide()
     {
+        CheckInstance();
         instance.gameObject.SetActive(false);
     }
 
