@@ -45,7 +45,7 @@ public class CasePanel : MonoBehaviour
     {
         CurrentTime = SynchronizedTime.Time;
 
-        // k counts only Chest slots, so with slots Free, Chest, Chest the two Chest slots read
+        // k counts only Simple slots, so with slots Free, Simple, Simple the two Simple slots read
         // CurrentChests[0] and [1].
         int k = 0;
         for (int i = 0; i < Slots.Length; i++)

@@ -19,12 +19,14 @@ public class ShopItemField : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
   private ShopWindow _shopWindow;
   private int _num;
   private RectTransform _priceRectTransform;
+  private Vector2 _pricePosition;
   private Vector2 _clickDistancePoint;
 
   public void Init(ShopWindow shopWindow)
   {
     this._shopWindow = shopWindow;
     this._priceRectTransform = this.Price.GetComponent<RectTransform>();
+    this._pricePosition = this._priceRectTransform.anchoredPosition;
   }
 
   public void Show(
@@ -91,6 +93,7 @@ public class ShopItemField : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
       this.Price.text = price;
       if ((Object) priceSprite != (Object) null)
       {
+        this._priceRectTransform.anchoredPosition = this._pricePosition;
         this.MoneyIcon.sprite = priceSprite;
         this.MoneyIcon.gameObject.SetActive(true);
       }

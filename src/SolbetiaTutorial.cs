@@ -142,7 +142,7 @@ public class SolbetiaTutorial : TutorialController
 					QuestButtons.interactable = false;
 					RightButtons.ShowChest();
 
-					DOVirtual.DelayedCall(3f, TryShowCaseHand);
+					_messageTween = DOVirtual.DelayedCall(3f, TryShowCaseHand);
 				
 					MessageTutor.Show(Localizator.s("SolbetiaTutorial_message2"));
 				}
