@@ -141,6 +141,8 @@ public class HubPanelsTests
         Assert.Equal("300", window.RewardCount.text);
         Assert.DoesNotContain(done, QuestList.Quests);
         window.Hide();
+        // a second tap on close while the window shrinks pays nothing more
+        window.Hide();
         Assert.Equal(550, PlayerInfo.Get(PlayerInfo.Param.Money));
         EngineHost.RunSeconds(3);
         Assert.False(window.gameObject.activeSelf);
@@ -163,6 +165,17 @@ public class HubPanelsTests
         Assert.Equal(100, PlayerInfo.Get(PlayerInfo.Param.Experience), 1);
         Assert.False(TestGame.Find<ExperienceWindow>().isActive);
         Assert.True(TestGame.Find<DuelButtonsLocker>().Buttons[1].interactable);
+    }
+
+    [Fact]
+    public void CarouselSettlesTheCurrentCardOnItsBasePosition()
+    {
+        HubTests.EnterHub();
+        var window = TestGame.Find<MissionChooseWindow>();
+        window.Scroll.BasePosition = new Vector3(100, 0, 0);
+        window.ShowCampaign();
+        EngineHost.RunSeconds(3);
+        Assert.Equal(100, window.Scroll.CurrentElementTransform.localPosition.x, 1);
     }
 
     /// <summary>A tap on the carousel's card of that mission.</summary>

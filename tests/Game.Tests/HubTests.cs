@@ -94,6 +94,12 @@ public class HubTests
         info.Hide();
         EngineHost.RunSeconds(0.5f);
         Assert.False(info.gameObject.activeSelf);
+
+        // the bar of a hub that was left follows no more
+        EngineHost.LoadScene("Solbetia");
+        PlayerInfo.Add(PlayerInfo.Param.PremiumMoney, 5);
+        EngineHost.RunSeconds(1.5f);
+        Assert.Equal("100", gold.Text.text);
     }
 
     [Fact]
@@ -144,6 +150,11 @@ public class HubTests
         string card = Live<CardChooseObject>(c => c.Active && c.Card.ID == 1).name;
         Press(card + ".OnPointerDown 0 0", card + ".OnBeginDrag 0 0", slots[1].name + ".OnPointerEnter", slots[1].name + ".OnPointerExit", card + ".OnEndDrag 100 100");
         Assert.Same(slots[0], Live<CardChooseObject>(c => c.Active && c.Card.ID == 1).CardSlot);
+
+        // a drag that ends where it began leaves the window where it is
+        Vector3 window = TestGame.Find<CardEquipWindow>().transform.position;
+        Press(card + ".OnPointerDown 100 100", card + ".OnBeginDrag 100 100", card + ".OnDrag 100 103", card + ".OnEndDrag 102 102");
+        Assert.Equal(window, TestGame.Find<CardEquipWindow>().transform.position);
     }
 
     [Fact]
@@ -239,6 +250,12 @@ public class HubTests
         Assert.Equal(offers - 1, ShopWindowPurchasesList.Cards.Count);
         EngineHost.RunSeconds(1);
         Assert.DoesNotContain(ShopWindowPurchasesList.Cards, c => c == offer);
+
+        // a card for a video: the shop shows only the offers left
+        ShopWindowPurchasesList.Cards[0].AdVideo = true;
+        shop.Buy(0);
+        Assert.Equal(offers - 2, ShopWindowPurchasesList.Cards.Count);
+        Assert.False(shop.ItemsParent.GetChild(offers - 2).gameObject.activeSelf);
     }
 
     [Fact]
