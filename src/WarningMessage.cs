@@ -31,13 +31,13 @@ public class WarningMessage : MonoBehaviour
 
     public void Show(string message, float timer, Action onTimerEnd)
     {
-        Message.text = message + "\n" + (timer / 60).ToString("##0") + ":" + (timer % 60).ToString("#00");
+        Message.text = message + "\n" + ((int)(timer / 60)).ToString("##0") + ":" + ((int)(timer % 60)).ToString("#00");
 
         ShowWindow();
 
         _closeTween =                       
-            DOTween.To(() => { return timer; }, (x) => { Message.text = message + "\n" + (x / 60).ToString("##0") + ":" + (x % 60).ToString("#00");}, 0, timer)
-            .OnComplete(() => 
+            DOTween.To(() => { return timer; }, (x) => { Message.text = message + "\n" + ((int)(x / 60)).ToString("##0") + ":" + ((int)(x % 60)).ToString("#00");}, 0, timer)
+            .SetEase(Ease.Linear).OnComplete(() => 
                 {
                     if(onTimerEnd != null)
                     {

@@ -222,6 +222,19 @@ public class BattleTests
     }
 
     [Fact]
+    public void TheWarningCountsDownRealMinutesAndSeconds()
+    {
+        Level();
+        WarningMessage warning = TestGame.Find<FightUI>().WarningMessage;
+        warning.Show("leavingTheZone", 90, null);
+        Assert.Equal("leavingTheZone\n1:30", warning.Message.text);
+        EngineHost.RunSeconds(20.5f);
+        Assert.Equal("leavingTheZone\n1:09", warning.Message.text);
+        warning.Show("leavingTheZone", 59.5f, null);
+        Assert.Equal("leavingTheZone\n0:59", warning.Message.text);
+    }
+
+    [Fact]
     public void EnemyGunsFireAtThePlayerAndTheAutoAimTakesTheTargetNearestTheView()
     {
         Level();
