@@ -63,7 +63,7 @@ public class TargetMessageReward : MonoBehaviour
         RefreshPosition();
         HeadText.text = message;
         HeadText.color = _hideColor;
-        _showSequence.Append(DOTween.To(() => 0, x => _targetPosition.y += x, 0.5f, 2f));
+        _showSequence.Append(DOTween.To(() => 0, x => _targetPosition.y = position.y + x, 0.5f, 2f));
         _showSequence.Join(
             DOTween.Sequence()
             .Append(HeadText.DOColor(_showColor, 0.1f))

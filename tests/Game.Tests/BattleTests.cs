@@ -63,6 +63,13 @@ public class BattleTests
         StaticController.Camera.transform.eulerAngles += new Vector3(0, 10, 0);
         EngineHost.Step();
         Assert.True((reward.anchoredPosition - shown).magnitude > 1);
+
+        // and rises half a unit over its two seconds
+        TargetMessageReward message = reward.GetComponent<TargetMessageReward>();
+        message.Show("Destroyed", new Price[0], new Vector3(0, 10, 40));
+        EngineHost.RunSeconds(2.5f);
+        Vector3 risen = (Vector3)typeof(TargetMessageReward).GetField("_targetPosition", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(message);
+        Assert.Equal(10.5f, risen.y, 3);
     }
 
     [Fact]
