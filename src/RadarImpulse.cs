@@ -94,6 +94,7 @@ public class RadarImpulse : Explosion
         _colorSequence.Play();
         isActive = true;
 
+        CancelInvoke();
         if (time != -1)
         {
             Invoke("Hide", time);
@@ -164,6 +165,8 @@ public class RadarImpulse : Explosion
 
             if (_targetMapActiveObject != null && !_targetMapActiveObject.isActive)
             {
+                _followTarget = false;
+                _targetMapActiveObject = null;
                 Hide();
             }
         }

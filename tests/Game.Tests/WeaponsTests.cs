@@ -94,6 +94,14 @@ public class WeaponsTests
         Assert.Equal(Color.red, colour("Truck"));
         Assert.Equal(Color.green, colour("Convoy"));
         Assert.Equal(new Color(1, 1, 0, 1), colour("Bunker"));
+
+        // a destroyed target's mark shrinks away, the others stay
+        Vehicle truck = Named<Vehicle>("Truck");
+        RadarImpulse truckImpulse = impulses.OrderBy(r => (r.transform.position - truck.center).magnitude).First();
+        truck.Hit(100, Vector3.zero, Vector3.forward);
+        EngineHost.RunSeconds(1.5f);
+        Assert.False(truckImpulse.isActive);
+        Assert.Equal(3, impulses.Count(r => r.isActive));
         EngineHost.RunSeconds(6);
         Assert.DoesNotContain(impulses, r => r.isActive);
     }
