@@ -60,6 +60,7 @@ public class ForceField : MonoBehaviour
         _colorSequence.Play();
 
         isActive = true;
+        CancelInvoke();
         Invoke("Hide", time);
     }
 

@@ -62,6 +62,14 @@ public class WeaponsTests
         Assert.Equal(new Vector3(5, 0, 5), field.transform.position);
         EngineHost.RunSeconds(8);
         Assert.False(field.gameObject.activeSelf);
+
+        // shown again before its time is up, it stays for the new time
+        field.Show(tank.transform, 8, new Vector3(12, 12, 12));
+        EngineHost.RunSeconds(5);
+        field.Show(tank.transform, 8, new Vector3(12, 12, 12));
+        EngineHost.RunSeconds(5);
+        Assert.True(field.isActive);
+        Assert.Equal(new Vector3(12, 12, 12), field.transform.localScale);
     }
 
     [Fact]
