@@ -37,6 +37,10 @@ public class TankRecover : ShowHideMove {
         NeedHelp = false;
     }
 
+    void OnDestroy() {
+        if (_timerTween != null) _timerTween.Kill();
+    }
+
     void UpdateTimer () {
         var velocity = _target.velocity.magnitude;
         if (NeedHelp) {
