@@ -12,7 +12,7 @@ public class DestroyblePart : DestroybleObject {
                 TargetObject = parentObj;
             } else {
                 if (parent.parent == null) {
-                    Debug.LogError(gameobject.name + ".DestroyblePart: Miss TargetObject");
+                    Debug.LogError(gameObject.name + ".DestroyblePart: Miss TargetObject");
                     return;
                 }
                 parent = parent.parent;

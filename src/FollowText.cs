@@ -58,7 +58,7 @@ public class FollowText : MonoBehaviour
     {
         if (textRT == null)
             Start();
-        if (textRT.rect.width == 0)
+        if (textRT == null || textRT.rect.width == 0)
             return;
         m_TextWidth = text.preferredWidth;
 
