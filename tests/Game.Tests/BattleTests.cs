@@ -63,6 +63,13 @@ public class BattleTests
         StaticController.Camera.transform.eulerAngles += new Vector3(0, 10, 0);
         EngineHost.Step();
         Assert.True((reward.anchoredPosition - shown).magnitude > 1);
+
+        // and rises half a unit over its two seconds
+        TargetMessageReward message = reward.GetComponent<TargetMessageReward>();
+        message.Show("Destroyed", new Price[0], new Vector3(0, 10, 40));
+        EngineHost.RunSeconds(2.5f);
+        Vector3 risen = (Vector3)typeof(TargetMessageReward).GetField("_targetPosition", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(message);
+        Assert.Equal(10.5f, risen.y, 3);
     }
 
     [Fact]
@@ -219,6 +226,19 @@ public class BattleTests
         tank.transform.position = new Vector3(0, 0, -80);
         EngineHost.RunSeconds(0.1f);
         Assert.Equal("YouDead", Result());
+    }
+
+    [Fact]
+    public void TheWarningCountsDownRealMinutesAndSeconds()
+    {
+        Level();
+        WarningMessage warning = TestGame.Find<FightUI>().WarningMessage;
+        warning.Show("leavingTheZone", 90, null);
+        Assert.Equal("leavingTheZone\n1:30", warning.Message.text);
+        EngineHost.RunSeconds(20.5f);
+        Assert.Equal("leavingTheZone\n1:09", warning.Message.text);
+        warning.Show("leavingTheZone", 59.5f, null);
+        Assert.Equal("leavingTheZone\n0:59", warning.Message.text);
     }
 
     [Fact]

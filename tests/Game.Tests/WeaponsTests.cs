@@ -62,6 +62,14 @@ public class WeaponsTests
         Assert.Equal(new Vector3(5, 0, 5), field.transform.position);
         EngineHost.RunSeconds(8);
         Assert.False(field.gameObject.activeSelf);
+
+        // shown again before its time is up, it stays for the new time
+        field.Show(tank.transform, 8, new Vector3(12, 12, 12));
+        EngineHost.RunSeconds(5);
+        field.Show(tank.transform, 8, new Vector3(12, 12, 12));
+        EngineHost.RunSeconds(5);
+        Assert.True(field.isActive);
+        Assert.Equal(new Vector3(12, 12, 12), field.transform.localScale);
     }
 
     [Fact]
@@ -94,6 +102,14 @@ public class WeaponsTests
         Assert.Equal(Color.red, colour("Truck"));
         Assert.Equal(Color.green, colour("Convoy"));
         Assert.Equal(new Color(1, 1, 0, 1), colour("Bunker"));
+
+        // a destroyed target's mark shrinks away, the others stay
+        Vehicle truck = Named<Vehicle>("Truck");
+        RadarImpulse truckImpulse = impulses.OrderBy(r => (r.transform.position - truck.center).magnitude).First();
+        truck.Hit(100, Vector3.zero, Vector3.forward);
+        EngineHost.RunSeconds(1.5f);
+        Assert.False(truckImpulse.isActive);
+        Assert.Equal(3, impulses.Count(r => r.isActive));
         EngineHost.RunSeconds(6);
         Assert.DoesNotContain(impulses, r => r.isActive);
     }
