@@ -38,10 +38,10 @@ public class RandomNavigation : MonoBehaviour {
 
     public static bool CheckBorder (Vector3 point) {
         if (_instantiate == null) return false;
-        return point.x > (-_instantiate._leftKoef.y * point.y - _instantiate._leftKoef.z) / _instantiate._leftKoef.x &&
-            point.x < (-_instantiate._rightKoef.y * point.y - _instantiate._rightKoef.z) / _instantiate._rightKoef.x &&
-            point.y < (-_instantiate._topKoef.y * point.y - _instantiate._topKoef.z) / _instantiate._topKoef.x &&
-            point.y > (-_instantiate._botKoef.y * point.y - _instantiate._botKoef.z) / _instantiate._botKoef.x;
+        return point.x > (-_instantiate._leftKoef.y * point.z - _instantiate._leftKoef.z) / _instantiate._leftKoef.x &&
+            point.x < (-_instantiate._rightKoef.y * point.z - _instantiate._rightKoef.z) / _instantiate._rightKoef.x &&
+            point.z < (-_instantiate._topKoef.x * point.x - _instantiate._topKoef.z) / _instantiate._topKoef.y &&
+            point.z > (-_instantiate._botKoef.x * point.x - _instantiate._botKoef.z) / _instantiate._botKoef.y;
     }
 
     public static Vector3 GetPoint(Vector3 basePoint, Vector3 point, float deltaDistance, float deltaSide) {

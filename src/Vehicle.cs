@@ -149,7 +149,7 @@ public class Vehicle : MapActiveObject, IVehicleControl
         else
         {
             _vehicleStartPosition = Waypoints.waypoints[0].position;
-            _vehicleStartForward = (Waypoints.waypoints[1].position - Waypoints.waypoints[0].position).normalized;
+            _vehicleStartForward = Waypoints.waypoints.Count > 1 ? (Waypoints.waypoints[1].position - Waypoints.waypoints[0].position).normalized : transform.forward;
         }
 
         _vehicleStartPosition.y += 500.0f;
@@ -282,7 +282,7 @@ public class Vehicle : MapActiveObject, IVehicleControl
                 return;
             }
 
-            if (Behavior == AgroBehavior.Agressive)
+            if (Behavior == AgroBehavior.Agressive && _aiCarController != null)
             {
                 if (!_followTarget)
                 {

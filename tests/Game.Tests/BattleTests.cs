@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -219,6 +220,40 @@ public class BattleTests
         tank.transform.position = new Vector3(0, 0, -80);
         EngineHost.RunSeconds(0.1f);
         Assert.Equal("YouDead", Result());
+    }
+
+    [Fact]
+    public void AVehicleOnOneWaypointStartsThereAndAnAggressiveOneWithoutItsDriverStaysQuiet()
+    {
+        Level();
+        Vehicle truck = null, chaser = null;
+        Transform waypoint = Named<Vehicle>("Truck").Waypoints.waypoints[0];
+        EngineHost.Build(() =>
+        {
+            truck = UnityEngine.Object.Instantiate(Named<Vehicle>("Truck"));
+            truck.Waypoints = new GameObject("OneWaypoint").AddComponent<RCC_AIWaypointsContainer>();
+            truck.Waypoints.waypoints.Add(waypoint);
+            chaser = UnityEngine.Object.Instantiate(Named<Vehicle>("Chaser"));
+            UnityEngine.Object.DestroyImmediate(chaser.GetComponent<RCC_AICarController>());
+            chaser.transform.position = new Vector3(-20, 0, -20);
+        });
+        TextWriter error = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(log);
+        try
+        {
+            truck.Init();
+            chaser.Init();
+            Assert.Equal(waypoint.position, truck.transform.position);
+            // the chaser sees the player at the start, 28 m away
+            EngineHost.RunSeconds(3);
+            Assert.True(chaser.GetComponent<ShootingEnemy>().HasTarget());
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]

@@ -254,9 +254,21 @@ public class ToolsTests
     {
         TestGame.FreshPrefs();
         RandomNavigation navigation = null;
-        EngineHost.Build(() => navigation = Scenes.Add<RandomNavigation>("Navigation"));
+        EngineHost.Build(() =>
+        {
+            navigation = Scenes.Add<RandomNavigation>("Navigation");
+            navigation.LeftTop = Child("LeftTop", null, new Vector3(-10, 0, 10)).transform;
+            navigation.RightTop = Child("RightTop", null, new Vector3(10, 0, 10)).transform;
+            navigation.LeftBot = Child("LeftBot", null, new Vector3(-10, 0, -10)).transform;
+            navigation.RightBot = Child("RightBot", null, new Vector3(10, 0, -10)).transform;
+        });
         navigation.Center.position = new Vector3(3, 0, 4);
         Assert.Equal(new Vector3(3, 0, 4), RandomNavigation.center);
+        // inside the four corners on the ground plane, whatever the height
+        Assert.True(RandomNavigation.CheckBorder(new Vector3(5, 3, -5)));
+        Assert.False(RandomNavigation.CheckBorder(new Vector3(0, 0, 20)));
+        Assert.False(RandomNavigation.CheckBorder(new Vector3(0, 0, -20)));
+        Assert.False(RandomNavigation.CheckBorder(new Vector3(20, 0, 0)));
         Vector3 from = Vector3.zero, to = new Vector3(0, 0, 50);
         for (int i = 0; i < 10; i++)
         {
