@@ -215,7 +215,7 @@ public class GameController : MonoBehaviour {
 		if (!isGame) {
 			return;
 		}
-		WorldMissionController.MissionTriggerEvent target = instance.WorldMissionController.MissionTriggers.FirstOrDefault(x => x.Target == destroyedObject);
+		WorldMissionController.MissionTriggerEvent target = instance.WorldMissionController.MissionTriggers.FirstOrDefault(x => x.Target == destroyedObject && x.Trigger == waypoint);
 		if (target != null) {
 			if (target.Target == destroyedObject && target.Trigger == waypoint) {
 				instance.CheckTrigger(target, destroyedObject, waypoint, enter);

@@ -51,9 +51,9 @@ public class RandomNavigation : MonoBehaviour {
             direction += direction.normalized * lenght;
             var avaliableSide = Random.Range(-deltaSide, deltaSide);
             var dirToSide = new Vector3(direction.z, 0f, -direction.x);
-            direction = dirToSide.normalized * avaliableSide;
+            direction += dirToSide.normalized * avaliableSide;
             NavMeshHit hit;
-            if (NavMesh.SamplePosition(point + direction, out hit, deltaDistance, NavMesh.AllAreas)) {
+            if (NavMesh.SamplePosition(basePoint + direction, out hit, deltaDistance, NavMesh.AllAreas)) {
                 return hit.position;
             }
         }

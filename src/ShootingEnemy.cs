@@ -152,7 +152,7 @@ public class ShootingEnemy : MonoBehaviour
                     //вычисяем направленность оружия к цели
                     var direction = _target.center - GunPosition.position;
                     var forwardV = Vector3.Project(direction, GunPosition.forward);
-                    var result = forwardV.magnitude / direction.magnitude;
+                    var result = Vector3.Dot(forwardV, GunPosition.forward) / direction.magnitude;
 
                     if (result > _minCos)
                     {

@@ -19,7 +19,8 @@ public class ShootingVechicle : MachineGunTower
 	protected override void Init ()
 	{
         base.Init();
-        _rotateAngle = _startRotateAngle = gunRotatePoint.forward;
+        _rotateAngle = gunRotatePoint.forward;
+        _startRotateAngle = gunRotatePoint.localEulerAngles;
         _onTarget = false;
 	}
 

@@ -13,8 +13,8 @@ public class StaticNavigation : MonoBehaviour {
     public Transform RightBot;
 
     public Vector3 GetRound (float minDist, float maxDist, Vector3 forward, float recomendedDot = 1f) {
-        var bigRound = NearestPoints(RoundBig, minDist, maxDist, forward);
-        var smallRound = NearestPoints(RoundSmall, minDist, maxDist, forward);
+        var bigRound = NearestPoints(RoundBig, minDist, maxDist, forward, recomendedDot);
+        var smallRound = NearestPoints(RoundSmall, minDist, maxDist, forward, recomendedDot);
         int count = Mathf.Max(bigRound.Count, smallRound.Count);
 
         for (int n = 0; n < count; n++) {
@@ -36,7 +36,7 @@ public class StaticNavigation : MonoBehaviour {
     }
 
     public Vector3 GetFreePoint(float minDist, float maxDist, Vector3 forward, float recomendedDot = 1f) {
-        var roundOneChance = NearestPoints(new EnemyRespPoint[] { RoundBig, RoundSmall, OtherPoints }, minDist, maxDist, forward);
+        var roundOneChance = NearestPoints(new EnemyRespPoint[] { RoundBig, RoundSmall, OtherPoints }, minDist, maxDist, forward, recomendedDot);
 
         for (int i = 0; i < roundOneChance.Count; i++) {
             NavMeshPath path = new NavMeshPath();

@@ -327,7 +327,6 @@ public class TankController : MapActiveObject
             WorldBorder border = collider.GetComponent<WorldBorder>();
             if (border != null)
             {
-                _returnFromBorder = null;
                 switch (border.Type)
                 {
                     case WorldBorder.BorderType.Return:

@@ -176,6 +176,7 @@ public class TankDuelist : MonoBehaviour, IVehicleControl
             {
                 //смена состояния, на случай атаки в лоб
                 _checkBehaviorTimer -= Mathf.Abs(_lastMyHealth - _tankController.health) * 20;
+                if (_tankController.health < _lastMyHealth) _hitTime = 0;
             }
 
             _lastMyHealth = _tankController.health;

@@ -436,11 +436,6 @@ public class TankPhysics : MonoBehaviour
         float SinHalfAngle = Mathf.Sin(f / 2);
         float CosHalfAngle = Mathf.Cos(f / 2);
 
-        old.x = axis.x != 0 ? axis.x * SinHalfAngle : old.x;
-        old.y = axis.y != 0 ? axis.y * SinHalfAngle : old.y;
-        old.z = axis.z != 0 ? axis.z * SinHalfAngle : old.z;
-        old.w = CosHalfAngle;
-
-        return old;
+        return new Quaternion(axis.x * SinHalfAngle, axis.y * SinHalfAngle, axis.z * SinHalfAngle, CosHalfAngle) * old;
     }
 }

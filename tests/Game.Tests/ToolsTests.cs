@@ -273,7 +273,7 @@ public class ToolsTests
         for (int i = 0; i < 10; i++)
         {
             Vector3 side = RandomNavigation.GetPoint(from, to, 10, 5) - to;
-            Assert.True(Math.Abs(side.z) < 0.001f && Math.Abs(side.x) <= 5);
+            Assert.True(Math.Abs(side.z) <= 10 && Math.Abs(side.x) <= 5);
         }
 
         var ended = new List<string>();
