@@ -270,11 +270,14 @@ public class ToolsTests
         Assert.False(RandomNavigation.CheckBorder(new Vector3(0, 0, -20)));
         Assert.False(RandomNavigation.CheckBorder(new Vector3(20, 0, 0)));
         Vector3 from = Vector3.zero, to = new Vector3(0, 0, 50);
+        bool varied = false;
         for (int i = 0; i < 10; i++)
         {
             Vector3 side = RandomNavigation.GetPoint(from, to, 10, 5) - to;
             Assert.True(Math.Abs(side.z) <= 10 && Math.Abs(side.x) <= 5);
+            varied |= Math.Abs(side.z) > 0.001f;
         }
+        Assert.True(varied);
 
         var ended = new List<string>();
         Timer.StartTimer(1, () => ended.Add("a"));
