@@ -33,7 +33,7 @@ namespace DG.Tweening
     {
         public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
         {
-            return new Tween { delay = delay, unscaled = ignoreTimeScale, onComplete = callback };
+            return new Tween { duration = delay, unscaled = ignoreTimeScale, onStepComplete = callback };
         }
     }
 

@@ -28,7 +28,7 @@ namespace DG.Tweening
         internal UnityEngine.Object target;
         internal Sequence parent;
         internal float start; // place inside the parent sequence
-        internal TweenCallback onComplete, onUpdate, onKill;
+        internal TweenCallback onComplete, onUpdate, onKill, onStepComplete;
 
         internal Tween() { TweenRunner.tweens.Add(this); }
 
@@ -60,10 +60,12 @@ namespace DG.Tweening
                 RenderLoop(lastLoop, duration, callbacks);
                 if (loopType == LoopType.Restart) RenderLoop(loop, 0, false);
             }
+            if (callbacks && onStepComplete != null) for (int i = lastLoop; i < loop; i++) onStepComplete();
             lastLoop = loop;
             RenderLoop(loop, pos, callbacks);
             if (!done) { completed = false; return false; }
             if (completed) return false;
+            if (callbacks && onStepComplete != null) onStepComplete();
             return completed = true;
         }
 

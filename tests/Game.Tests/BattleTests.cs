@@ -159,6 +159,12 @@ public class BattleTests
         Program.Press("TankRecover.Recover", None);
         Assert.Equal(79, PlayerInfo.Get(PlayerInfo.Param.PremiumMoney));
         Assert.Equal(Vector3.zero, tank.position);
+
+        // driven up the range, it goes back to a place it passed
+        HubTests.Press("PersMoveField.OnPointerDown 200 200", "PersMoveField.OnDrag 200 300");
+        EngineHost.RunSeconds(12);
+        Program.Press("TankRecover.Recover", None);
+        Assert.InRange(tank.position.z, 5, 40);
     }
 
     [Fact]
