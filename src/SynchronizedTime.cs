@@ -94,7 +94,7 @@ public class SynchronizedTime : MonoBehaviour
         WaitForSeconds tryDelay = new WaitForSeconds(5);
         while (!Synchronized)
         {
-            WWW request = new WWW("http://api.timeservice.example/timestamp.php");
+            WWW request = new WWW(Constants.TIME_SERVER_ADRESS);
             yield return request;
             long serverTime = 0;
             long.TryParse(request.text, out serverTime);
