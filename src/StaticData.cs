@@ -148,7 +148,7 @@ public static class StaticData
         }
         else
         {
-            CurrentChests = new int[4];
+            CurrentChests = new int[Constants.MAX_SIMPLE_CASE_COUNT];
             for (int i = 0; i < CurrentChests.Length; i++)
             {
                 CurrentChests[i] = -1;
@@ -157,11 +157,11 @@ public static class StaticData
         if (SPlayerPrefs.HasKey("CurrentChestsReadyTime"))
             CurrentChestsReadyTime = LoadPrefData<DateTime[]>("CurrentChestsReadyTime");
         else
-            CurrentChestsReadyTime = new DateTime[4];
+            CurrentChestsReadyTime = new DateTime[Constants.MAX_SIMPLE_CASE_COUNT];
         if (SPlayerPrefs.HasKey("FreeChestReadyTime"))
             FreeChestReadyTime = LoadPrefData<DateTime>("FreeChestReadyTime");
         else
-            FreeChestReadyTime = SynchronizedTime.Time.AddSeconds(4 * 3600).Add(new TimeSpan(0, 0, 0));
+            FreeChestReadyTime = SynchronizedTime.Time.AddSeconds(Constants.FREE_CASE_TIME).Add(new TimeSpan(0, 0, 0));
 
         if (SPlayerPrefs.HasKey("BattleChestReadyTime"))
             BattleChestReadyTime = LoadPrefData<DateTime>("BattleChestReadyTime");
