@@ -35,13 +35,13 @@ public static class DataParser {
 	}
 	public static bool[] StringToBoolMass(string str){
 		string[] strs = str.Split (new char[] {innerSeparator});
-		List<bool> nums = new List<bool> ();
+		List<bool> values = new List<bool> ();
 		for (int i = 0; i < strs.Length; i++) {
 			if (strs [i] != string.Empty) {
-				nums.Add (strs[i]=="1" ? true : false);
+				values.Add (strs[i]=="1" ? true : false);
 			}
 		}
-		return nums.ToArray();
+		return values.ToArray();
 	}
 
 	public static string DictionaryToString<T,M>(Dictionary<T,M> dictionary) {
@@ -62,9 +62,9 @@ public static class DataParser {
 		return dictionary;
 	}
 
-	public static string ListToString<T>(List<T> dictionary) {
+	public static string ListToString<T>(List<T> list) {
 		StringBuilder builder = new StringBuilder ();
-		foreach (T p in dictionary) {
+		foreach (T p in list) {
 			builder.Append (p);
 			builder.Append (innerSeparator);
 		}
@@ -72,9 +72,9 @@ public static class DataParser {
 	}
 	public static List<int> StringToList(string str) {
 		string[] strs = str.Split (new char[] { innerSeparator });
-		List<int> dictionary = new List<int> ();
+		List<int> list = new List<int> ();
 		for(int i=0;i<strs.Length&&strs[i]!=string.Empty;i++)
-			dictionary.Add (Convert.ToInt32 (strs [i]));
-		return dictionary;
+			list.Add (Convert.ToInt32 (strs [i]));
+		return list;
 	}
 }
