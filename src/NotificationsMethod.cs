@@ -48,10 +48,10 @@ public static class NotificationsMethod
 
     public static bool IsDarkTime(DateTime current, TimeSpan time)
     {
-        var r = (current + time).Hour;
+        var hour = (current + time).Hour;
         // Night is from 21:00 up to, but not including, 09:00, judged by the hour of the shifted
         // time.
-        return (r >= 21 || r < 9);
+        return (hour >= 21 || hour < 9);
     }
 
     public static long GetSecondNextNotification(DateTime current)
