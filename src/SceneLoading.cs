@@ -22,10 +22,10 @@ public class SceneLoading : MonoBehaviour
         LoadingCircle.gameObject.SetActive(false);
     }
 
-    private static void SceneManager_activeSceneChanged(Scene arg1, LoadSceneMode mode)
+    private static void SceneManager_activeSceneChanged(Scene scene, LoadSceneMode mode)
     {
-        if (arg1.name != "LoadScene")
-            QualityWindow.QualityInit((arg1.name == "Solbetia"));
+        if (scene.name != "LoadScene")
+            QualityWindow.QualityInit((scene.name == "Solbetia"));
     }
 
     float secondHalfLoading = 0;
