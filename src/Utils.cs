@@ -51,12 +51,12 @@ public static class Utils
         for (int i = 0; i < parent.childCount; i++)
             objects.Add(parent.GetChild(i).gameObject);
 
-        int num = 0;
+        int sourceIndex = 0;
         while (parent.childCount < count)
         {
-            var obj = GameObject.Instantiate(objects[num]);
-            obj.transform.parent = parent;
-            num = (num + 1) % objects.Count;
+            var copy = GameObject.Instantiate(objects[sourceIndex]);
+            copy.transform.parent = parent;
+            sourceIndex = (sourceIndex + 1) % objects.Count;
         }
     }
 
@@ -119,9 +119,9 @@ public static class Utils
         return res;
     }
 
-    public static float PositiveOrZero(float num)
+    public static float PositiveOrZero(float value)
     {
-        return num < 0 ? 0 : num;
+        return value < 0 ? 0 : value;
     }
 
     public static void ExchangeMaterial(Transform target, Material targetMaterial, Material currentMaterial = null, bool inChildren = true)
