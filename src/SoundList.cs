@@ -30,7 +30,7 @@ public class SoundList : ScriptableObject
         return Sounds.Keys.ToList();
     }
 
-    public static AudioClip GetChestId(string name)
+    public static AudioClip GetSound(string name)
     {
         Init();
         return Sounds[name];
