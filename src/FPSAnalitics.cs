@@ -4,7 +4,7 @@ using UnityEngine;
 public class FPSAnalitics : MonoBehaviour
 {
     private int counter;
-    private float[] times;
+    private float[] fpsReadings;
 
     private const float fpsMeasurePeriod = 0.5f;
     private int m_FpsAccumulator;
@@ -15,12 +15,12 @@ public class FPSAnalitics : MonoBehaviour
     {
         m_FpsNextPeriod = Time.realtimeSinceStartup + fpsMeasurePeriod;
         counter = 0;
-        times = new float[10];
+        fpsReadings = new float[10];
     }
 
     void Update()
     {
-        if (counter >= times.Length)
+        if (counter >= fpsReadings.Length)
             return;
         // measure average frames per second
         m_FpsAccumulator++;
@@ -30,13 +30,13 @@ public class FPSAnalitics : MonoBehaviour
             m_FpsAccumulator = 0;
             m_FpsNextPeriod += fpsMeasurePeriod;
 
-            times[counter] = m_CurrentFps;
+            fpsReadings[counter] = m_CurrentFps;
 
             counter++;
 
-            if (counter == times.Length)
+            if (counter == fpsReadings.Length)
             {
-                Amplitude.Instance.logEvent("GameFPS", new System.Collections.Generic.Dictionary<string, object> { { StaticData.CurrentScene, times.Average() } });
+                Amplitude.Instance.logEvent("GameFPS", new System.Collections.Generic.Dictionary<string, object> { { StaticData.CurrentScene, fpsReadings.Average() } });
                 Destroy(gameObject);
             }
         }
