@@ -141,25 +141,25 @@ public class CardEquipWindow : ShowHideMove
 			SolbetiaTutorial.instantiate.Step = 4;
 			_adSlotUnblock = true;
 		}
-		int num = 0;
+		int cardIndex = 0;
 		for (int i = 0; i < StaticData.CardsCollection.Count; i++)
 		{
 			if (StaticData.CardsCollection[i].Bought)
 			{
-				_cards[num++].Show(CardList.Cards[i]);
+				_cards[cardIndex++].Show(CardList.Cards[i]);
 			}
 		}
-		while (num < _cards.Count)
+		while (cardIndex < _cards.Count)
 		{
-			_cards[num++].Hide();
+			_cards[cardIndex++].Hide();
 		}
-		int num2 = 0;
-		int num3 = Constants.WEAPON_SLOTS_LEVEL.Count((int x) => x >= 0 && x <= StaticData.PlayerLevel.Value);
-		while (num2 < num3)
+		int slotIndex = 0;
+		int openSlotCount = Constants.WEAPON_SLOTS_LEVEL.Count((int x) => x >= 0 && x <= StaticData.PlayerLevel.Value);
+		while (slotIndex < openSlotCount)
 		{
-			_cardSlots[num2++].Show(CardChooseField.FieldState.Empty);
+			_cardSlots[slotIndex++].Show(CardChooseField.FieldState.Empty);
 		}
-		_cardSlots[num2++].Show((!_adSlotUnblock) ? CardChooseField.FieldState.Adunlock : CardChooseField.FieldState.Empty);
+		_cardSlots[slotIndex++].Show((!_adSlotUnblock) ? CardChooseField.FieldState.Adunlock : CardChooseField.FieldState.Empty);
 		if (!_adSlotUnblock)
 		{
 			Amplitude.Instance.logEvent("Video Ad Button Showed", new Dictionary<string, object>
@@ -169,7 +169,7 @@ public class CardEquipWindow : ShowHideMove
 					1
 				}
 			});
-			if (StaticData.EquipedCards.Count > num3)
+			if (StaticData.EquipedCards.Count > openSlotCount)
 			{
 				if (CardList.Cards[StaticData.EquipedCards[StaticData.EquipedCards.Count - 1]].Type == Card.CardType.Weapon && IsMustHaveWeapon(CardList.Cards[StaticData.EquipedCards[StaticData.EquipedCards.Count - 1]].WeaponType))
 				{
@@ -185,17 +185,17 @@ public class CardEquipWindow : ShowHideMove
 		{
 			if (Constants.WEAPON_SLOTS_LEVEL[j] > StaticData.PlayerLevel.Value)
 			{
-				_cardSlots[num2++].Show(CardChooseField.FieldState.Lock, Constants.WEAPON_SLOTS_LEVEL[j]);
+				_cardSlots[slotIndex++].Show(CardChooseField.FieldState.Lock, Constants.WEAPON_SLOTS_LEVEL[j]);
 			}
 		}
-		int num4 = 0;
-		int[] array = StaticData.EquipedCards.ToArray();
-		for (int k = 0; k < array.Length; k++)
+		int filledSlotIndex = 0;
+		int[] equipedCards = StaticData.EquipedCards.ToArray();
+		for (int k = 0; k < equipedCards.Length; k++)
 		{
-			CardChooseObject cardChooseObject = _cards.FirstOrDefault((CardChooseObject x) => x.Card.ID == array[k]);
-			if (cardChooseObject != null && _cardSlots[num4].State == CardChooseField.FieldState.Empty)
+			CardChooseObject cardChooseObject = _cards.FirstOrDefault((CardChooseObject x) => x.Card.ID == equipedCards[k]);
+			if (cardChooseObject != null && _cardSlots[filledSlotIndex].State == CardChooseField.FieldState.Empty)
 			{
-				CardPutToSlot(cardChooseObject, _cardSlots[num4++]);
+				CardPutToSlot(cardChooseObject, _cardSlots[filledSlotIndex++]);
 			}
 		}
 		Refresh();
@@ -294,22 +294,22 @@ public class CardEquipWindow : ShowHideMove
 
 	public void SortPull()
 	{
-		int num = 1;
-		int length = Enum.GetValues(typeof(Card.CardType)).Length;
-		for (int i = 0; i < length; i++)
+		int siblingIndex = 1;
+		int typeCount = Enum.GetValues(typeof(Card.CardType)).Length;
+		for (int i = 0; i < typeCount; i++)
 		{
 			Card.CardType type = (Card.CardType)i;
 			if (type == Card.CardType.Weapon)
 			{
-				int length2 = Enum.GetValues(typeof(Weapon.WeaponPlace)).Length;
-				for (int j = 0; j < length2; j++)
+				int placeCount = Enum.GetValues(typeof(Weapon.WeaponPlace)).Length;
+				for (int j = 0; j < placeCount; j++)
 				{
 					Weapon.WeaponPlace place = (Weapon.WeaponPlace)j;
 					for (int k = 0; k < _cards.Count; k++)
 					{
 						if (_cards[k].CardSlot == null && _cards[k].Card != null && _cards[k].Card.Type == type && WeaponList.WeaponPlace(_cards[k].Card.WeaponType) == place)
 						{
-							_cards[k].transform.SetSiblingIndex(num++);
+							_cards[k].transform.SetSiblingIndex(siblingIndex++);
 						}
 					}
 				}
@@ -319,7 +319,7 @@ public class CardEquipWindow : ShowHideMove
 			{
 				if (_cards[l].CardSlot == null && _cards[l].Card != null && _cards[l].Card.Type == type)
 				{
-					_cards[l].transform.SetSiblingIndex(num++);
+					_cards[l].transform.SetSiblingIndex(siblingIndex++);
 				}
 			}
 		}
