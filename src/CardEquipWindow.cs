@@ -154,7 +154,7 @@ public class CardEquipWindow : ShowHideMove
 			_cards[cardIndex++].Hide();
 		}
 		int slotIndex = 0;
-		int openSlotCount = Constants.WEAPON_SLOTS_LEVEL.Count((int x) => x >= 0 && x <= StaticData.PlayerLevel.Value);
+		int openSlotCount = Constants.WEAPON_SLOTS_LEVEL.Count(x => x >= 0 && x <= StaticData.PlayerLevel.Value);
 		while (slotIndex < openSlotCount)
 		{
 			_cardSlots[slotIndex++].Show(CardChooseField.FieldState.Empty);
@@ -192,7 +192,7 @@ public class CardEquipWindow : ShowHideMove
 		int[] equipedCards = StaticData.EquipedCards.ToArray();
 		for (int k = 0; k < equipedCards.Length; k++)
 		{
-			CardChooseObject cardChooseObject = _cards.FirstOrDefault((CardChooseObject x) => x.Card.ID == equipedCards[k]);
+			CardChooseObject cardChooseObject = _cards.FirstOrDefault(x => x.Card.ID == equipedCards[k]);
 			if (cardChooseObject != null && _cardSlots[filledSlotIndex].State == CardChooseField.FieldState.Empty)
 			{
 				CardPutToSlot(cardChooseObject, _cardSlots[filledSlotIndex++]);
@@ -353,23 +353,23 @@ public class CardEquipWindow : ShowHideMove
 					_mouseOnSlot.WaveIcon();
 					return;
 				}
-				if (_cardSlots.Any((CardChooseField t) => (t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && ((IsMustHaveWeapon(t.CardObject.Card.WeaponType) && t != _mouseOnSlot) || (cardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(cardObject.Card.WeaponType))))))
+				if (_cardSlots.Any(t => (t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && ((IsMustHaveWeapon(t.CardObject.Card.WeaponType) && t != _mouseOnSlot) || (cardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(cardObject.Card.WeaponType))))))
 				{
 					if (cardObject.Card.Type == Card.CardType.Skin)
 					{
-						if (_cardSlots.Any((CardChooseField x) => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin))
+						if (_cardSlots.Any(x => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin))
 						{
 							CardReturnToPull(cardObject);
 							ShakeCardObject(cardObject.transform);
-							ShakeCardObject(_cardSlots.First((CardChooseField x) => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin).transform, 1);
+							ShakeCardObject(_cardSlots.First(x => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin).transform, 1);
 							return;
 						}
 					}
-					if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
+					if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
 					{
 						CardReturnToPull(cardObject);
 						ShakeCardObject(cardObject.transform);
-						ShakeCardObject(_cardSlots.First((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
+						ShakeCardObject(_cardSlots.First(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
 						return;
 					}
 					if (_mouseOnSlot.CardObject != null)
@@ -381,20 +381,20 @@ public class CardEquipWindow : ShowHideMove
 					return;
 				}
 			}
-			if (_cardSlots.Count((CardChooseField x) => x.State == CardChooseField.FieldState.Empty && x.CardObject == null) == 0)
+			if (_cardSlots.Count(x => x.State == CardChooseField.FieldState.Empty && x.CardObject == null) == 0)
 			{
 				CardReturnToPull(cardObject);
 				ShakeCardObject(cardObject.transform);
 			}
-			else if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
+			else if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
 			{
 				CardReturnToPull(cardObject);
 				ShakeCardObject(cardObject.transform);
-				ShakeCardObject(_cardSlots.First((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
+				ShakeCardObject(_cardSlots.First(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
 			}
 			else
 			{
-				CardChooseField cardChooseField = _cardSlots.First((CardChooseField x) => x.State == CardChooseField.FieldState.Empty && x.CardObject == null);
+				CardChooseField cardChooseField = _cardSlots.First(x => x.State == CardChooseField.FieldState.Empty && x.CardObject == null);
 				CardPutToSlot(cardObject, cardChooseField);
 				cardChooseField.WaveIcon();
 			}
@@ -402,7 +402,7 @@ public class CardEquipWindow : ShowHideMove
 		}
 		if (_mouseOnPull == CardPull.gameObject)
 		{
-			if (_cardSlots.Any((CardChooseField x) => x != cardObject.CardSlot && x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(x.CardObject.Card.WeaponType)))
+			if (_cardSlots.Any(x => x != cardObject.CardSlot && x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(x.CardObject.Card.WeaponType)))
 			{
 				CardReturnToPull(cardObject);
 				TypeButtonSignal(ConvertCardToShowType(cardObject.Card));
@@ -613,9 +613,9 @@ public class CardEquipWindow : ShowHideMove
 		}
 		for (int i = 0; i < 10; i++)
 		{
-			float num = 1f - 0.1f * (float)(i - 1);
-			float num2 = 1f - 0.07f * (float)(i - 1);
-			sequence.Append(cardObjectTransform.DOLocalRotate(ShakeAngle * num * (float)((i % 2 != 0) ? (-1) : 1), 0.1f * num2));
+			float dx = 1f - 0.1f * (i - 1);
+			float dt = 1f - 0.07f * (i - 1);
+			sequence.Append(cardObjectTransform.DOLocalRotate(ShakeAngle * dx * ((i % 2 != 0) ? (-1) : 1), 0.1f * dt));
 		}
 		sequence.OnComplete(delegate
 		{
