@@ -394,9 +394,9 @@ public class CardEquipWindow : ShowHideMove
 			}
 			else
 			{
-				CardChooseField cardChooseField = _cardSlots.First(x => x.State == CardChooseField.FieldState.Empty && x.CardObject == null);
-				CardPutToSlot(cardObject, cardChooseField);
-				cardChooseField.WaveIcon();
+				CardChooseField emptySlot = _cardSlots.First(x => x.State == CardChooseField.FieldState.Empty && x.CardObject == null);
+				CardPutToSlot(cardObject, emptySlot);
+				emptySlot.WaveIcon();
 			}
 			return;
 		}
@@ -450,12 +450,12 @@ public class CardEquipWindow : ShowHideMove
 			StaticData.EquipedCards.Remove(cardObject.Card.ID);
 			StaticData.FavoriteCards.Update(cardObject.Card.ID);
 		}
-		string text = string.Empty;
+		string equipedList = string.Empty;
 		for (int i = 0; i < StaticData.EquipedCards.Count; i++)
 		{
-			text = text + StaticData.EquipedCards[i] + ", ";
+			equipedList = equipedList + StaticData.EquipedCards[i] + ", ";
 		}
-		Debug.Log("StaticData.Equiped: " + text);
+		Debug.Log("StaticData.Equiped: " + equipedList);
 		_tankSkin.Refresh();
 		Refresh();
 	}
@@ -478,12 +478,12 @@ public class CardEquipWindow : ShowHideMove
 		{
 			StaticData.EquipedCards.Add(cardObject.Card.ID);
 		}
-		string text = string.Empty;
+		string equipedList = string.Empty;
 		for (int i = 0; i < StaticData.EquipedCards.Count; i++)
 		{
-			text = text + StaticData.EquipedCards[i] + ", ";
+			equipedList = equipedList + StaticData.EquipedCards[i] + ", ";
 		}
-		Debug.Log("StaticData.Equiped: " + text);
+		Debug.Log("StaticData.Equiped: " + equipedList);
 		_tankSkin.Refresh();
 	}
 
