@@ -202,9 +202,9 @@ public class CardChooseObject : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     {
         if ((eventData.position - _clickDistancePoint).magnitude < 5 && Card != null)
         {
-            bool showedCard = !StaticData.ShowedBoughtCards[Card.ID];
+            bool wasNew = !StaticData.ShowedBoughtCards[Card.ID];
             CardInfoWindow.ShowStatic(Card);
-            if (showedCard)
+            if (wasNew)
             {
                 _cardEquipWindow.Show();
             }
