@@ -175,13 +175,13 @@ public class CardChooseField : MonoBehaviour, IPointerClickHandler, IPointerEnte
                 {
                     try
                     {
-                        AdsRewardCrutch _AdsRewardCrutch = AdsRewardCrutch.CreateAdsRewardCrutch(() =>
+                        AdsRewardCrutch rewardCrutch = AdsRewardCrutch.CreateAdsRewardCrutch(() =>
                         {
                             _cardEquipWindow.UnblockAdSlot();
 
                             Show(FieldState.Empty);
                         });
-                        _AdsRewardCrutch.SetAdsRewardShowed(val);
+                        rewardCrutch.SetAdsRewardShowed(val);
                     }
                     catch (System.Exception e)
                     {
