@@ -190,7 +190,7 @@ public class CaseOpenWindow : MonoBehaviour
         else if (_moneyLoot.Count > 0)
         {
             PlayerInfo.Param key = _moneyLoot.First().Key;
-            target = key == 0 ? Money : PremiumMoney;
+            target = key == PlayerInfo.Param.Money ? Money : PremiumMoney;
 
             target.CountText.text = "x" + _moneyLoot[key];
             target.CountText.gameObject.SetActive(true);
@@ -201,7 +201,7 @@ public class CaseOpenWindow : MonoBehaviour
             _currentSequence.OnComplete(() =>
             {
                 PlayerInfo.Add(key, count);
-                if (key == 0)
+                if (key == PlayerInfo.Param.Money)
                 {
                     PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.MoneyGain, count);
                 }
@@ -298,7 +298,7 @@ public class CaseOpenWindow : MonoBehaviour
         // moneg
         for (int i = 0; i < _moneyResults.Count; i++)
         {
-            if (_moneyResults[i] == 0)
+            if (_moneyResults[i] == PlayerInfo.Param.Money)
             {
                 Money.gameObject.SetActive(true);
                 Money.transform.localScale = Vector3.one;
@@ -350,7 +350,7 @@ public class CaseOpenWindow : MonoBehaviour
         _currentSequence.AppendInterval(0.3f);
         for (int i = 0; i < _moneyResults.Count; i++)
         {
-            if (_moneyResults[i] == 0)
+            if (_moneyResults[i] == PlayerInfo.Param.Money)
             {
                 _currentSequence.Join(Money.Transform.DOMove(MoneyEnd.position, 0.3f));
                 _currentSequence.Join(Money.Transform.DOScale(0, 0.3f));
