@@ -53,10 +53,10 @@ public class CasePanel : MonoBehaviour
             switch (Slots[i].SlotType)
             {
                 case CaseSlot.CaseSlotType.Free:
-                    Slots[i].Show(ChestList.Chests[0], StaticData.FreeChestReadyTime, 0);
+                    Slots[i].Show(ChestList.Chests[Constants.FREE_CASE], StaticData.FreeChestReadyTime, 0);
                     break;
                 case CaseSlot.CaseSlotType.Battle:
-                    Slots[i].Show(ChestList.Chests[1], StaticData.BattleChestReadyTime, 0);
+                    Slots[i].Show(ChestList.Chests[Constants.BATTLE_CASE], StaticData.BattleChestReadyTime, 0);
                     break;
                 case CaseSlot.CaseSlotType.Simple:
                     // A saved -1 marks an empty slot, shown with no chest and a default ready
