@@ -109,7 +109,7 @@ public class CaseSlot : MonoBehaviour
                     Timer.gameObject.SetActive(false);
                 }
                 int medalCount = (int)PlayerInfo.Get(PlayerInfo.Param.MissionCompleteMedal);
-                if (medalCount >= 10 && _readyTime <= _casePanel.CurrentTime)
+                if (medalCount >= Constants.BATTLE_CASE_MEDALS && _readyTime <= _casePanel.CurrentTime)
                 {
                     MedalCount.gameObject.SetActive(false);
                     TimerHead.gameObject.SetActive(false);
@@ -119,7 +119,7 @@ public class CaseSlot : MonoBehaviour
                 }
                 else
                 {
-                    MedalCount.text = (medalCount < 10 ? medalCount : 10) + "/" + 10;
+                    MedalCount.text = (medalCount < Constants.BATTLE_CASE_MEDALS ? medalCount : Constants.BATTLE_CASE_MEDALS) + "/" + Constants.BATTLE_CASE_MEDALS;
                     MedalCount.gameObject.SetActive(true);
                     TimerHead.gameObject.SetActive(true);
                     OpenText.gameObject.SetActive(false);
@@ -168,13 +168,13 @@ public class CaseSlot : MonoBehaviour
                 Refresh();
                 break;
             case CaseSlotType.Battle:
-                if (!PlayerInfo.Check(PlayerInfo.Param.MissionCompleteMedal, 10) || _readyTime > _casePanel.CurrentTime)
+                if (!PlayerInfo.Check(PlayerInfo.Param.MissionCompleteMedal, Constants.BATTLE_CASE_MEDALS) || _readyTime > _casePanel.CurrentTime)
                 {
                     InfoWindow.ShowBattleChestStatic();
                     return;
                 }
                 _casePanel.CaseOpenWindow.Show(_chest);
-                PlayerInfo.Add(PlayerInfo.Param.MissionCompleteMedal, -10);
+                PlayerInfo.Add(PlayerInfo.Param.MissionCompleteMedal, -Constants.BATTLE_CASE_MEDALS);
                 _readyTime = SynchronizedTime.Time.AddDays(1);
                 StaticData.BattleChestReadyTime = _readyTime;
                 Refresh();
@@ -232,7 +232,7 @@ public class CaseSlot : MonoBehaviour
                 }
                 break;
             case CaseSlotType.Battle:
-                if (!PlayerInfo.Check(PlayerInfo.Param.MissionCompleteMedal, 10) || _readyTime > _casePanel.CurrentTime)
+                if (!PlayerInfo.Check(PlayerInfo.Param.MissionCompleteMedal, Constants.BATTLE_CASE_MEDALS) || _readyTime > _casePanel.CurrentTime)
                 {
                     return false;
                 }

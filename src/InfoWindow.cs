@@ -109,7 +109,7 @@ public class InfoWindow : MonoBehaviour
         BattleChestIcon.gameObject.SetActive(true);
         Name.text = Localizator.s("BattleCase");
         BattleChest.SetActive(true);
-        MedalHave.text = Localizator.s("youhave") + " " + PlayerInfo.Get(PlayerInfo.Param.MissionCompleteMedal) + "/" + 10;
+        MedalHave.text = Localizator.s("youhave") + " " + PlayerInfo.Get(PlayerInfo.Param.MissionCompleteMedal) + "/" + Constants.BATTLE_CASE_MEDALS;
         Show();
     }
 
