@@ -103,7 +103,7 @@ public class MoneyExchangeWindow : MonoBehaviour
         _onEnoughtMoney = onEnoughtMoney;
         HeadText.text = title;
         Message.text = message;
-        int price2 = (int)(_price.Value * 0.002f);
+        int price2 = (int)(_price.Value * Constants.MONEY_EXCHANGE_KOEF);
         if (price2 < 1) price2++;
         PriceText.text = price2.ToString();
         Show();
@@ -111,7 +111,7 @@ public class MoneyExchangeWindow : MonoBehaviour
 
     public void Buy()
     {
-        int price = (int)(_price.Value * 0.002f);
+        int price = (int)(_price.Value * Constants.MONEY_EXCHANGE_KOEF);
         if (price < 1) price++;
         if (PlayerInfo.Check(PlayerInfo.Param.PremiumMoney, price))
         {
