@@ -24,7 +24,7 @@ public class MoneyMoveToAnimation : MonoBehaviour
         _imageIterator = new ListIterator<Image>(Images);
     }
 
-    public static void MoveToStatic(PlayerInfo.Param itemType, Vector3 @from, Vector3 to, Action onComplete = null)
+    public static void MoveToStatic(PlayerInfo.Param itemType, Vector3 from, Vector3 to, Action onComplete = null)
     {
         if (_instantiate == null)
         {
