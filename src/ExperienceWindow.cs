@@ -83,7 +83,7 @@ public class ExperienceWindow : MonoBehaviour
       Hide();
     if (_deltaExp.Value >= (_expToLevel - _lastExp))
     {
-      float tmpDelta = _expToLevel - _lastExp;
+      float expLeftToLevel = _expToLevel - _lastExp;
       InitStars(1f);
       _currentSequence.OnComplete(() =>
        {
@@ -92,7 +92,7 @@ public class ExperienceWindow : MonoBehaviour
          StartStarWaveSequence(StaticData.PlayerLevel.Value);
          PlayerInfo.Set(PlayerInfo.Param.Experience, 0f);
          _isLevelUpped = true;
-         _deltaExp.Value -= tmpDelta;
+         _deltaExp.Value -= expLeftToLevel;
          _lastExp = 0;
          _expToLevel = Constants.ExpToLevel(StaticData.PlayerLevel.Value + 1);
          LevelFill.fillAmount = 0f;
@@ -195,13 +195,13 @@ public class ExperienceWindow : MonoBehaviour
 		}
     StarParticles.gameObject.SetActive(true);
     var color = Color.white;
-    var trans = Color.white;
-    trans.a = 0;
-    ExpbarLight.color=trans;
+    var transparent = Color.white;
+    transparent.a = 0;
+    ExpbarLight.color=transparent;
     _currentSequence.Append(ExpbarLight.DOColor(color, 0.5f));
     _currentSequence.Join(LevelFill.DOColor(Color.white, 0.5f));
     _currentSequence.Join(LevelFill.DOFillAmount(fillValue, 0.5f));
-    _currentSequence.Append(ExpbarLight.DOColor(trans, 0.5f));
+    _currentSequence.Append(ExpbarLight.DOColor(transparent, 0.5f));
     _currentSequence.Join(LevelFill.DOColor(_expBarFillBaseColor, 0.5f));
 
 	}
