@@ -92,7 +92,7 @@ public class CardChooseField : MonoBehaviour, IPointerClickHandler, IPointerEnte
 
         UpIcon.gameObject.SetActive(
             card.Type != Card.CardType.Skin && 
-            StaticData.CardsCollection[card.ID].Level != 12 &&
+            StaticData.CardsCollection[card.ID].Level != Constants.CARD_MAX_LEVEL &&
             StaticData.CardsCollection[card.ID].Count >= Constants.CARD_LEVEL_COUNT[StaticData.CardsCollection[card.ID].Level - 1]);
 
     }

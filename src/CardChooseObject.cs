@@ -78,7 +78,7 @@ public class CardChooseObject : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             LevelText.text = StaticData.CardsCollection[Card.ID].Level.ToString();
         }
 
-        if (StaticData.CardsCollection[Card.ID].Level == 12 || Card.Type == global::Card.CardType.Skin)
+        if (StaticData.CardsCollection[Card.ID].Level == Constants.CARD_MAX_LEVEL || Card.Type == global::Card.CardType.Skin)
         {
             BarFill.sprite = _cardEquipWindow.FullBar;
             BarFill.fillAmount = 1;
