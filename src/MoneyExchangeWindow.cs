@@ -103,19 +103,19 @@ public class MoneyExchangeWindow : MonoBehaviour
         _onEnoughtMoney = onEnoughtMoney;
         HeadText.text = title;
         Message.text = message;
-        int price2 = (int)(_price.Value * Constants.MONEY_EXCHANGE_KOEF);
-        if (price2 < 1) price2++;
-        PriceText.text = price2.ToString();
+        int goldPrice = (int)(_price.Value * Constants.MONEY_EXCHANGE_KOEF);
+        if (goldPrice < 1) goldPrice++;
+        PriceText.text = goldPrice.ToString();
         Show();
     }
 
     public void Buy()
     {
-        int price = (int)(_price.Value * Constants.MONEY_EXCHANGE_KOEF);
-        if (price < 1) price++;
-        if (PlayerInfo.Check(PlayerInfo.Param.PremiumMoney, price))
+        int goldPrice = (int)(_price.Value * Constants.MONEY_EXCHANGE_KOEF);
+        if (goldPrice < 1) goldPrice++;
+        if (PlayerInfo.Check(PlayerInfo.Param.PremiumMoney, goldPrice))
         {
-            PlayerInfo.Add(PlayerInfo.Param.PremiumMoney, -price);
+            PlayerInfo.Add(PlayerInfo.Param.PremiumMoney, -goldPrice);
             if (_onBuy != null) _onBuy();
             Hide();
         }
