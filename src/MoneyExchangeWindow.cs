@@ -18,7 +18,7 @@ public class MoneyExchangeWindow : MonoBehaviour
     public Action OnHide;
     private CanvasGroup _canvasGroup;
     private Price _price;
-    Action _onBuy, _onEnoughtMoney;
+    Action _onBuy, _onNotEnoughGold;
     private static void GenerateWindow()
     {
         instance = FindObjectOfType<MoneyExchangeWindow>();
@@ -78,29 +78,29 @@ public class MoneyExchangeWindow : MonoBehaviour
         isActive = false;
     }
 
-    public static void Show(string title, string message, Price price, Action onBuy, Action onEnoughtMoney = null)
+    public static void Show(string title, string message, Price price, Action onBuy, Action onNotEnoughGold = null)
     {
         if (instance == null)
         {
             GenerateWindow();
         }
-        instance.ShowWindow(title, message, price, onBuy, onEnoughtMoney);
+        instance.ShowWindow(title, message, price, onBuy, onNotEnoughGold);
     }
 
-    public static void Show(Price price, Action onBuy, Action onEnoughtMoney = null)
+    public static void Show(Price price, Action onBuy, Action onNotEnoughGold = null)
     {
         if (instance == null)
         {
             GenerateWindow();
         }
-        instance.ShowWindow(Localizator.s("no_money_message"), Localizator.s("BuyFor"), price, onBuy, onEnoughtMoney);
+        instance.ShowWindow(Localizator.s("no_money_message"), Localizator.s("BuyFor"), price, onBuy, onNotEnoughGold);
     }
 
-    private void ShowWindow(string title, string message, Price price, Action onBuy, Action onEnoughtMoney) 
+    private void ShowWindow(string title, string message, Price price, Action onBuy, Action onNotEnoughGold) 
     {
         _price = price;
         _onBuy = onBuy;
-        _onEnoughtMoney = onEnoughtMoney;
+        _onNotEnoughGold = onNotEnoughGold;
         HeadText.text = title;
         Message.text = message;
         int goldPrice = (int)(_price.Value * Constants.MONEY_EXCHANGE_KOEF);
@@ -121,7 +121,7 @@ public class MoneyExchangeWindow : MonoBehaviour
         }
         else
         {
-            if(_onEnoughtMoney != null) _onEnoughtMoney();
+            if(_onNotEnoughGold != null) _onNotEnoughGold();
             else PopupWindow.Show(Localizator.s("no_gold"), Localizator.s("no_gold_message"), 1, null, null);
             Hide();
         }

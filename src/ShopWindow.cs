@@ -287,7 +287,7 @@ public class ShopWindow : ShowHideMove
                         {
                             ChestBuyed(tmpChest);
                             RefreshChests();
-                        }, onEnoughtMoney: () =>
+                        }, onNotEnoughGold: () =>
                         {
                             PopupWindow.Show(Localizator.s("no_gold_message"), Localizator.s("no_gold_message_buy"), Localizator.s("yes").ToUpper(), Localizator.s("no").ToUpper(), 2,
                                 () =>
@@ -356,7 +356,7 @@ public class ShopWindow : ShowHideMove
                         {
                             CardBuyed(tmpCard);
                             RefreshCards();
-                        }, onEnoughtMoney: () =>
+                        }, onNotEnoughGold: () =>
                         {
                             PopupWindow.Show(Localizator.s("no_gold_message"), Localizator.s("no_gold_message_buy"), Localizator.s("yes").ToUpper(), Localizator.s("no").ToUpper(), 2,
                                 () =>
