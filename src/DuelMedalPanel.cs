@@ -7,12 +7,12 @@ public class DuelMedalPanel : MonoBehaviour {
 
   void Start () {
     StaticData.CheckDuelGames();
-    int batteCount=0;
+    int battleCount=0;
     for(int i=1;i<=3;i++)
     {
-      batteCount+=SPlayerPrefs.GetInt("Duel_"+i+"_played",0);
+      battleCount+=SPlayerPrefs.GetInt("Duel_"+i+"_played",0);
       WonCount[i-1].text= SPlayerPrefs.GetInt("Duel_"+i+"_won",0).ToString();
     }
-    BattleCount.text=batteCount.ToString();
+    BattleCount.text=battleCount.ToString();
   }
 }
