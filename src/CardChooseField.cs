@@ -92,7 +92,7 @@ public class CardChooseField : MonoBehaviour, IPointerClickHandler, IPointerEnte
 
         UpIcon.gameObject.SetActive(
             card.Type != Card.CardType.Skin && 
-            StaticData.CardsCollection[card.ID].Level != 12 &&
+            StaticData.CardsCollection[card.ID].Level != Constants.CARD_MAX_LEVEL &&
             StaticData.CardsCollection[card.ID].Count >= Constants.CARD_LEVEL_COUNT[StaticData.CardsCollection[card.ID].Level - 1]);
 
     }
@@ -175,13 +175,13 @@ public class CardChooseField : MonoBehaviour, IPointerClickHandler, IPointerEnte
                 {
                     try
                     {
-                        AdsRewardCrutch _AdsRewardCrutch = AdsRewardCrutch.CreateAdsRewardCrutch(() =>
+                        AdsRewardCrutch rewardCrutch = AdsRewardCrutch.CreateAdsRewardCrutch(() =>
                         {
                             _cardEquipWindow.UnblockAdSlot();
 
                             Show(FieldState.Empty);
                         });
-                        _AdsRewardCrutch.SetAdsRewardShowed(val);
+                        rewardCrutch.SetAdsRewardShowed(val);
                     }
                     catch (System.Exception e)
                     {

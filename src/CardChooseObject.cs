@@ -78,7 +78,7 @@ public class CardChooseObject : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             LevelText.text = StaticData.CardsCollection[Card.ID].Level.ToString();
         }
 
-        if (StaticData.CardsCollection[Card.ID].Level == 12 || Card.Type == global::Card.CardType.Skin)
+        if (StaticData.CardsCollection[Card.ID].Level == Constants.CARD_MAX_LEVEL || Card.Type == global::Card.CardType.Skin)
         {
             BarFill.sprite = _cardEquipWindow.FullBar;
             BarFill.fillAmount = 1;
@@ -202,9 +202,9 @@ public class CardChooseObject : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     {
         if ((eventData.position - _clickDistancePoint).magnitude < 5 && Card != null)
         {
-            bool showedCard = !StaticData.ShowedBoughtCards[Card.ID];
+            bool wasNew = !StaticData.ShowedBoughtCards[Card.ID];
             CardInfoWindow.ShowStatic(Card);
-            if (showedCard)
+            if (wasNew)
             {
                 _cardEquipWindow.Show();
             }

@@ -141,25 +141,25 @@ public class CardEquipWindow : ShowHideMove
 			SolbetiaTutorial.instantiate.Step = 4;
 			_adSlotUnblock = true;
 		}
-		int num = 0;
+		int cardIndex = 0;
 		for (int i = 0; i < StaticData.CardsCollection.Count; i++)
 		{
 			if (StaticData.CardsCollection[i].Bought)
 			{
-				_cards[num++].Show(CardList.Cards[i]);
+				_cards[cardIndex++].Show(CardList.Cards[i]);
 			}
 		}
-		while (num < _cards.Count)
+		while (cardIndex < _cards.Count)
 		{
-			_cards[num++].Hide();
+			_cards[cardIndex++].Hide();
 		}
-		int num2 = 0;
-		int num3 = Constants.WEAPON_SLOTS_LEVEL.Count((int x) => x >= 0 && x <= StaticData.PlayerLevel.Value);
-		while (num2 < num3)
+		int slotIndex = 0;
+		int openSlotCount = Constants.WEAPON_SLOTS_LEVEL.Count(x => x >= 0 && x <= StaticData.PlayerLevel.Value);
+		while (slotIndex < openSlotCount)
 		{
-			_cardSlots[num2++].Show(CardChooseField.FieldState.Empty);
+			_cardSlots[slotIndex++].Show(CardChooseField.FieldState.Empty);
 		}
-		_cardSlots[num2++].Show((!_adSlotUnblock) ? CardChooseField.FieldState.Adunlock : CardChooseField.FieldState.Empty);
+		_cardSlots[slotIndex++].Show((!_adSlotUnblock) ? CardChooseField.FieldState.Adunlock : CardChooseField.FieldState.Empty);
 		if (!_adSlotUnblock)
 		{
 			Amplitude.Instance.logEvent("Video Ad Button Showed", new Dictionary<string, object>
@@ -169,7 +169,7 @@ public class CardEquipWindow : ShowHideMove
 					1
 				}
 			});
-			if (StaticData.EquipedCards.Count > num3)
+			if (StaticData.EquipedCards.Count > openSlotCount)
 			{
 				if (CardList.Cards[StaticData.EquipedCards[StaticData.EquipedCards.Count - 1]].Type == Card.CardType.Weapon && IsMustHaveWeapon(CardList.Cards[StaticData.EquipedCards[StaticData.EquipedCards.Count - 1]].WeaponType))
 				{
@@ -185,17 +185,17 @@ public class CardEquipWindow : ShowHideMove
 		{
 			if (Constants.WEAPON_SLOTS_LEVEL[j] > StaticData.PlayerLevel.Value)
 			{
-				_cardSlots[num2++].Show(CardChooseField.FieldState.Lock, Constants.WEAPON_SLOTS_LEVEL[j]);
+				_cardSlots[slotIndex++].Show(CardChooseField.FieldState.Lock, Constants.WEAPON_SLOTS_LEVEL[j]);
 			}
 		}
-		int num4 = 0;
-		int[] array = StaticData.EquipedCards.ToArray();
-		for (int k = 0; k < array.Length; k++)
+		int filledSlotIndex = 0;
+		int[] equipedCards = StaticData.EquipedCards.ToArray();
+		for (int k = 0; k < equipedCards.Length; k++)
 		{
-			CardChooseObject cardChooseObject = _cards.FirstOrDefault((CardChooseObject x) => x.Card.ID == array[k]);
-			if (cardChooseObject != null && _cardSlots[num4].State == CardChooseField.FieldState.Empty)
+			CardChooseObject cardChooseObject = _cards.FirstOrDefault(x => x.Card.ID == equipedCards[k]);
+			if (cardChooseObject != null && _cardSlots[filledSlotIndex].State == CardChooseField.FieldState.Empty)
 			{
-				CardPutToSlot(cardChooseObject, _cardSlots[num4++]);
+				CardPutToSlot(cardChooseObject, _cardSlots[filledSlotIndex++]);
 			}
 		}
 		Refresh();
@@ -294,22 +294,22 @@ public class CardEquipWindow : ShowHideMove
 
 	public void SortPull()
 	{
-		int num = 1;
-		int length = Enum.GetValues(typeof(Card.CardType)).Length;
-		for (int i = 0; i < length; i++)
+		int siblingIndex = 1;
+		int typeCount = Enum.GetValues(typeof(Card.CardType)).Length;
+		for (int i = 0; i < typeCount; i++)
 		{
 			Card.CardType type = (Card.CardType)i;
 			if (type == Card.CardType.Weapon)
 			{
-				int length2 = Enum.GetValues(typeof(Weapon.WeaponPlace)).Length;
-				for (int j = 0; j < length2; j++)
+				int placeCount = Enum.GetValues(typeof(Weapon.WeaponPlace)).Length;
+				for (int j = 0; j < placeCount; j++)
 				{
 					Weapon.WeaponPlace place = (Weapon.WeaponPlace)j;
 					for (int k = 0; k < _cards.Count; k++)
 					{
 						if (_cards[k].CardSlot == null && _cards[k].Card != null && _cards[k].Card.Type == type && WeaponList.WeaponPlace(_cards[k].Card.WeaponType) == place)
 						{
-							_cards[k].transform.SetSiblingIndex(num++);
+							_cards[k].transform.SetSiblingIndex(siblingIndex++);
 						}
 					}
 				}
@@ -319,7 +319,7 @@ public class CardEquipWindow : ShowHideMove
 			{
 				if (_cards[l].CardSlot == null && _cards[l].Card != null && _cards[l].Card.Type == type)
 				{
-					_cards[l].transform.SetSiblingIndex(num++);
+					_cards[l].transform.SetSiblingIndex(siblingIndex++);
 				}
 			}
 		}
@@ -353,23 +353,23 @@ public class CardEquipWindow : ShowHideMove
 					_mouseOnSlot.WaveIcon();
 					return;
 				}
-				if (_cardSlots.Any((CardChooseField t) => (t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && ((IsMustHaveWeapon(t.CardObject.Card.WeaponType) && t != _mouseOnSlot) || (cardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(cardObject.Card.WeaponType))))))
+				if (_cardSlots.Any(t => (t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && ((IsMustHaveWeapon(t.CardObject.Card.WeaponType) && t != _mouseOnSlot) || (cardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(cardObject.Card.WeaponType))))))
 				{
 					if (cardObject.Card.Type == Card.CardType.Skin)
 					{
-						if (_cardSlots.Any((CardChooseField x) => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin))
+						if (_cardSlots.Any(x => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin))
 						{
 							CardReturnToPull(cardObject);
 							ShakeCardObject(cardObject.transform);
-							ShakeCardObject(_cardSlots.First((CardChooseField x) => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin).transform, 1);
+							ShakeCardObject(_cardSlots.First(x => x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Skin).transform, 1);
 							return;
 						}
 					}
-					if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
+					if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
 					{
 						CardReturnToPull(cardObject);
 						ShakeCardObject(cardObject.transform);
-						ShakeCardObject(_cardSlots.First((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
+						ShakeCardObject(_cardSlots.First(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
 						return;
 					}
 					if (_mouseOnSlot.CardObject != null)
@@ -381,28 +381,28 @@ public class CardEquipWindow : ShowHideMove
 					return;
 				}
 			}
-			if (_cardSlots.Count((CardChooseField x) => x.State == CardChooseField.FieldState.Empty && x.CardObject == null) == 0)
+			if (_cardSlots.Count(x => x.State == CardChooseField.FieldState.Empty && x.CardObject == null) == 0)
 			{
 				CardReturnToPull(cardObject);
 				ShakeCardObject(cardObject.transform);
 			}
-			else if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
+			else if (cardObject.Card.Type == Card.CardType.Weapon && _cardSlots.Any(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place))
 			{
 				CardReturnToPull(cardObject);
 				ShakeCardObject(cardObject.transform);
-				ShakeCardObject(_cardSlots.First((CardChooseField t) => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
+				ShakeCardObject(_cardSlots.First(t => t.CardObject != null && t.CardObject.Card.Type == Card.CardType.Weapon && WeaponList.Items[t.CardObject.Card.WeaponType].Place == WeaponList.Items[cardObject.Card.WeaponType].Place).transform, 1);
 			}
 			else
 			{
-				CardChooseField cardChooseField = _cardSlots.First((CardChooseField x) => x.State == CardChooseField.FieldState.Empty && x.CardObject == null);
-				CardPutToSlot(cardObject, cardChooseField);
-				cardChooseField.WaveIcon();
+				CardChooseField emptySlot = _cardSlots.First(x => x.State == CardChooseField.FieldState.Empty && x.CardObject == null);
+				CardPutToSlot(cardObject, emptySlot);
+				emptySlot.WaveIcon();
 			}
 			return;
 		}
 		if (_mouseOnPull == CardPull.gameObject)
 		{
-			if (_cardSlots.Any((CardChooseField x) => x != cardObject.CardSlot && x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(x.CardObject.Card.WeaponType)))
+			if (_cardSlots.Any(x => x != cardObject.CardSlot && x.CardObject != null && x.CardObject.Card.Type == Card.CardType.Weapon && IsMustHaveWeapon(x.CardObject.Card.WeaponType)))
 			{
 				CardReturnToPull(cardObject);
 				TypeButtonSignal(ConvertCardToShowType(cardObject.Card));
@@ -450,12 +450,12 @@ public class CardEquipWindow : ShowHideMove
 			StaticData.EquipedCards.Remove(cardObject.Card.ID);
 			StaticData.FavoriteCards.Update(cardObject.Card.ID);
 		}
-		string text = string.Empty;
+		string equipedList = string.Empty;
 		for (int i = 0; i < StaticData.EquipedCards.Count; i++)
 		{
-			text = text + StaticData.EquipedCards[i] + ", ";
+			equipedList = equipedList + StaticData.EquipedCards[i] + ", ";
 		}
-		Debug.Log("StaticData.Equiped: " + text);
+		Debug.Log("StaticData.Equiped: " + equipedList);
 		_tankSkin.Refresh();
 		Refresh();
 	}
@@ -478,12 +478,12 @@ public class CardEquipWindow : ShowHideMove
 		{
 			StaticData.EquipedCards.Add(cardObject.Card.ID);
 		}
-		string text = string.Empty;
+		string equipedList = string.Empty;
 		for (int i = 0; i < StaticData.EquipedCards.Count; i++)
 		{
-			text = text + StaticData.EquipedCards[i] + ", ";
+			equipedList = equipedList + StaticData.EquipedCards[i] + ", ";
 		}
-		Debug.Log("StaticData.Equiped: " + text);
+		Debug.Log("StaticData.Equiped: " + equipedList);
 		_tankSkin.Refresh();
 	}
 
@@ -613,9 +613,9 @@ public class CardEquipWindow : ShowHideMove
 		}
 		for (int i = 0; i < 10; i++)
 		{
-			float num = 1f - 0.1f * (float)(i - 1);
-			float num2 = 1f - 0.07f * (float)(i - 1);
-			sequence.Append(cardObjectTransform.DOLocalRotate(ShakeAngle * num * (float)((i % 2 != 0) ? (-1) : 1), 0.1f * num2));
+			float dx = 1f - 0.1f * (i - 1);
+			float dt = 1f - 0.07f * (i - 1);
+			sequence.Append(cardObjectTransform.DOLocalRotate(ShakeAngle * dx * ((i % 2 != 0) ? (-1) : 1), 0.1f * dt));
 		}
 		sequence.OnComplete(delegate
 		{
