@@ -100,7 +100,7 @@ public class BulletBase : MonoBehaviour
         this._damage = damage;
         this._senderFaction = senderFaction;
         RaycastHit hit;
-        if (Utils.TCPRaycast(startPos, _velocity, out hit, 50f, 122625))
+        if (Utils.TCPRaycast(startPos, _velocity, out hit, 50f, Constants.HIT_LAYER_MASK))
         {
             Hit(hit.collider.gameObject.GetComponent<DestroybleObject>(), hit.point);
             return;
@@ -152,7 +152,7 @@ public class BulletBase : MonoBehaviour
     {
         RaycastHit hit;
         Vector3 dir = _nextPosition - transform.position;
-        if (Physics.Raycast(transform.position, dir, out hit, dir.magnitude, 122625))
+        if (Physics.Raycast(transform.position, dir, out hit, dir.magnitude, Constants.HIT_LAYER_MASK))
         {
             Hit(hit.collider.gameObject.GetComponent<DestroybleObject>(), hit.point);
             return true;

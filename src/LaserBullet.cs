@@ -77,7 +77,7 @@ public class LaserBullet : BulletBase {
         _senderFaction = senderFaction;
 
         RaycastHit hit;
-        if (Utils.TCPRaycast(startPos, _velocity, out hit, 50.0f, 122625)) {
+        if (Utils.TCPRaycast(startPos, _velocity, out hit, 50.0f, Constants.HIT_LAYER_MASK)) {
             Hit(hit.collider.gameObject.GetComponent<DestroybleObject>(), hit.point);
 
             if (!Penetrate) {
@@ -127,13 +127,13 @@ public class LaserBullet : BulletBase {
         if (Penetrate) {
             pos = transform.position + _velocity.normalized * 2000;
 
-            RaycastHit[] hits = Physics.RaycastAll(transform.position, _velocity, 2000, 122625);
+            RaycastHit[] hits = Physics.RaycastAll(transform.position, _velocity, 2000, Constants.HIT_LAYER_MASK);
             for (int i = 0; i < hits.Length; i++) {
                 Hit(hits[i].collider.gameObject.GetComponent<DestroybleObject>(), hits[i].point);
             }
         } else {
             RaycastHit hit;
-            if (Physics.Raycast(transform.position, _velocity, out hit, 2000, 122625)) {
+            if (Physics.Raycast(transform.position, _velocity, out hit, 2000, Constants.HIT_LAYER_MASK)) {
                 pos = hit.point;
                 Hit(hit.collider.gameObject.GetComponent<DestroybleObject>(), hit.point);
             } else {

@@ -76,11 +76,11 @@ public class WeaponCursorObject : MonoBehaviour
     {
         RaycastHit hit;
         float distance = 1000;//Default distance
-        if (Utils.TCPRaycast(_target.position, _target.forward, out hit, 50f, 18689))
+        if (Utils.TCPRaycast(_target.position, _target.forward, out hit, 50f, Constants.TARGET_LAYER_MASK))
         {
             distance = 0;
         }
-        else if (Physics.Raycast(_target.position, _target.forward, out hit, distance, 18689))
+        else if (Physics.Raycast(_target.position, _target.forward, out hit, distance, Constants.TARGET_LAYER_MASK))
         {
             distance = hit.distance;
         }
