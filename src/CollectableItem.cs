@@ -32,7 +32,7 @@ public class CollectableItem : MonoBehaviour {
     }
 
     void OnCollisionEnter(Collision collision) {
-        if (collision.gameObject.layer == 0 || collision.gameObject.layer == 14) {
+        if (collision.gameObject.layer == Constants.DEFAULT || collision.gameObject.layer == Constants.TREE_LAYER) {
             if (_rigidbody != null) {
                 Destroy(_rigidbody);
             }

@@ -70,21 +70,21 @@ public abstract class DestroybleObject : MonoBehaviour {
     }
 
     protected virtual void OnTriggerEnter(Collider collider) {
-        if (collider.gameObject.layer == 18) {
+        if (collider.gameObject.layer == Constants.WORLD_BORDER) {
             WorldBorder b = collider.GetComponent<WorldBorder>();
             if (b != null && b.Type == WorldBorder.BorderType.Death) {
                 Hit(1000000, transform.position, Vector3.zero);
             }
             return;
         }
-        if (collider.gameObject.layer == 13) {
+        if (collider.gameObject.layer == Constants.MISSION_LAYER) {
             GameController.ObjectInWaypoint(this, collider, true);
             return;
         }
     }
 
     protected virtual void OnTriggerExit(Collider collider) {
-        if (collider.gameObject.layer == 13) {
+        if (collider.gameObject.layer == Constants.MISSION_LAYER) {
             GameController.ObjectInWaypoint(this, collider, false);
             return;
         }
