@@ -113,7 +113,7 @@ public class ExplosionController : MonoBehaviour
     {
         if (force == 0)
             return;
-        ExplosionRange = force * 0.00001f;
+        ExplosionRange = force * Constants.EXPLOSION_FORCE_DAMPING;
         if (weaponType == Weapon.WeaponType.Mortar)
         {
             ExplosionRange *= 70;
@@ -132,8 +132,7 @@ public class ExplosionController : MonoBehaviour
         for (int i = 0; i < destroybleObjects.Count; i++)
         {
             var target = destroybleObjects[i];
-            var t = destroybleObjects[i];
-            MakeExplosionSingle(target, t.center, position, force, damage, faction, sender, weaponType);
+            MakeExplosionSingle(target, target.center, position, force, damage, faction, sender, weaponType);
         }
     }
 
@@ -142,15 +141,14 @@ public class ExplosionController : MonoBehaviour
         for (int i = 0; i < destroybleObjects.Count; i++)
         {
             var target = destroybleObjects[i];
-            var t = destroybleObjects[i];
-            MakeExplosionSingle(target, t.transform.position, position, force, damage, faction, sender, weaponType);
+            MakeExplosionSingle(target, target.transform.position, position, force, damage, faction, sender, weaponType);
         }
     }
 
     public static void MakeExplosionSingle<T>(T target, Vector3 targetPosition, Vector3 position, float force, float damage = 0, DestroybleObject.Faction faction = DestroybleObject.Faction.Friend, DestroybleObject sender = null, Weapon.WeaponType weaponType = Weapon.WeaponType.None) where T : DestroybleObject
     {
-        var v = targetPosition - position;
-        if (v.magnitude < ExplosionRange)
+        var direction = targetPosition - position;
+        if (direction.magnitude < ExplosionRange)
         {
             if (target.rigidbody != null)
             {
@@ -161,7 +159,7 @@ public class ExplosionController : MonoBehaviour
                 if ((target.faction == DestroybleObject.Faction.Friend && faction == DestroybleObject.Faction.Friend) ||
                     (target.faction == DestroybleObject.Faction.Enemy && faction == DestroybleObject.Faction.Enemy))
                     return;
-                target.Hit(damage * (1 - v.magnitude / ExplosionRange), target.transform.position, v, sender, weaponType);
+                target.Hit(damage * (1 - direction.magnitude / ExplosionRange), target.transform.position, direction, sender, weaponType);
             }
         }
     }
