@@ -74,7 +74,7 @@ public class FightUI : MonoBehaviour {
 		HealthText.text = _mechController.GetHealth().ToString();
 
 		TankRecover.Init(_mechController.rigidbody, MoveControl, _worldController.StartPosition);
-		AutoTargetController.SetTargettingTransform(CameraControll.CameraTransform, 300f * GameController.BonusManager.GetBonus(Bonus.BonusType.Tank_AutotargetDistance, Weapon.WeaponPlace.Machinegun));
+		AutoTargetController.SetTargettingTransform(CameraControll.CameraTransform, Constants.AUTOTARGET_DISTANCE * GameController.BonusManager.GetBonus(Bonus.BonusType.Tank_AutotargetDistance, Weapon.WeaponPlace.Machinegun));
 		AutoTargetController.ResetTarget();
 		AutotargetSupport.Init(AutoTargetController, this);
 		MissionInfoPanel.Init(_worldController.GameController.WorldMissionController);
