@@ -179,7 +179,7 @@ using DG.Tweening;
                         }
 
 
-                        var offset = x*0.03f*firePoint.right + y*0.03f*firePoint.up;
+                        var offset = x*Constants.SHOTGUN_SCATTER*firePoint.right + y*Constants.SHOTGUN_SCATTER*firePoint.up;
                         BulletController.Launch(CurrentWeapons[Weapon.WeaponPlace.Machinegun].BulletsType, pos,
                             pos + firePoint.forward + offset, _weaponDamage[Weapon.WeaponPlace.Machinegun],
                             _machine.faction, _weaponBulletSpeed[Weapon.WeaponPlace.Machinegun], _machine, CurrentWeapons[Weapon.WeaponPlace.Machinegun].Type);
@@ -304,7 +304,7 @@ using DG.Tweening;
                 if (_shootEffect[Weapon.WeaponPlace.Action] != null)
                 {
                     _shootEffect[Weapon.WeaponPlace.Action].gameObject.SetActive(false);
-                    _shootEffect[Weapon.WeaponPlace.Action].GetComponent<ForceField>().Show(transform.transform,
+                    _shootEffect[Weapon.WeaponPlace.Action].GetComponent<ForceField>().Show(transform,
                         _weaponDamage[Weapon.WeaponPlace.Action],
                         new Vector3(_weaponBulletSpeed[Weapon.WeaponPlace.Action],
                             _weaponBulletSpeed[Weapon.WeaponPlace.Action],
