@@ -28,7 +28,7 @@ using DG.Tweening;
             return _currentDelay[place] / _shotDelay[place];
         }
 
-        private bool _actionStateBool;
+        private bool _binocularsZoomed;
 
         public void Init(Transform targetingTransform, DestroybleObject machine, TankSkinController tankSkin)
         {
@@ -117,7 +117,7 @@ using DG.Tweening;
                     }
                 }
             }
-            _actionStateBool = false;
+            _binocularsZoomed = false;
             _initialized = true;
         }
 
@@ -131,7 +131,7 @@ using DG.Tweening;
             switch (weaponType)
             {
                 case Weapon.WeaponType.Shotgun:
-                    var mass = new Vector2[]
+                    var pelletGrid = new Vector2[]
                     {
                         new Vector2(0, 0), //center
                         new Vector2(1, 0), //center right
@@ -144,38 +144,38 @@ using DG.Tweening;
                         new Vector2(-1, -1) //mid down left
                     };
 
-                    var xMovement = _weaponBulletSpeed[Weapon.WeaponPlace.Machinegun] * Time.fixedDeltaTime*1.3f;
+                    var forwardStep = _weaponBulletSpeed[Weapon.WeaponPlace.Machinegun] * Time.fixedDeltaTime*1.3f;
                     
-                    for (var i = 0; i < mass.Length; i++)
+                    for (var i = 0; i < pelletGrid.Length; i++)
                     {
-                        var pos = mass[i].x*firePoint.right + (mass[i].y + 1)*firePoint.up;
+                        var pos = pelletGrid[i].x*firePoint.right + (pelletGrid[i].y + 1)*firePoint.up;
                         pos *= 0.2f;
                         pos += firePoint.position;
                         float x, y;
-                        if (mass[i].x == 0 && mass[i].y == 0)
+                        if (pelletGrid[i].x == 0 && pelletGrid[i].y == 0)
                         {
                             x = Random.Range(-1.0f, 1.0f);
                             y = Random.Range(-1.0f, 1.0f);
                         }
-                        else if (mass[i].x == 0)
+                        else if (pelletGrid[i].x == 0)
                         {
                             x = Random.Range(-1.0f, 1.0f);
                             //restrict line case y cannot be lesser than x
-                            y = Random.Range(Mathf.Abs(x), 1.0f)*Mathf.Sign(mass[i].y);
-                            pos += firePoint.forward*xMovement;
+                            y = Random.Range(Mathf.Abs(x), 1.0f)*Mathf.Sign(pelletGrid[i].y);
+                            pos += firePoint.forward*forwardStep;
                         }
-                        else if (mass[i].y == 0)
+                        else if (pelletGrid[i].y == 0)
                         {
                             y = Random.Range(-1.0f, 1.0f);
                             //restrict line case x cannot be lesser than y
-                            x = Random.Range(Mathf.Abs(y), 1.0f)*Mathf.Sign(mass[i].x);
-                            pos += firePoint.forward*xMovement;
+                            x = Random.Range(Mathf.Abs(y), 1.0f)*Mathf.Sign(pelletGrid[i].x);
+                            pos += firePoint.forward*forwardStep;
                         }
                         else
                         {
-                            x = Random.Range(mass[i].x != 1 ? -1.0f : 0.0f, mass[i].x != -1 ? 1.0f : 0.0f);
-                            y = Random.Range(mass[i].y != 1 ? -1.0f : 0.0f, mass[i].y != -1 ? 1.0f : 0.0f);
-                            pos += firePoint.forward*xMovement*2;
+                            x = Random.Range(pelletGrid[i].x != 1 ? -1.0f : 0.0f, pelletGrid[i].x != -1 ? 1.0f : 0.0f);
+                            y = Random.Range(pelletGrid[i].y != 1 ? -1.0f : 0.0f, pelletGrid[i].y != -1 ? 1.0f : 0.0f);
+                            pos += firePoint.forward*forwardStep*2;
                         }
 
 
@@ -227,19 +227,19 @@ using DG.Tweening;
             var firePoint = _tankSkin.WeaponObject[Weapon.WeaponPlace.SpecialGun].FirePoint;
             if (CurrentWeapons[Weapon.WeaponPlace.SpecialGun].Autotarget)
             {
-                MapActiveObject trg = null;
+                MapActiveObject target = null;
                 if (_fightUi != null)
                 {
-                    trg = _fightUi.AutoTargetController.PlayerCurrentTarget;
+                    target = _fightUi.AutoTargetController.PlayerCurrentTarget;
                 }
                 else
                 {
-                    trg = AutoTargetController.CheckTargetByTransform(_targetingTransform, _machine.faction);
+                    target = AutoTargetController.CheckTargetByTransform(_targetingTransform, _machine.faction);
                 }
-                if (trg != null)
+                if (target != null)
                 {
                     
-                    BulletController.Launch(CurrentWeapons[Weapon.WeaponPlace.SpecialGun].BulletsType, firePoint.position, trg,
+                    BulletController.Launch(CurrentWeapons[Weapon.WeaponPlace.SpecialGun].BulletsType, firePoint.position, target,
                         _weaponDamage[Weapon.WeaponPlace.SpecialGun],
                         _machine.faction, _weaponBulletSpeed[Weapon.WeaponPlace.SpecialGun], _machine, CurrentWeapons[Weapon.WeaponPlace.SpecialGun].Type);
                 }
@@ -279,7 +279,7 @@ using DG.Tweening;
                 case Weapon.WeaponType.Binoculars:
                     if (_cameraControll == null)
                         break;
-                    if (_actionStateBool)
+                    if (_binocularsZoomed)
                     {
                         _actionTween = DOTween.To(() => _cameraControll.CameraZoom, x => _cameraControll.CameraZoom = x,
                             1.0f, 1);
@@ -291,8 +291,8 @@ using DG.Tweening;
                         
                     }
 
-                    _actionStateBool = !_actionStateBool;
-                    _currentDelay[Weapon.WeaponPlace.Action] = !_actionStateBool ? 0.5f : 0.25f;
+                    _binocularsZoomed = !_binocularsZoomed;
+                    _currentDelay[Weapon.WeaponPlace.Action] = !_binocularsZoomed ? 0.5f : 0.25f;
                     break;
                 case Weapon.WeaponType.EMS:
                     CheckPowerOff(transform.position, _weaponBulletSpeed[Weapon.WeaponPlace.Action],
