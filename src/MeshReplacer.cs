@@ -9,9 +9,9 @@ public class MeshReplacer : MonoBehaviour
     public void Replace()
     {
         Dictionary<string, GameObject> treePrefabs = new Dictionary<string, GameObject>();
-        foreach (GameObject t in Prefabs)
+        foreach (GameObject prefab in Prefabs)
         {
-            treePrefabs.Add(t.GetComponent<MeshFilter>().sharedMesh.name, t);
+            treePrefabs.Add(prefab.GetComponent<MeshFilter>().sharedMesh.name, prefab);
         }
         List<GameObject> trees = new List<GameObject>();
         for (int i = 0; i < transform.childCount; i++)
@@ -19,18 +19,18 @@ public class MeshReplacer : MonoBehaviour
             MeshFilter mF = transform.GetChild(i).GetComponent<MeshFilter>();
             if (mF == null || !treePrefabs.ContainsKey(mF.sharedMesh.name.Split(' ')[0]))
                 continue;
-            GameObject g = (GameObject)Instantiate(treePrefabs[mF.sharedMesh.name.Split(' ')[0]]);
-            if (g == null)
+            GameObject tree = Instantiate(treePrefabs[mF.sharedMesh.name.Split(' ')[0]]);
+            if (tree == null)
                 continue;
-            g.transform.position = mF.transform.position;
-            g.transform.eulerAngles = mF.transform.eulerAngles;
-            g.transform.localScale = mF.transform.localScale;
-            g.transform.parent = null;
-            trees.Add(g);
+            tree.transform.position = mF.transform.position;
+            tree.transform.eulerAngles = mF.transform.eulerAngles;
+            tree.transform.localScale = mF.transform.localScale;
+            tree.transform.parent = null;
+            trees.Add(tree);
         }
-        foreach (GameObject g in trees)
+        foreach (GameObject tree in trees)
         {
-            g.transform.parent = transform;
+            tree.transform.parent = transform;
         }
     }
 
