@@ -10,17 +10,17 @@ public class LaserBullet : BulletBase {
 
     public bool Penetrate;
 
-    private DG.Tweening.Color2 _startColor;
-    private DG.Tweening.Color2 _endColor;
+    private Color2 _startColor;
+    private Color2 _endColor;
 
-    DG.Tweening.Tween _fadeTween;
+    Tween _fadeTween;
 
     public override void Init(BulletController bulletController) {
         _bulletController = bulletController;
         if (LineRenderer == null) {
             LineRenderer = GetComponent<LineRenderer>();
         }
-        if (_startColor.Equals(new DG.Tweening.Color2())) {
+        if (_startColor.Equals(new Color2())) {
             _startColor.ca = LineRenderer.startColor;
             _startColor.cb = LineRenderer.endColor;
         }
