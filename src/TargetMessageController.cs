@@ -56,7 +56,7 @@ public class TargetMessageController : MonoBehaviour
 
     private MapActiveObject 
         _currentTarget,
-        _raycastMapActiveObject;
+        _autoAimTarget;
 
     private ListIterator<TargetMessageReward>
         _targetMessageIterator;
@@ -72,7 +72,7 @@ public class TargetMessageController : MonoBehaviour
         Message.alpha = 0;
         Target.alpha = 0;
         _currentTarget = null;
-        _raycastMapActiveObject = null;
+        _autoAimTarget = null;
         if (_showSequence != null)
         {
             _showSequence.Kill();
@@ -248,8 +248,8 @@ public class TargetMessageController : MonoBehaviour
         {
             return;
         }
-        _raycastMapActiveObject = _autoTargetController.PlayerCurrentTarget;
-        if (_raycastMapActiveObject != _currentTarget)
+        _autoAimTarget = _autoTargetController.PlayerCurrentTarget;
+        if (_autoAimTarget != _currentTarget)
         {
             Refreshtarget();
             if (_currentTarget == null)
@@ -272,7 +272,7 @@ public class TargetMessageController : MonoBehaviour
 
     private void Refreshtarget()
     {
-        _currentTarget = _raycastMapActiveObject;
+        _currentTarget = _autoAimTarget;
         if (_currentTarget == null)
         {
             return;
