@@ -112,8 +112,7 @@ public class TargetMessageReward : MonoBehaviour
 
     private void RefreshPosition()
     {
-        float distance;
-        distance = ((WorldController.PlayerMachine.center - _targetPosition)).magnitude;
+        float distance = (WorldController.PlayerMachine.center - _targetPosition).magnitude;
         _myTransform.anchoredPosition = _fightUi.GetScreenPosition(_targetPosition);
         float scale = 1 - 0.3f * (distance / 1000);// Value between 0.7 and 1
         if (scale < 0.7f)
