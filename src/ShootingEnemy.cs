@@ -78,8 +78,8 @@ public class ShootingEnemy : MonoBehaviour
                 {
                     //проверка на видимость цели
                     RaycastHit hit;
-                    if (Physics.Raycast(_myMapActiveObject.center, direction, out hit, AttackRadius, 18689)
-                        || Physics.Raycast(_myMapActiveObject.center + direction.normalized * 5, direction, out hit, AttackRadius, 18689))
+                    if (Physics.Raycast(_myMapActiveObject.center, direction, out hit, AttackRadius, Constants.TARGET_LAYER_MASK)
+                        || Physics.Raycast(_myMapActiveObject.center + direction.normalized * 5, direction, out hit, AttackRadius, Constants.TARGET_LAYER_MASK))
                     {
                         if (_targetsList[i].HasCollider(hit.collider) && nearestDist > hit.distance)
                         {

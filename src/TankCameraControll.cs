@@ -102,7 +102,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
         {
             RaycastHit hit;
             float range = 1000;
-            if (Physics.Raycast(_currentCamera.position, _currentCamera.forward, out hit, range, 18433))
+            if (Physics.Raycast(_currentCamera.position, _currentCamera.forward, out hit, range, Constants.CAMERA_HIT_LAYER_MASK))
             {
                 range = hit.distance;
             }
@@ -306,7 +306,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
     void CollisionCheck()
     {
         RaycastHit hit;
-        if (Physics.SphereCast(_followPosition, 0.1f, _currentCamera.position - _followPosition, out hit, _cameraDistance, 18433))
+        if (Physics.SphereCast(_followPosition, 0.1f, _currentCamera.position - _followPosition, out hit, _cameraDistance, Constants.CAMERA_HIT_LAYER_MASK))
         {
             _currentCamera.localPosition = _cameraBasePosition * (hit.distance / _cameraDistance);
         }
@@ -339,7 +339,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
     {
         RaycastHit hit;
         float range = 1000;
-        if (Physics.Raycast(targetingTransform.position, targetingTransform.forward, out hit, range, 18433))
+        if (Physics.Raycast(targetingTransform.position, targetingTransform.forward, out hit, range, Constants.CAMERA_HIT_LAYER_MASK))
         {
             range = hit.distance;
         }

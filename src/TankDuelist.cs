@@ -371,8 +371,8 @@ public class TankDuelist : MonoBehaviour, IVehicleControl
                 {
                     //проверка на видимость цели
                     RaycastHit hit;
-                    if (Physics.Raycast(_tankController.center, direction, out hit, SeekDistance, 18689)
-                        || Physics.Raycast(_tankController.center + direction.normalized * 5, direction, out hit, SeekDistance, 18689))
+                    if (Physics.Raycast(_tankController.center, direction, out hit, SeekDistance, Constants.TARGET_LAYER_MASK)
+                        || Physics.Raycast(_tankController.center + direction.normalized * 5, direction, out hit, SeekDistance, Constants.TARGET_LAYER_MASK))
                     {
                         if (targets[i].HasCollider(hit.collider) && nearestDist > hit.distance)
                         {
