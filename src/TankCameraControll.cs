@@ -101,7 +101,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
         get
         {
             RaycastHit hit;
-            float range = 1000;
+            float range = Constants.CAMERA_TARGET_DISTANCE;
             if (Physics.Raycast(_currentCamera.position, _currentCamera.forward, out hit, range, Constants.CAMERA_HIT_LAYER_MASK))
             {
                 range = hit.distance;
@@ -338,7 +338,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
     public static Vector3 GetTargetPoint(Transform targetingTransform)
     {
         RaycastHit hit;
-        float range = 1000;
+        float range = Constants.CAMERA_TARGET_DISTANCE;
         if (Physics.Raycast(targetingTransform.position, targetingTransform.forward, out hit, range, Constants.CAMERA_HIT_LAYER_MASK))
         {
             range = hit.distance;

@@ -52,7 +52,7 @@ public class TankController : MapActiveObject
 
     public void Init(FightUI fightUi, TankPhysics.GetMoveDirection moveControl, TankCameraControll cameraControll, List<int> equipedCards)
     {
-        MaxHealth = 100f * GameController.BonusManager.GetBonus(Bonus.BonusType.Tank_Health);
+        MaxHealth = Constants.TANK_MAX_HEALTH * GameController.BonusManager.GetBonus(Bonus.BonusType.Tank_Health);
         base.Init();
         _fightUI = fightUi;
         _tankSkin = GetComponent<TankSkinController>();
@@ -156,7 +156,7 @@ public class TankController : MapActiveObject
             _tankRevertTimer += Time.fixedDeltaTime;
             if (_tankRevertTimer > 1.5f)
             {
-                Hit(5f * Time.fixedDeltaTime, transform.position, Vector3.zero, string.Empty, this);
+                Hit(Constants.FLIP_DAMAGE_PER_SECOND * Time.fixedDeltaTime, transform.position, Vector3.zero, string.Empty, this);
             }
         }
         else
