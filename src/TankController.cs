@@ -96,10 +96,10 @@ public class TankController : MapActiveObject
         if (collision.collider == WorldController.Ground)
         {
             _grounded = true;
-            float imparts = collision.impulse.magnitude / 16000f;
-            if (imparts > 40f)
+            float imparts = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
+            if (imparts > Constants.FALL_DAMAGE_DAMPING)
             {
-                Hit((imparts - 40f) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty, this, Weapon.WeaponType.None);
+                Hit((imparts - Constants.FALL_DAMAGE_DAMPING) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty, this, Weapon.WeaponType.None);
             }
         }
         else
@@ -107,7 +107,7 @@ public class TankController : MapActiveObject
             DestroybleObject dest = collision.gameObject.GetComponent<DestroybleObject>();
             if (dest != null)
             {
-                float imparts = collision.impulse.magnitude / 16000f;
+                float imparts = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
                 bool isActive = false;
                 if (dest.faction != DestroybleObject.Faction.Friend && dest.rigidbody == null)
                 {
@@ -121,17 +121,17 @@ public class TankController : MapActiveObject
                         _physics.Rigidbody.AddForce(collision.impulse * -0.8f, ForceMode.Impulse);
                     }
                 }
-                if (imparts > 40f)
+                if (imparts > Constants.FALL_DAMAGE_DAMPING)
                 {
-                    Hit((imparts - 40f) * (isActive == false ? 0.2f : 0.08f), collision.contacts[0].point, collision.impulse, string.Empty, dest, Weapon.WeaponType.Ram);
+                    Hit((imparts - Constants.FALL_DAMAGE_DAMPING) * (isActive == false ? 0.2f : 0.08f), collision.contacts[0].point, collision.impulse, string.Empty, dest, Weapon.WeaponType.Ram);
                 }
             }
             else
             {
-                float imparts = collision.impulse.magnitude / 16000f;
-                if (imparts > 40f)
+                float imparts = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
+                if (imparts > Constants.FALL_DAMAGE_DAMPING)
                 {
-                    Hit((imparts - 40f) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty);
+                    Hit((imparts - Constants.FALL_DAMAGE_DAMPING) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty);
                 }
             }
         }

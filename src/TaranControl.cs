@@ -21,7 +21,7 @@ public class TaranControl : MonoBehaviour {
         if (collision.collider == WorldController.Ground) return;
         var obj = collision.gameObject.GetComponent<DestroybleObject>();
         if (obj != null) {
-            var damage = collision.impulse.magnitude/16000f*2.5f;
+            var damage = collision.impulse.magnitude/Constants.RAM_DAMAGE_KOEF*2.5f;
             if (obj.faction != DestroybleObject.Faction.Friend && obj.rigidbody == null) {
                 var ac = obj.isActive;
                 obj.Hit(damage, collision.contacts[0].point, collision.impulse * -1f, _parent, Weapon.WeaponType.Ram);

@@ -126,7 +126,7 @@ public class Vehicle : MapActiveObject, IVehicleControl
     private void OnCollisionEnter(Collision collision)
     {
         var obj = collision.gameObject.GetComponent<DestroybleObject>();
-        float damage = collision.impulse.magnitude / 16000.0f - 2.0f;
+        float damage = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF - 2.0f;
         if (damage < 1)
         {
             damage = 0;
