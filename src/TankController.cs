@@ -96,10 +96,10 @@ public class TankController : MapActiveObject
         if (collision.collider == WorldController.Ground)
         {
             _grounded = true;
-            float imparts = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
-            if (imparts > Constants.FALL_DAMAGE_DAMPING)
+            float impact = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
+            if (impact > Constants.FALL_DAMAGE_DAMPING)
             {
-                Hit((imparts - Constants.FALL_DAMAGE_DAMPING) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty, this, Weapon.WeaponType.None);
+                Hit((impact - Constants.FALL_DAMAGE_DAMPING) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty, this, Weapon.WeaponType.None);
             }
         }
         else
@@ -107,31 +107,31 @@ public class TankController : MapActiveObject
             DestroybleObject dest = collision.gameObject.GetComponent<DestroybleObject>();
             if (dest != null)
             {
-                float imparts = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
-                bool isActive = false;
+                float impact = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
+                bool destroyed = false;
                 if (dest.faction != DestroybleObject.Faction.Friend && dest.rigidbody == null)
                 {
-                    isActive = dest.isActive;
+                    destroyed = dest.isActive;
                     
-                    dest.Hit(imparts, collision.contacts[0].point, collision.impulse * -1f, this, Weapon.WeaponType.Ram);
+                    dest.Hit(impact, collision.contacts[0].point, collision.impulse * -1f, this, Weapon.WeaponType.Ram);
 
-                    isActive = isActive && !dest.isActive;
-                    if (isActive)
+                    destroyed = destroyed && !dest.isActive;
+                    if (destroyed)
                     {
                         _physics.Rigidbody.AddForce(collision.impulse * -0.8f, ForceMode.Impulse);
                     }
                 }
-                if (imparts > Constants.FALL_DAMAGE_DAMPING)
+                if (impact > Constants.FALL_DAMAGE_DAMPING)
                 {
-                    Hit((imparts - Constants.FALL_DAMAGE_DAMPING) * (isActive == false ? 0.2f : 0.08f), collision.contacts[0].point, collision.impulse, string.Empty, dest, Weapon.WeaponType.Ram);
+                    Hit((impact - Constants.FALL_DAMAGE_DAMPING) * (destroyed == false ? 0.2f : 0.08f), collision.contacts[0].point, collision.impulse, string.Empty, dest, Weapon.WeaponType.Ram);
                 }
             }
             else
             {
-                float imparts = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
-                if (imparts > Constants.FALL_DAMAGE_DAMPING)
+                float impact = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF;
+                if (impact > Constants.FALL_DAMAGE_DAMPING)
                 {
-                    Hit((imparts - Constants.FALL_DAMAGE_DAMPING) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty);
+                    Hit((impact - Constants.FALL_DAMAGE_DAMPING) * 0.3f, collision.contacts[0].point, collision.impulse, string.Empty);
                 }
             }
         }
@@ -250,13 +250,13 @@ public class TankController : MapActiveObject
         }
         if (collider.gameObject.layer == _COLLECTABLEITEMLAYER)
         {
-            CollectableItem col = collider.GetComponent<CollectableItem>();
-            if (col != null)
+            CollectableItem item = collider.GetComponent<CollectableItem>();
+            if (item != null)
             {
-                switch (col.Type)
+                switch (item.Type)
                 {
                     case CollectableItem.CollectableType.Health:
-                        _health += col.Value;
+                        _health += item.Value;
                         if (_health > MaxHealth)
                         {
                             _health = MaxHealth;
@@ -272,14 +272,14 @@ public class TankController : MapActiveObject
                         }
                         break;
                     case CollectableItem.CollectableType.Money:
-                        GameController.GameStatsCounter.Add(GameStatsCounter.StatType.MoneyGain, col.Value);
+                        GameController.GameStatsCounter.Add(GameStatsCounter.StatType.MoneyGain, item.Value);
                         if (Type == ObjectType.CurrentPlayer)
                         {
                             PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.CollectCoin, 1f);
                         }
                         break;
                 }
-                col.Hide();
+                item.Hide();
             }
         }
         else if (collider.gameObject.layer == _WORLDBORDERLAYER)
