@@ -19,14 +19,14 @@ public class TaranControl : MonoBehaviour {
     void OnCollisionEnter(Collision collision) {
         if (_parent == null) return;
         if (collision.collider == WorldController.Ground) return;
-        var obj = collision.gameObject.GetComponent<DestroybleObject>();
-        if (obj != null) {
+        var other = collision.gameObject.GetComponent<DestroybleObject>();
+        if (other != null) {
             var damage = collision.impulse.magnitude/Constants.RAM_DAMAGE_KOEF*2.5f;
-            if (obj.faction != DestroybleObject.Faction.Friend && obj.rigidbody == null) {
-                var ac = obj.isActive;
-                obj.Hit(damage, collision.contacts[0].point, collision.impulse * -1f, _parent, Weapon.WeaponType.Ram);
-                ac = ac && !obj.isActive;
-                if (ac) _rigidbody.AddForce(collision.impulse * -0.8f, ForceMode.Impulse);
+            if (other.faction != DestroybleObject.Faction.Friend && other.rigidbody == null) {
+                var destroyed = other.isActive;
+                other.Hit(damage, collision.contacts[0].point, collision.impulse * -1f, _parent, Weapon.WeaponType.Ram);
+                destroyed = destroyed && !other.isActive;
+                if (destroyed) _rigidbody.AddForce(collision.impulse * -0.8f, ForceMode.Impulse);
             }
         }
     }

@@ -125,17 +125,17 @@ public class Vehicle : MapActiveObject, IVehicleControl
 
     private void OnCollisionEnter(Collision collision)
     {
-        var obj = collision.gameObject.GetComponent<DestroybleObject>();
+        var other = collision.gameObject.GetComponent<DestroybleObject>();
         float damage = collision.impulse.magnitude / Constants.RAM_DAMAGE_KOEF - 2.0f;
         if (damage < 1)
         {
             damage = 0;
         }
 
-        Hit(damage, collision.contacts[0].point, collision.impulse * -1.0f, obj, Weapon.WeaponType.Ram);
-        if (obj != null && obj.rigidbody == null)
+        Hit(damage, collision.contacts[0].point, collision.impulse * -1.0f, other, Weapon.WeaponType.Ram);
+        if (other != null && other.rigidbody == null)
         {
-            obj.Hit(damage, collision.contacts[0].point, collision.impulse, this, Weapon.WeaponType.Ram);
+            other.Hit(damage, collision.contacts[0].point, collision.impulse, this, Weapon.WeaponType.Ram);
         }
     }
 
@@ -351,16 +351,16 @@ public class Vehicle : MapActiveObject, IVehicleControl
 
     public void Steer(float val)
     {
-        float a = val * MaxWheelAngle;
+        float angle = val * MaxWheelAngle;
         for (int i = 0; i < FrontWheels.Length; i++)
         {
-            FrontWheels[i].steerAngle = a;
+            FrontWheels[i].steerAngle = angle;
         }
         for (int j = 0; j < AdditionWheels.Length; j++)
         {
             for (int i = 0; i < AdditionWheels[j].Wheels.Length; i++)
             {
-                AdditionWheels[j].Wheels[i].steerAngle = a * AdditionWheels[j].SteerKoef;
+                AdditionWheels[j].Wheels[i].steerAngle = angle * AdditionWheels[j].SteerKoef;
             }
         }
     }
@@ -382,26 +382,26 @@ public class Vehicle : MapActiveObject, IVehicleControl
             return;
         }
 
-        float a = 0;
+        float torque = 0;
         if ((direction > 0 && _velocityDot > -0.1f) || (direction < 0 && _velocityDot < 0.1f))
         {
-            a = val * Acceleration * AccelerationCurve.Evaluate(speed / MaxSpeed) * direction;
+            torque = val * Acceleration * AccelerationCurve.Evaluate(speed / MaxSpeed) * direction;
             if (_followTarget)
-                a *= BehaviorKoef;
+                torque *= BehaviorKoef;
         }
         for (int i = 0; i < RearWheels.Length; i++)
         {
-            RearWheels[i].motorTorque = a;
+            RearWheels[i].motorTorque = torque;
         }
         for (int i = 0; i < FrontWheels.Length; i++)
         {
-            FrontWheels[i].motorTorque = a;
+            FrontWheels[i].motorTorque = torque;
         }
         for (int j = 0; j < AdditionWheels.Length; j++)
         {
             for (int i = 0; i < AdditionWheels[j].Wheels.Length; i++)
             {
-                AdditionWheels[j].Wheels[i].motorTorque = a;
+                AdditionWheels[j].Wheels[i].motorTorque = torque;
             }
         }
     }
@@ -423,24 +423,24 @@ public class Vehicle : MapActiveObject, IVehicleControl
             return;
         }
 
-        float a = val * BrakeForce;
+        float torque = val * BrakeForce;
         if ((direction > 0 && _velocityDot < -0.1f) || (direction < 0 && _velocityDot > 0.1f))
         {
-            a = BrakeForce;
+            torque = BrakeForce;
         }
         for (int i = 0; i < RearWheels.Length; i++)
         {
-            RearWheels[i].brakeTorque = a;
+            RearWheels[i].brakeTorque = torque;
         }
         for (int i = 0; i < FrontWheels.Length; i++)
         {
-            FrontWheels[i].brakeTorque = a;
+            FrontWheels[i].brakeTorque = torque;
         }
         for (int j = 0; j < AdditionWheels.Length; j++)
         {
             for (int i = 0; i < AdditionWheels[j].Wheels.Length; i++)
             {
-                AdditionWheels[j].Wheels[i].brakeTorque = a;
+                AdditionWheels[j].Wheels[i].brakeTorque = torque;
             }
         }
     }
