@@ -41,54 +41,54 @@ public class DuelRespController : MonoBehaviour
 
     public void SetPlace(Transform target)
     {
-        List<Vector3> list = new List<Vector3>();
+        List<Vector3> tankPositions = new List<Vector3>();
         for (int i = 0; i < WorldController.TankDuelistList.Count; i++)
         {
-            list.Add(WorldController.TankDuelistList[i].transform.position);
+            tankPositions.Add(WorldController.TankDuelistList[i].transform.position);
         }
-        list.Add(WorldController.PlayerMachine.transform.position);
+        tankPositions.Add(WorldController.PlayerMachine.transform.position);
 
         var indexMax = 0;
-        float value = 0;
-        var forbidden = new List<int>();
+        float maxDistance = 0;
+        var candidates = new List<int>();
         for (int j = 0; j < RespPoints.waypoints.Count; j++)
         {
-            var val = (RespPoints.waypoints[j].transform.position - list[0]).magnitude;
-            for (int k = 1; k < list.Count; k++)
+            var nearestDistance = (RespPoints.waypoints[j].transform.position - tankPositions[0]).magnitude;
+            for (int k = 1; k < tankPositions.Count; k++)
             {
-                var val2 = (RespPoints.waypoints[j].transform.position - list[k]).magnitude;
-                if (val2 < val)
+                var distance = (RespPoints.waypoints[j].transform.position - tankPositions[k]).magnitude;
+                if (distance < nearestDistance)
                 {
-                    val = val2;
+                    nearestDistance = distance;
                 }
             }
-            if (val > 300)
+            if (nearestDistance > 300)
             {
-                forbidden.Add(j);
+                candidates.Add(j);
             }
-            if (Mathf.Abs(val - value) <= 1.0f)
+            if (Mathf.Abs(nearestDistance - maxDistance) <= 1.0f)
             {
                 if (UnityEngine.Random.value > 0.5f)
                 {
                     indexMax = j;
-                    value = val;
+                    maxDistance = nearestDistance;
                 }
             }
-            else if (val > value)
+            else if (nearestDistance > maxDistance)
             {
                 indexMax = j;
-                value = val;
+                maxDistance = nearestDistance;
             }
         }
 
-        if (!forbidden.Contains(indexMax))
+        if (!candidates.Contains(indexMax))
         {
-            forbidden.Add(indexMax);
+            candidates.Add(indexMax);
         }
 
-        indexMax = UnityEngine.Random.Range(0, forbidden.Count);
+        indexMax = UnityEngine.Random.Range(0, candidates.Count);
 
-        target.transform.position = RespPoints.waypoints[forbidden[indexMax]].transform.position;
-        target.transform.eulerAngles = RespPoints.waypoints[forbidden[indexMax]].transform.eulerAngles;
+        target.transform.position = RespPoints.waypoints[candidates[indexMax]].transform.position;
+        target.transform.eulerAngles = RespPoints.waypoints[candidates[indexMax]].transform.eulerAngles;
     }
 }
