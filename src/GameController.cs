@@ -211,20 +211,20 @@ public class GameController : MonoBehaviour {
 		}
 	}
 
-	public static void ObjectInWaypoint(DestroybleObject destroyedObject, Collider waypoint, bool enter) {
+	public static void ObjectInWaypoint(DestroybleObject target, Collider waypoint, bool enter) {
 		if (!isGame) {
 			return;
 		}
-		WorldMissionController.MissionTriggerEvent target = instance.WorldMissionController.MissionTriggers.FirstOrDefault(x => x.Target == destroyedObject && x.Trigger == waypoint);
-		if (target != null) {
-			if (target.Target == destroyedObject && target.Trigger == waypoint) {
-				instance.CheckTrigger(target, destroyedObject, waypoint, enter);
+		WorldMissionController.MissionTriggerEvent trigger = instance.WorldMissionController.MissionTriggers.FirstOrDefault(x => x.Target == target && x.Trigger == waypoint);
+		if (trigger != null) {
+			if (trigger.Target == target && trigger.Trigger == waypoint) {
+				instance.CheckTrigger(trigger, target, waypoint, enter);
 			}
 		}
 
 	}
 
-	private void CheckTrigger(WorldMissionController.MissionTriggerEvent trigger, DestroybleObject destroyedObject, Collider waypoint, bool enter) {
+	private void CheckTrigger(WorldMissionController.MissionTriggerEvent trigger, DestroybleObject target, Collider waypoint, bool enter) {
 		switch (trigger.Type) {
 		case WorldMissionController.MissionTriggerEvent.TriggerType.DestroyBeforeEnter:
 			if (enter) {
