@@ -95,8 +95,8 @@ public class MachineGunTower : MonoBehaviour
     protected KeyValuePair<GameObject, Vector3> GetActiveNearestTarget()
     {
         float nearestDist = attackRadiusSqr;
-        GameObject ret = null;
-        var vector = Vector3.zero;
+        GameObject nearest = null;
+        var nearestPosition = Vector3.zero;
 
         foreach (var item in targets)
         {
@@ -107,13 +107,13 @@ public class MachineGunTower : MonoBehaviour
                 if (distance <= nearestDist)
                 {
                     nearestDist = distance;
-                    ret = item.gameObject;
-                    vector = item.position;
+                    nearest = item.gameObject;
+                    nearestPosition = item.position;
                 }
             }
         }
 
-        return new KeyValuePair<GameObject, Vector3>(ret, vector);
+        return new KeyValuePair<GameObject, Vector3>(nearest, nearestPosition);
     }
 
     protected IEnumerator Shot(Vector3 target, float delay)
