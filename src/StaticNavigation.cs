@@ -21,27 +21,27 @@ public class StaticNavigation : MonoBehaviour {
             if (smallRound.Count < count) return bigRound[n].Value;
             if (bigRound.Count < count) return smallRound[n].Value;
 
-            NavMeshPath path = new NavMeshPath();
-            NavMeshPath path2 = new NavMeshPath();
-            NavMesh.CalculatePath(transform.position, smallRound[n].Value, NavMesh.AllAreas, path);
-            NavMesh.CalculatePath(transform.position, bigRound[n].Value, NavMesh.AllAreas, path2);
-            if (path.corners.Length == 2) {
-                if (path2.corners.Length == 2) {
+            NavMeshPath smallPath = new NavMeshPath();
+            NavMeshPath bigPath = new NavMeshPath();
+            NavMesh.CalculatePath(transform.position, smallRound[n].Value, NavMesh.AllAreas, smallPath);
+            NavMesh.CalculatePath(transform.position, bigRound[n].Value, NavMesh.AllAreas, bigPath);
+            if (smallPath.corners.Length == 2) {
+                if (bigPath.corners.Length == 2) {
                     return (Random.Range(-smallRound[n].Key, bigRound[n].Key) < 0f) ? bigRound[n].Value : smallRound[n].Value;
                 } else return smallRound[n].Value;
-            } else if (path2.corners.Length == 2) return bigRound[n].Value;
+            } else if (bigPath.corners.Length == 2) return bigRound[n].Value;
         }
         Debug.Log("fail to found point");
         return transform.position;
     }
 
     public Vector3 GetFreePoint(float minDist, float maxDist, Vector3 forward, float recomendedDot = 1f) {
-        var roundOneChance = NearestPoints(new EnemyRespPoint[] { RoundBig, RoundSmall, OtherPoints }, minDist, maxDist, forward, recomendedDot);
+        var nearestPoints = NearestPoints(new EnemyRespPoint[] { RoundBig, RoundSmall, OtherPoints }, minDist, maxDist, forward, recomendedDot);
 
-        for (int i = 0; i < roundOneChance.Count; i++) {
+        for (int i = 0; i < nearestPoints.Count; i++) {
             NavMeshPath path = new NavMeshPath();
-            NavMesh.CalculatePath(transform.position, roundOneChance[i].Value, NavMesh.AllAreas, path);
-            if (path.corners.Length == 2) return roundOneChance[i].Value;
+            NavMesh.CalculatePath(transform.position, nearestPoints[i].Value, NavMesh.AllAreas, path);
+            if (path.corners.Length == 2) return nearestPoints[i].Value;
         }
         Debug.Log("fail to found point");
         return transform.position;
@@ -51,11 +51,11 @@ public class StaticNavigation : MonoBehaviour {
         List<ValuePair<float, Vector3>> result = new List<ValuePair<float, Vector3>>();
 
         for (int i = 0; i < waypoints.Points.Count; i++) {
-            var vector = waypoints.Points[i] - transform.position;
-            var dot = Vector3.Dot(forward.normalized, vector.normalized);
-            var sqrMagnitude = vector.magnitude;
-            if (sqrMagnitude > minDist && sqrMagnitude < maxDist)
-                result.Add(new ValuePair<float, Vector3>(sqrMagnitude + (Mathf.Abs(recomendedDot - dot) + (dot < 0f ? 1 : 0)) * sqrMagnitude * 10f, waypoints.Points[i]));
+            var offset = waypoints.Points[i] - transform.position;
+            var dot = Vector3.Dot(forward.normalized, offset.normalized);
+            var distance = offset.magnitude;
+            if (distance > minDist && distance < maxDist)
+                result.Add(new ValuePair<float, Vector3>(distance + (Mathf.Abs(recomendedDot - dot) + (dot < 0f ? 1 : 0)) * distance * 10f, waypoints.Points[i]));
         }
 
         if (result.Count > 1) result.Sort(result[0]);
@@ -67,11 +67,11 @@ public class StaticNavigation : MonoBehaviour {
 
         for (int i = 0; i < waypoints.Length; i++) {
             for (int n = 0; n < waypoints[i].Points.Count; n++) {
-                var vector = waypoints[i].Points[n] - transform.position;
-                var dot = Vector3.Dot(forward.normalized, vector.normalized);
-                var sqrMagnitude = vector.magnitude;
-                if (sqrMagnitude > minDist && sqrMagnitude < maxDist)
-                    result.Add(new ValuePair<float, Vector3>(sqrMagnitude + (Mathf.Abs(recomendedDot - dot) + (dot < 0f ? 1 : 0)) * sqrMagnitude * 10f, waypoints[i].Points[n]));
+                var offset = waypoints[i].Points[n] - transform.position;
+                var dot = Vector3.Dot(forward.normalized, offset.normalized);
+                var distance = offset.magnitude;
+                if (distance > minDist && distance < maxDist)
+                    result.Add(new ValuePair<float, Vector3>(distance + (Mathf.Abs(recomendedDot - dot) + (dot < 0f ? 1 : 0)) * distance * 10f, waypoints[i].Points[n]));
             }
         }
 
