@@ -520,9 +520,9 @@ public class TankDuelist : MonoBehaviour, IVehicleControl
                     {
                         thingsPositions.Add(CollectableItemsController.ActiveItems[i].transform.position);
                     }
-                    int k = 0;
+                    int nearestIndex = 0;
 
-                    float distanceToThing1 = (transform.position - thingsPositions[0]).magnitude;
+                    float nearestDistance = (transform.position - thingsPositions[0]).magnitude;
 
                     for (int i = 0; i < thingsPositions.Count; i++)
                     {
@@ -533,14 +533,14 @@ public class TankDuelist : MonoBehaviour, IVehicleControl
                             distanceToThing -= (_lastTargetPosition - thingsPositions[i]).magnitude;
                         }
 
-                        if (distanceToThing < distanceToThing1)
+                        if (distanceToThing < nearestDistance)
                         {
-                            k = i;
-                            distanceToThing1 = distanceToThing;
+                            nearestIndex = i;
+                            nearestDistance = distanceToThing;
                         }
                     }
                     
-                    _moveTarget.position = thingsPositions[k];
+                    _moveTarget.position = thingsPositions[nearestIndex];
                     _checkMoveTimer = 10;
                 }
                 else
