@@ -255,8 +255,7 @@ public class TankPhysics : MonoBehaviour
             }
         }
         
-        float wheelMove = 0f;
-        wheelMove = move.y;
+        float wheelMove = move.y;
 
         int grounded = 0;
         for (int i = 0; i < Wheels.Length && grounded < 4; i++)
@@ -365,17 +364,17 @@ public class TankPhysics : MonoBehaviour
         _headAngle = Utils.NormolizedAngle(Head.localEulerAngles);
         Head.rotation = Quaternion.RotateTowards(Head.rotation, Quaternion.LookRotation(point - Head.position, Rigidbody.transform.up), _headRotateSpeedHorizontal * 3 * _headRotateInertia);
         _headAngle = Utils.NormolizedAngle(Utils.NormolizedAngle(Head.localEulerAngles) - _headAngle);
-        float digit = Mathf.Abs(_headAngle.y) / (_headRotateSpeedHorizontal * _headRotateInertia);
-        if (digit > 1)
+        float stepRatio = Mathf.Abs(_headAngle.y) / (_headRotateSpeedHorizontal * _headRotateInertia);
+        if (stepRatio > 1)
         {
-            _headAngle.y -= _headAngle.y / digit;
+            _headAngle.y -= _headAngle.y / stepRatio;
         }
         else
         {
             _headAngle.y = 0;
         }
         Head.localEulerAngles -= _headAngle;
-        if (digit >= 1f)
+        if (stepRatio >= 1f)
         {
             if (_headRotateInertia <= 0.9f)
             {
@@ -394,10 +393,10 @@ public class TankPhysics : MonoBehaviour
             _gunAngle = Utils.NormolizedAngle(MainGunRotate.localEulerAngles);
             MainGunRotate.rotation = Quaternion.RotateTowards(MainGunRotate.rotation, Quaternion.LookRotation(point + (MainGunRotate.position - _tankSkin.WeaponObject[Weapon.WeaponPlace.SpecialGun].FirePoint.position) - MainGunRotate.position, Head.up), _headRotateSpeedVertical * 3);
             _gunAngle = Utils.NormolizedAngle(MainGunRotate.localEulerAngles) - _gunAngle;
-            digit = Mathf.Abs(_gunAngle.x) / _headRotateSpeedVertical;
-            if (digit > 1)
+            stepRatio = Mathf.Abs(_gunAngle.x) / _headRotateSpeedVertical;
+            if (stepRatio > 1)
             {
-                _gunAngle.x -= _gunAngle.x / digit;
+                _gunAngle.x -= _gunAngle.x / stepRatio;
             }
             else
             {
@@ -421,20 +420,20 @@ public class TankPhysics : MonoBehaviour
         }
     }
 
-    private void StopWheels(bool val)
+    private void StopWheels(bool stop)
     {
-        foreach (WheelCollider col in Wheels)
+        foreach (WheelCollider wheel in Wheels)
         {
-            col.brakeTorque = val ? 20000 : 0;
+            wheel.brakeTorque = stop ? 20000 : 0;
         }
-        _wheelsStoped = val;
+        _wheelsStoped = stop;
     }
 
     public static Quaternion RotateAround(Quaternion old, float angle, Vector3 axis)
     {
-        float f = angle * Mathf.Deg2Rad;
-        float SinHalfAngle = Mathf.Sin(f / 2);
-        float CosHalfAngle = Mathf.Cos(f / 2);
+        float radians = angle * Mathf.Deg2Rad;
+        float SinHalfAngle = Mathf.Sin(radians / 2);
+        float CosHalfAngle = Mathf.Cos(radians / 2);
 
         return new Quaternion(axis.x * SinHalfAngle, axis.y * SinHalfAngle, axis.z * SinHalfAngle, CosHalfAngle) * old;
     }
