@@ -250,7 +250,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
 
     void FollowRotation()
     {
-        Vector3 euroEnd = _cameraRotation.forward;
+        Vector3 cameraForward = _cameraRotation.forward;
         Vector3 up = _followTarget.up;
 
         float y;
@@ -276,7 +276,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
             up *= -1;
         }
         _cameraTransform.rotation = Quaternion.Slerp(_cameraTransform.rotation, Quaternion.LookRotation(_followTarget.forward, up), _RETURN_DELAY * Time.fixedDeltaTime);
-        _cameraRotation.rotation = Quaternion.LookRotation(euroEnd, _cameraTransform.up);
+        _cameraRotation.rotation = Quaternion.LookRotation(cameraForward, _cameraTransform.up);
     }
 
     #region PointerHandler
