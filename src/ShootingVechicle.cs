@@ -66,8 +66,7 @@ public class ShootingVechicle : MachineGunTower
     private void RotateToTarget(Vector3 targetPosition)
     {
         _onTarget = false;
-        Vector3 heading;
-        heading = targetPosition - gunRotatePoint.transform.position;
+        Vector3 heading = targetPosition - gunRotatePoint.transform.position;
         var direction = heading.normalized;
         var targetDirection = gunRotatePoint.InverseTransformDirection(direction - gunRotatePoint.transform.forward);
 

@@ -253,8 +253,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
         Vector3 cameraForward = _cameraRotation.forward;
         Vector3 up = _followTarget.up;
 
-        float y;
-        y = Vector3.Dot(_followTarget.up, Vector3.up);
+        float y = Vector3.Dot(_followTarget.up, Vector3.up);
 
         if (_targetIsUp)
         {
@@ -318,8 +317,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
 
     private void ClampCameraRotate()
     {
-        Vector3 rotation;
-        rotation = _cameraRotation.localEulerAngles;
+        Vector3 rotation = _cameraRotation.localEulerAngles;
         Vector3 cameraLook = _currentCamera.forward;
         if (cameraLook.y < 0)
         {
