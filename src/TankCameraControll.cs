@@ -101,8 +101,8 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
         get
         {
             RaycastHit hit;
-            float range = 1000;
-            if (Physics.Raycast(_currentCamera.position, _currentCamera.forward, out hit, range, 18433))
+            float range = Constants.CAMERA_TARGET_DISTANCE;
+            if (Physics.Raycast(_currentCamera.position, _currentCamera.forward, out hit, range, Constants.CAMERA_HIT_LAYER_MASK))
             {
                 range = hit.distance;
             }
@@ -250,11 +250,10 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
 
     void FollowRotation()
     {
-        Vector3 euroEnd = _cameraRotation.forward;
+        Vector3 cameraForward = _cameraRotation.forward;
         Vector3 up = _followTarget.up;
 
-        float y;
-        y = Vector3.Dot(_followTarget.up, Vector3.up);
+        float y = Vector3.Dot(_followTarget.up, Vector3.up);
 
         if (_targetIsUp)
         {
@@ -276,7 +275,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
             up *= -1;
         }
         _cameraTransform.rotation = Quaternion.Slerp(_cameraTransform.rotation, Quaternion.LookRotation(_followTarget.forward, up), _RETURN_DELAY * Time.fixedDeltaTime);
-        _cameraRotation.rotation = Quaternion.LookRotation(euroEnd, _cameraTransform.up);
+        _cameraRotation.rotation = Quaternion.LookRotation(cameraForward, _cameraTransform.up);
     }
 
     #region PointerHandler
@@ -306,7 +305,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
     void CollisionCheck()
     {
         RaycastHit hit;
-        if (Physics.SphereCast(_followPosition, 0.1f, _currentCamera.position - _followPosition, out hit, _cameraDistance, 18433))
+        if (Physics.SphereCast(_followPosition, 0.1f, _currentCamera.position - _followPosition, out hit, _cameraDistance, Constants.CAMERA_HIT_LAYER_MASK))
         {
             _currentCamera.localPosition = _cameraBasePosition * (hit.distance / _cameraDistance);
         }
@@ -318,8 +317,7 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
 
     private void ClampCameraRotate()
     {
-        Vector3 rotation;
-        rotation = _cameraRotation.localEulerAngles;
+        Vector3 rotation = _cameraRotation.localEulerAngles;
         Vector3 cameraLook = _currentCamera.forward;
         if (cameraLook.y < 0)
         {
@@ -338,8 +336,8 @@ public class TankCameraControll : MonoBehaviour, IDragHandler, IEndDragHandler, 
     public static Vector3 GetTargetPoint(Transform targetingTransform)
     {
         RaycastHit hit;
-        float range = 1000;
-        if (Physics.Raycast(targetingTransform.position, targetingTransform.forward, out hit, range, 18433))
+        float range = Constants.CAMERA_TARGET_DISTANCE;
+        if (Physics.Raycast(targetingTransform.position, targetingTransform.forward, out hit, range, Constants.CAMERA_HIT_LAYER_MASK))
         {
             range = hit.distance;
         }

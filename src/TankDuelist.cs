@@ -371,8 +371,8 @@ public class TankDuelist : MonoBehaviour, IVehicleControl
                 {
                     //проверка на видимость цели
                     RaycastHit hit;
-                    if (Physics.Raycast(_tankController.center, direction, out hit, SeekDistance, 18689)
-                        || Physics.Raycast(_tankController.center + direction.normalized * 5, direction, out hit, SeekDistance, 18689))
+                    if (Physics.Raycast(_tankController.center, direction, out hit, SeekDistance, Constants.TARGET_LAYER_MASK)
+                        || Physics.Raycast(_tankController.center + direction.normalized * 5, direction, out hit, SeekDistance, Constants.TARGET_LAYER_MASK))
                     {
                         if (targets[i].HasCollider(hit.collider) && nearestDist > hit.distance)
                         {
@@ -520,9 +520,9 @@ public class TankDuelist : MonoBehaviour, IVehicleControl
                     {
                         thingsPositions.Add(CollectableItemsController.ActiveItems[i].transform.position);
                     }
-                    int k = 0;
+                    int nearestIndex = 0;
 
-                    float distanceToThing1 = (transform.position - thingsPositions[0]).magnitude;
+                    float nearestDistance = (transform.position - thingsPositions[0]).magnitude;
 
                     for (int i = 0; i < thingsPositions.Count; i++)
                     {
@@ -533,14 +533,14 @@ public class TankDuelist : MonoBehaviour, IVehicleControl
                             distanceToThing -= (_lastTargetPosition - thingsPositions[i]).magnitude;
                         }
 
-                        if (distanceToThing < distanceToThing1)
+                        if (distanceToThing < nearestDistance)
                         {
-                            k = i;
-                            distanceToThing1 = distanceToThing;
+                            nearestIndex = i;
+                            nearestDistance = distanceToThing;
                         }
                     }
                     
-                    _moveTarget.position = thingsPositions[k];
+                    _moveTarget.position = thingsPositions[nearestIndex];
                     _checkMoveTimer = 10;
                 }
                 else
