@@ -101,7 +101,7 @@ public class SolbetiaCamera : MonoBehaviour, IPointerDownHandler, IPointerUpHand
   {
     RaycastHit hit;
     if (Physics.SphereCast(RotatePoint.position, CameraSize, CameraTransform.position - RotatePoint.position, out hit,
-      _cameraDistance, 18433))
+      _cameraDistance, Constants.CAMERA_HIT_LAYER_MASK))
     {
       CameraTransform.localPosition = _cameraBasePosition*((Mathf.Max(hit.distance, MinDistance) - CameraSize/2)/_cameraDistance);
     }
