@@ -227,8 +227,7 @@ public class SolbetiaTutorial : TutorialController
 				isActive = false;
 				QuestButtons.interactable = true;
 				DuelButton.gameObject.SetActive(true);
-				DateTime time = SynchronizedTime.Time;
-				StaticData.FreeChestReadyTime = time.AddSeconds(4 * 3600);
+				StaticData.FreeChestReadyTime = SynchronizedTime.Time.AddSeconds(Constants.FREE_CASE_TIME);
 				break;
 
 			case 7:
@@ -246,7 +245,7 @@ public class SolbetiaTutorial : TutorialController
 
 			case 8:
 				PlayerPrefs.SetInt("SolbetiaTutorial", 7);
-				StaticData.FreeChestReadyTime = SynchronizedTime.Time.AddSeconds(4 * 3600);
+				StaticData.FreeChestReadyTime = SynchronizedTime.Time.AddSeconds(Constants.FREE_CASE_TIME);
 				CaseHand.Hide();
 				MessageTutor.Hide();
 				
