@@ -45,8 +45,7 @@ public class PopupWindow : MonoBehaviour
         instance = FindObjectOfType<PopupWindow>();
         if (instance == null)
         {
-            var obj = Instantiate(Resources.Load("Prefab/PopupWindow") as GameObject) as GameObject;
-            instance = obj.GetComponent<PopupWindow>();
+            instance = Instantiate(Resources.Load("Prefab/PopupWindow") as GameObject).GetComponent<PopupWindow>();
         }
         instance.Init();
     }
