@@ -44,7 +44,7 @@ public class ShopItemField : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
     this.CardField.gameObject.SetActive(card);
     this.Field.gameObject.SetActive(!card);
     if (card)
-      this.CardField.sprite = !((Object) cardField == (Object) null) ? cardField : CardList.CardFields[Card.CardRare.Simple];
+      this.CardField.sprite = cardField != null ? cardField : CardList.CardFields[Card.CardRare.Simple];
     if (string.IsNullOrEmpty(name))
     {
       (!card ? this.Name : this.CardName).gameObject.SetActive(false);
@@ -54,7 +54,7 @@ public class ShopItemField : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
       (!card ? this.Name : this.CardName).gameObject.SetActive(true);
       (!card ? this.Name : this.CardName).text = name;
     }
-    if ((Object) image == (Object) null)
+    if (image == null)
     {
       (!card ? this.Image : this.CardImage).gameObject.SetActive(false);
     }
@@ -72,7 +72,7 @@ public class ShopItemField : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
     {
       this.Description.gameObject.SetActive(true);
       this.Description.text = description;
-      if ((Object) descriptionSprite != (Object) null)
+      if (descriptionSprite != null)
       {
         this.DescriptionIcon.sprite = descriptionSprite;
         this.DescriptionIcon.gameObject.SetActive(true);
@@ -91,7 +91,7 @@ public class ShopItemField : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
       this.AdIcon.gameObject.SetActive(false);
       this.Price.gameObject.SetActive(true);
       this.Price.text = price;
-      if ((Object) priceSprite != (Object) null)
+      if (priceSprite != null)
       {
         this._priceRectTransform.anchoredPosition = this._pricePosition;
         this.MoneyIcon.sprite = priceSprite;
