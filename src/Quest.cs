@@ -425,7 +425,7 @@ public static class QuestList
             }
             else
             {
-                int reward = (int)(290 + 10 * StaticData.PlayerLevel.Value);
+                int reward = 290 + 10 * StaticData.PlayerLevel.Value;
                 if (reward > 1000)
                     reward = 1000;
                 quest.RewardMoney = new Price() { Type = PlayerInfo.Param.Money, Value = reward };
