@@ -82,12 +82,11 @@ public class QuestPanel : MonoBehaviour
 
     public void QuestComplete(Quest quest)
     {
-        Quest q = quest;
         // A null money reward means the quest pays a case instead.
-        if (q.RewardMoney == null)
-            QuestCompleteWindow.ShowCase(QuestList.QuestDescription(q), q.RewardChest);
+        if (quest.RewardMoney == null)
+            QuestCompleteWindow.ShowCase(QuestList.QuestDescription(quest), quest.RewardChest);
         else
-            QuestCompleteWindow.ShowMoney(QuestList.QuestDescription(q), q.RewardMoney);
+            QuestCompleteWindow.ShowMoney(QuestList.QuestDescription(quest), quest.RewardMoney);
         SendAmplitude(quest);
         // Removed before Refresh so the redraw no longer shows the finished quest.
         QuestList.RemoveQuest(quest);
