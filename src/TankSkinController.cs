@@ -53,7 +53,7 @@ public class TankSkinController : MonoBehaviour {
 
     public void Refresh()
     {
-        List<int> tmpBonuses = BonusObjects.Keys.ToList();
+        List<int> unusedBonuses = BonusObjects.Keys.ToList();
         bool newTexture = false;
         _haveWeapon[Weapon.WeaponPlace.Machinegun] = false;
         _haveWeapon[Weapon.WeaponPlace.SpecialGun] = false;
@@ -67,32 +67,32 @@ public class TankSkinController : MonoBehaviour {
                     newTexture = true;
                     break;
                 case Card.CardType.Weapon:
-                    Weapon.WeaponPlace tmpPlace = WeaponList.WeaponPlace(CardList.Cards[EquipedCards[i]].WeaponType);
-                    _haveWeapon[tmpPlace] = true;
+                    Weapon.WeaponPlace place = WeaponList.WeaponPlace(CardList.Cards[EquipedCards[i]].WeaponType);
+                    _haveWeapon[place] = true;
                     if (CardList.Cards[EquipedCards[i]].Object != null)
                     {
-                        if (WeaponObject[tmpPlace] != null)
+                        if (WeaponObject[place] != null)
                         {
-                            if (WeaponObject[tmpPlace].WeaponType == CardList.Cards[EquipedCards[i]].WeaponType)
+                            if (WeaponObject[place].WeaponType == CardList.Cards[EquipedCards[i]].WeaponType)
                                 continue;
 
-                            UnityEngine.Object.Destroy(WeaponObject[tmpPlace].gameObject);
-                            WeaponObject[tmpPlace] = null;
+                            UnityEngine.Object.Destroy(WeaponObject[place].gameObject);
+                            WeaponObject[place] = null;
                         }
-                        GameObject tmpGO = UnityEngine.Object.Instantiate(CardList.Cards[EquipedCards[i]].Object, WeaponRotatePoint[tmpPlace]);
-                        InitGameObject(tmpGO, WeaponRotatePoint[tmpPlace]);
-                        WeaponObject[tmpPlace] = tmpGO.GetComponent<WeaponObject>();
-                        ChangeMaterial(tmpGO.transform, TankBodyMaterial, _currentBodyMaterial);
+                        GameObject weapon = UnityEngine.Object.Instantiate(CardList.Cards[EquipedCards[i]].Object, WeaponRotatePoint[place]);
+                        InitGameObject(weapon, WeaponRotatePoint[place]);
+                        WeaponObject[place] = weapon.GetComponent<WeaponObject>();
+                        ChangeMaterial(weapon.transform, TankBodyMaterial, _currentBodyMaterial);
                     }
                     break;
                 case Card.CardType.Bonus:
-                    if (tmpBonuses.Contains(EquipedCards[i]))
-                        tmpBonuses.Remove(EquipedCards[i]);
+                    if (unusedBonuses.Contains(EquipedCards[i]))
+                        unusedBonuses.Remove(EquipedCards[i]);
                     if (!BonusObjects.ContainsKey(EquipedCards[i]) && CardList.Cards[EquipedCards[i]].Object != null)
                     {
-                        GameObject tmpGO = UnityEngine.Object.Instantiate(CardList.Cards[EquipedCards[i]].Object, BonusPoint);
-                        InitGameObject(tmpGO, BonusPoint);
-                        BonusObjects.Add(EquipedCards[i], tmpGO.transform);
+                        GameObject bonus = UnityEngine.Object.Instantiate(CardList.Cards[EquipedCards[i]].Object, BonusPoint);
+                        InitGameObject(bonus, BonusPoint);
+                        BonusObjects.Add(EquipedCards[i], bonus.transform);
                     }
                     break;
             }
@@ -105,21 +105,21 @@ public class TankSkinController : MonoBehaviour {
                 WeaponObject[item.Key] = null;
             }
         }
-        for (int i = 0; i < tmpBonuses.Count; i++)
+        for (int i = 0; i < unusedBonuses.Count; i++)
         {
-            UnityEngine.Object.Destroy(BonusObjects[tmpBonuses[i]].gameObject);
-            BonusObjects.Remove(tmpBonuses[i]);
+            UnityEngine.Object.Destroy(BonusObjects[unusedBonuses[i]].gameObject);
+            BonusObjects.Remove(unusedBonuses[i]);
         }
         if (!newTexture) _currentBodyMaterial.mainTexture = DefaultTexture;
 
-        List<int> tmpArmorCards = new List<int>();
+        List<int> armorCards = new List<int>();
 
         for (int i = 0; i < EquipedCards.Count; i++)
         {
-            if (CardList.ArmorCards.Contains(EquipedCards[i])) tmpArmorCards.Add(EquipedCards[i]);
+            if (CardList.ArmorCards.Contains(EquipedCards[i])) armorCards.Add(EquipedCards[i]);
         }
 
-        if (tmpArmorCards.Count == 0)
+        if (armorCards.Count == 0)
         {
             TankBody.sharedMesh = DefaultTankBody;
             if (!inGame)
@@ -136,14 +136,14 @@ public class TankSkinController : MonoBehaviour {
             }
             for (int i = 0; i < CardList.ArmorCards.Count; i++)
             {
-                if (tmpArmorCards.Contains(CardList.ArmorCards[i]))
+                if (armorCards.Contains(CardList.ArmorCards[i]))
                 {
-                    for (int j = 0; j < tmpArmorCards.Count; j++)
+                    for (int j = 0; j < armorCards.Count; j++)
                     {
-                        if (tmpArmorCards[j] != CardList.ArmorCards[i])
+                        if (armorCards[j] != CardList.ArmorCards[i])
                         {
-                            UnityEngine.Object.Destroy(BonusObjects[tmpArmorCards[j]].gameObject);
-                            BonusObjects.Remove(tmpArmorCards[j]);
+                            UnityEngine.Object.Destroy(BonusObjects[armorCards[j]].gameObject);
+                            BonusObjects.Remove(armorCards[j]);
                         }
                     }
                     break;
@@ -162,11 +162,11 @@ public class TankSkinController : MonoBehaviour {
 
     public static void ChangeMaterial(Transform target, Material oldMaterial, Material newMaterial)
     {
-        List<MeshRenderer> tmpMeshRenderers = Utils.GetListOf<MeshRenderer>(target);
-        for (int i = 0; i < tmpMeshRenderers.Count; i++)
+        List<MeshRenderer> meshRenderers = Utils.GetListOf<MeshRenderer>(target);
+        for (int i = 0; i < meshRenderers.Count; i++)
         {
-            if (tmpMeshRenderers[i].sharedMaterial == oldMaterial)
-                tmpMeshRenderers[i].sharedMaterial = newMaterial;
+            if (meshRenderers[i].sharedMaterial == oldMaterial)
+                meshRenderers[i].sharedMaterial = newMaterial;
         }
     }
 }
