@@ -73,15 +73,15 @@ public class TutorialHighlight : MonoBehaviour
     {
         WaitForEndOfFrame endOfFrame = new WaitForEndOfFrame();
         float textDelay = 0;
-        int timer = 0;
+        int shownLength = 0;
         DialogText.text = string.Empty;
         while (text.Length > DialogText.text.Length)
         {
             if (textDelay <= 0)
             {
                 textDelay = 0.025f;
-                timer++;
-                DialogText.text = text.Substring(0, timer);
+                shownLength++;
+                DialogText.text = text.Substring(0, shownLength);
             }
 
             yield return textDelay;
@@ -142,19 +142,19 @@ public class TutorialHighlight : MonoBehaviour
     {
         public GameObject Target;
         Transform _parent;
-        int _num;
+        int _siblingIndex;
 
         public ObjectParentNum(GameObject target)
         {
             Target = target;
             _parent = target.transform.parent;
-            _num = target.transform.GetSiblingIndex();
+            _siblingIndex = target.transform.GetSiblingIndex();
         }
 
         public void Return()
         {
             Target.transform.parent = _parent;
-            Target.transform.SetSiblingIndex(_num);
+            Target.transform.SetSiblingIndex(_siblingIndex);
         }
     }
 }
