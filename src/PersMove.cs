@@ -64,16 +64,16 @@ public class PersMove : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     private void Show()
     {
         if(_showTween != null) _showTween.Kill();
-        Color tmpColor = _image.color;
-        _showTween = DOTween.To(() => tmpColor, x => { _image.color = x; _pointImage.color = x; }, _showColor, 0.3f);
+        Color startColor = _image.color;
+        _showTween = DOTween.To(() => startColor, x => { _image.color = x; _pointImage.color = x; }, _showColor, 0.3f);
         OnStateChanged.Invoke(true);
     }
 
     public void Hide()
     {
         if (_showTween != null) _showTween.Kill();
-        Color tmpColor = _image.color;
-        _showTween = DOTween.To(() => tmpColor, x => { _image.color = x; _pointImage.color = x; }, _hideColor, 0.5f);
+        Color startColor = _image.color;
+        _showTween = DOTween.To(() => startColor, x => { _image.color = x; _pointImage.color = x; }, _hideColor, 0.5f);
         OnStateChanged.Invoke(false);
     }
 
