@@ -82,9 +82,9 @@ public class SolbetiaController : MonoBehaviour
     StaticController.LoadLevel.LoadScene();
   }
 
-  public void StartDuel(int num)
+  public void StartDuel(int duelNumber)
   {
-    StartMission(MissionData.Missions.First(x => x.Type == Mission.MissionType.Duel && x.Value == num).ID);
+    StartMission(MissionData.Missions.First(x => x.Type == Mission.MissionType.Duel && x.Value == duelNumber).ID);
   }
 
   public void StartMission(int mission)
