@@ -211,19 +211,19 @@ public class ShopWindow : ShowHideMove
                 continue;
             }
 
-            ShopWindowPurchases tmpPurchases = ShopWindowPurchasesList.Purchases[i];
-            if (tmpPurchases == null)
+            ShopWindowPurchases purchase = ShopWindowPurchasesList.Purchases[i];
+            if (purchase == null)
             {
                 _items[i].gameObject.SetActive(false);
                 continue;
             }
 
-            var tmpPurchaseInfo = Purchases.list.First(x => x.title == tmpPurchases.Name);
-            var priceStr = tmpPurchaseInfo.priceStr;
-            if (!tmpPurchaseInfo.forVideo && string.IsNullOrEmpty(priceStr))
+            var purchaseInfo = Purchases.list.First(x => x.title == purchase.Name);
+            var priceStr = purchaseInfo.priceStr;
+            if (!purchaseInfo.forVideo && string.IsNullOrEmpty(priceStr))
                 priceStr = "ERROR";
 
-            _items[i].Show(tmpPurchases.ID, Localizator.s(tmpPurchases.Name), tmpPurchases.Icon, tmpPurchases.PurchaseReward.Value.ToString("F0"), tmpPurchases.DescriptionIcon, priceStr, null);
+            _items[i].Show(purchase.ID, Localizator.s(purchase.Name), purchase.Icon, purchase.PurchaseReward.Value.ToString("F0"), purchase.DescriptionIcon, priceStr, null);
             _items[i].gameObject.SetActive(true);
         }
     }
